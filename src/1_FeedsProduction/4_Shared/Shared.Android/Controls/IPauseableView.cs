@@ -1,0 +1,10 @@
+#nullable enable
+
+namespace Shared.Android.Controls
+{
+    public interface IPauseableView
+    {
+        void SuspendView();
+        void ResumeView();
+    }
+}

@@ -1,0 +1,37 @@
+using Android.Graphics.Drawables;
+using Bumptech.Load;
+using Bumptech.Load.GlideEngine;
+using Bumptech.Request.Target;
+
+namespace Shared.Android.Controls.Glide
+{
+    public class GlideImageRequestComplete : GlideRequestListener
+    {
+        private SetDrawableDelegate setDrawableProject;
+        private ClearDrawableDelegate onErrorProject;
+
+        public GlideImageRequestComplete(SetDrawableDelegate setDrawableProject, ClearDrawableDelegate onErrorProject)
+        {
+            this.setDrawableProject = setDrawableProject;
+            this.onErrorProject = onErrorProject;
+        }
+
+        public delegate void ClearDrawableDelegate(ITarget target);
+
+        public delegate void SetDrawableDelegate(ITarget target, Drawable drawable, bool transitionAllowed);
+
+        public override bool OnLoadFailed(GlideException e, Java.Lang.Object model, ITarget target, bool isFirstResource)
+        {
+            onErrorProject?.Invoke(target);
+            return base.OnLoadFailed(e, model, target, isFirstResource);
+        }
+
+        public override bool OnResourceReady(Java.Lang.Object resource, Java.Lang.Object model, ITarget target, DataSource dataSource, bool isFirstResource)
+        {
+            var drawable = (Drawable)resource;
+            var transitionAllowed = dataSource != DataSource.MemoryCache;
+            setDrawableProject?.Invoke(target, drawable, transitionAllowed);
+            return base.OnResourceReady(resource, model, target, dataSource, isFirstResource);
+        }
+    }
+}

@@ -1,0 +1,12 @@
+namespace Shared.Core.Infrastructure.Screen
+{
+    internal sealed class ScreenResolutionScaleProvider : IScreenResolutionScaleProvider
+    {
+        public ScreenResolutionScaleProvider(double resolutionScale)
+        {
+            ResolutionScale = resolutionScale;
+        }
+
+        public double ResolutionScale { get; private set; }
+    }
+}

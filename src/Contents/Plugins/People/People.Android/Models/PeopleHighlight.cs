@@ -1,0 +1,18 @@
+using System;
+using Newtonsoft.Json;
+
+namespace Plugins.People.Models
+{
+    [Serializable]
+    public class PeopleHighlight
+    {
+        [JsonProperty(PropertyName = "text")]
+        public string Text { get; set; }
+
+        [JsonProperty(PropertyName = "backgroundColor")]
+        public string BackgroundColor { get; set; }
+
+        [JsonProperty(PropertyName = "textColor")]
+        public string TextColor { get; set; }
+    }
+}

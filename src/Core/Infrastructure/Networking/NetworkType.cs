@@ -1,0 +1,10 @@
+namespace Shared.Core.Infrastructure.Networking 
+{
+    public enum NetworkType
+    {
+        Offline,
+        WiFi,
+        Cellular,
+        LAN
+    }
+}

@@ -1,0 +1,9 @@
+namespace Shared.Core.Infrastructure.Queries 
+{
+    public enum CacheMode 
+    {
+        NotCached,
+        Disk,
+        Memory
+    }
+}

@@ -1,0 +1,7 @@
+namespace Shared.Core.Infrastructure.Queries
+{
+    public interface IAppendableSetQuery
+    {
+        bool Replace { get; set; }
+    }
+}

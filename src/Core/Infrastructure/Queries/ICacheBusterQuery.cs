@@ -1,0 +1,7 @@
+namespace Shared.Core.Infrastructure.Queries
+{
+    public interface ICacheBusterQuery
+    {
+        bool BypassCache { get; set; }
+    }
+}

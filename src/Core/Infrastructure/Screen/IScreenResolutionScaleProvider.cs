@@ -1,0 +1,7 @@
+namespace Shared.Core.Infrastructure.Screen
+{
+    public interface IScreenResolutionScaleProvider
+    {
+        double ResolutionScale { get; }
+    }
+}

@@ -1,0 +1,8 @@
+namespace Shared.Core.Infrastructure.Themes
+{
+    public enum Themes
+    {
+        Light,
+        Dark
+    }
+}

@@ -1,0 +1,7 @@
+namespace Shared.Core.Infrastructure.Upgrade 
+{
+    public interface IUpgradeService
+    {
+        bool IsFirstRunAfterUpgrade { get; }
+    }
+}

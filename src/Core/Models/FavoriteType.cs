@@ -1,0 +1,8 @@
+namespace Shared.Core.Models 
+{
+    public enum FavoriteType
+    {
+        Unknown,
+        Topic
+    }
+}

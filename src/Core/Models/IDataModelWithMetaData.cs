@@ -1,0 +1,9 @@
+using System;
+
+namespace Shared.Core.Models 
+{
+    public interface IDataModelWithMetaData
+    {
+        DateTimeOffset ExpiryTime { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace Shared.Core.Models.Sharing
+{
+    public enum CustomShareMessageType
+    {
+        Text,
+        Html,
+        Rtf
+    }
+}

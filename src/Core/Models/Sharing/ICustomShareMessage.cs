@@ -1,0 +1,8 @@
+namespace Shared.Core.Models.Sharing
+{
+    public interface ICustomShareMessage
+    {
+        string Message { get; }
+        CustomShareMessageType Type { get; }
+    }
+}

@@ -1,0 +1,12 @@
+namespace Shared.Core.ViewModels.Content
+{
+    public enum ContentCardType
+    {
+        RegularContent,
+        SponsoredContent,
+        FeaturedContent,
+        Collection,
+        Topic,
+        Message
+    }
+}

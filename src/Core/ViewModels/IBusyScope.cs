@@ -1,0 +1,9 @@
+using System;
+
+namespace Shared.Core.ViewModels 
+{
+    public interface IBusyScope : IDisposable
+    {
+        void Done();
+    }
+}

@@ -1,0 +1,9 @@
+using System.Threading.Tasks;
+
+namespace Shared.Core.ViewModels 
+{
+    public interface ICanSearch
+    {
+        Task SearchAsync(string searchText);
+    }
+}

@@ -1,0 +1,7 @@
+namespace Shared.Core.ViewModels 
+{
+    public interface ICanThrowErrors
+    {
+        IErrorContext ErrorContext { get; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Shared.Core.ViewModels 
+{
+    public interface ISelectableViewModel
+    {
+        bool IsSelected { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Shared.Core.ViewModels 
+{
+    public interface IVisibilityAware
+    {
+        void NotifyVisible();
+    }
+}

@@ -1,0 +1,8 @@
+namespace Shared.Core.ViewModels
+{
+    public enum ImageScaleType
+    {
+        CenterCrop,
+        FitCenter
+    }
+}

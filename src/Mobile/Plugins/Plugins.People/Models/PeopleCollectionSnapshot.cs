@@ -1,0 +1,25 @@
+using System.Collections.Generic;
+using Newtonsoft.Json;
+
+namespace Plugins.People.Models
+{
+    public class PeopleCollectionSnapshot : PeopleResponse
+    {
+        public PeopleCollectionSnapshot()
+        {
+            Type = "collection";
+        }
+
+        [JsonProperty("title")]
+        public string Title { get; set; }
+
+        [JsonProperty("excerpt")]
+        public string Excerpt { get; set; }
+
+        [JsonProperty("size")]
+        public int Size { get; set; }
+
+        [JsonProperty("topItems")]
+        public List<PeopleResponse> TopItems { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+using Shared.Core.ViewModels;
+
+namespace Plugins.People.ViewModels
+{
+    public class PeopleCollectionViewModel : BaseContentCollectionViewModel
+    { }
+}

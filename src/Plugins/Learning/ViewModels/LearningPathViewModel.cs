@@ -1,0 +1,11 @@
+using Shared.Core.ViewModels;
+
+namespace Plugins.Learning.ViewModels
+{
+    public class LearningPathViewModel : BaseContentCollectionViewModel
+    {
+        public LearningPathViewModel()
+        {
+        }
+    }
+}

@@ -1,0 +1,39 @@
+using System;
+using Android.Graphics;
+using Bumptech.Load.GlideEngine.BitmapRecycle;
+
+namespace Shared.Android.Controls.Glide
+{
+    public class NullLruBitmapPool : Java.Lang.Object, IBitmapPool
+    {
+        public int MaxSize => 0;
+
+        public void SetSizeMultiplier(float paramFloat) { }
+
+        public void Put(Bitmap paramBitmap)
+        {
+            if (paramBitmap != null)
+            {
+                paramBitmap.Recycle();
+            }
+        }
+
+        public Bitmap Get(int width, int height, Bitmap.Config config)
+        {
+            return Bitmap.CreateBitmap(width, height, config);
+        }
+
+        public Bitmap GetDirty(int width, int height, Bitmap.Config config)
+        {
+            return Get(width, height, config);
+        }
+
+        public void ClearMemory()
+        {
+        }
+
+        public void TrimMemory(int paramInt)
+        {
+        }
+    }
+}

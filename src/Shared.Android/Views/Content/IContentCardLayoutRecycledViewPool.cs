@@ -1,0 +1,13 @@
+using Shared.Core.Infrastructure.Layout;
+using AndroidX.RecyclerView.Widget;
+
+namespace Shared.Android.Views.Content
+{
+    /// <summary>
+    /// Interface for morphing an Android.Widget.RecyclerView.RecycledViewPool into a holder of content card holders
+    /// </summary>
+    public interface IContentCardLayoutRecycledViewPool
+    {
+        void SetPoolMaxSizes(CardLayoutStyleInfo info);
+    }
+}

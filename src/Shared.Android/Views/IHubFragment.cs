@@ -1,0 +1,7 @@
+namespace Shared.Android.Views
+{
+    public interface IHubFragment
+    {
+        void NavigateToFirstTab();
+    }
+}

@@ -1,0 +1,9 @@
+using System.Threading.Tasks;
+
+namespace Shared.Core.Infrastructure.Async
+{
+    public interface IInitializeAsync
+    {
+        Task InitializeAsync();
+    }
+}

@@ -1,0 +1,9 @@
+namespace Shared.Core.Infrastructure.DeviceInformation
+{
+    public interface IDeviceInformation
+    {
+        bool IsDesktop { get; }
+
+        bool IsMobile { get; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Shared.Core.Infrastructure.Layout
+{
+    public interface ICard
+    {
+        string CardId { get; }
+    }
+}

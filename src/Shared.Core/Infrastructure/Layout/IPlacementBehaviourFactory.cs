@@ -1,0 +1,7 @@
+namespace Shared.Core.Infrastructure.Layout
+{
+    public interface IPlacementBehaviourFactory
+    {
+        IPlacementBehaviour CreateBehaviour(System.Random random);
+    }
+}

@@ -1,0 +1,7 @@
+namespace Shared.Core.Infrastructure.Layout
+{
+    public interface ISponsoredContentCardStream : ICardStreamWithBehaviour, ICardStream
+    {
+        string Placement { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Shared.Core.Infrastructure.Layout
+{
+    public interface ITopicPromoCardStream : ICardStreamWithBehaviour, ICardStream
+    {
+        string ExcludeTopicId { get; set; }
+    }
+}

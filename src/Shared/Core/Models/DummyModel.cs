@@ -1,0 +1,6 @@
+namespace Shared.Core.Models
+{
+	public class DummyModel
+	{
+	}
+}

@@ -1,0 +1,29 @@
+using System;
+using System.Collections.Generic;
+
+namespace Shared.Core.Infrastructure.Layout
+{
+	public class LinearCompositeCardStreamFactory : ICardStreamFactory
+	{
+		public string UniqueName { get; set; }
+		public ICardStreamFactory[] Streams { get; set; }
+
+		public ICardStream CreateCardStream(Random random, CardStreams layoutStreams)
+		{
+			ArgumentValidator.ValidateNull(nameof(Streams), Streams);
+
+			// Create all the cards from the stream
+			var cards = new List<ICardStream>();
+			foreach (var stream in Streams)
+			{
+				cards.Add(stream.CreateCardStream(random, layoutStreams));
+			}
+
+			// Create the concrete stream and track it
+			var cardStream = new LinearCompositeCardStream(cards);
+			layoutStreams.AddStream(UniqueName, cardStream);
+
+			return cardStream;
+		}
+	}
+}

@@ -1,0 +1,19 @@
+using System;
+
+namespace Shared.Core.Infrastructure.Layout
+{
+	public class TwoColumnStandardSectionFactory : ISectionFactory
+	{
+		public string StreamName { get; set; }
+
+		public int MaxNumRows { get; set; }
+
+		public ISection Create(CardStreams layoutStreams, Random random)
+		{
+			ArgumentValidator.ValidateNull(nameof(layoutStreams), layoutStreams);
+			ArgumentValidator.ValidateNullOrWhiteSpace(nameof(StreamName), StreamName);
+
+			return new TwoColumnStandardSection(layoutStreams.GetStream(StreamName), MaxNumRows, random);
+		}
+	}
+}

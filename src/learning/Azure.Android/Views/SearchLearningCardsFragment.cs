@@ -1,0 +1,17 @@
+using Android.OS;
+using Android.Runtime;
+using Plugins.Learning.ViewModels;
+using Shared.Android.Views.Content;
+
+namespace Plugins.Learning.Views.Android
+{
+    [Register("plugins.learning.views.android.SearchLearningCardsFragment")]
+    public class SearchLearningCardsFragment : BaseContentCardsFragment<SearchLearningCardsViewModel>
+    {
+        protected override void BindFragment(Bundle savedInstanceState)
+        {
+            base.BindFragment(savedInstanceState);
+            EnableSearchBar();
+        }
+    }
+}

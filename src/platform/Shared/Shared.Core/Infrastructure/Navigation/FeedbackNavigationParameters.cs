@@ -1,0 +1,10 @@
+namespace Shared.Core.Infrastructure.Navigation
+{
+    /// <summary>
+    /// Parameters for submitting app feedback
+    /// </summary>
+    public class FeedbackNavigationParameters : NavigationParameters
+    {
+        public string FeedbackId { get; set; }
+    }
+}

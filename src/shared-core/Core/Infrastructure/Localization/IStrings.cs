@@ -1,0 +1,7 @@
+namespace Shared.Core.Infrastructure.Localization 
+{
+    public interface IStrings
+    {
+        string GetString(string name);
+    }
+}

@@ -1,0 +1,9 @@
+namespace Shared.Core.Infrastructure.Navigation 
+{
+    public enum UrlDispatchReturnCode
+    {
+        NoDispatcher,
+        Failed,
+        Success
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace Shared.Core.Infrastructure.Networking 
+{
+    public interface IDataSender
+    {
+        void SendBeacon(Uri uri);
+    }
+}

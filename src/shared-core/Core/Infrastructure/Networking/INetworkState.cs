@@ -1,0 +1,8 @@
+namespace Shared.Core.Infrastructure.Networking 
+{
+    public interface INetworkState
+    {
+        bool IsNetworkAvailable { get; }
+        bool IsConnectionMetered { get; }
+    }
+}
