@@ -303,7 +303,7 @@ namespace Shared.Android.Views
             {
                 string locationName = this.ViewModel.Title;
                 var urls = Locator.Instance.Resolve<IUrls>();
-                var uri = new System.Uri(urls.GetContributingUrl(locationName: locationName));
+                var uri = new System.Uri(urls.GetContributingUrl(title: locationName));
 
                 var navigator = Locator.Instance.Resolve<INavigator>();
                 navigator.NavigateToExternalBrowser(uri, this.WebView.Context);

@@ -4,15 +4,6 @@ using System.Collections.Generic;
 namespace Shared.Core.Infrastructure.Layout
 {
 	/// <summary>
-	/// A card stream factory implementation must support a manner of specifying a set of placement behaviors.  We want
-	/// to support instantiating these via a serialization and hence define this interface for extraction.
-	/// </summary>
-	public interface ICardStreamWithBehavioursFactory
-	{
-		IPlacementBehaviourFactory[] Behaviours { get; }
-	}
-
-	/// <summary>
 	/// Provide a default implementation of the ICardStreamWithBehavioursFactory to create a composite behaviour from factories.
 	/// </summary>
 	public static class ICardStreamWithBehavioursFactoryExtensions

@@ -1,6 +1,5 @@
 using Shared.Core.Infrastructure.DataStore;
 using Shared.Core.Infrastructure.Extensions;
-using Shared.Core.Infrastructure.History;
 using Shared.Core.Infrastructure.Navigation;
 
 namespace Shared.Core.ViewModels

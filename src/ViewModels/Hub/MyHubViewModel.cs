@@ -5,10 +5,7 @@ using System.Threading.Tasks;
 using Shared.Core.Infrastructure;
 using Shared.Core.Infrastructure.Collections;
 using Shared.Core.Infrastructure.Configuration;
-using Shared.Core.Infrastructure.History;
-using Shared.Core.Infrastructure.Locale;
 using Shared.Core.Infrastructure.Localization;
-using Shared.Core.Infrastructure.Messenger;
 using Shared.Core.ViewModels.Topics;
 
 namespace Shared.Core.ViewModels

@@ -113,9 +113,9 @@ namespace Shared.Core.ViewModels.Topics
         {
             switch (e.Reason)
             {
-                case FavoritesChangedReason.Add:
-                case FavoritesChangedReason.Remove:
-                case FavoritesChangedReason.Reorder:
+                case FavoritesChangedReason.FavoriteAdded:
+                case FavoritesChangedReason.FavoriteRemoved:
+                case FavoritesChangedReason.FavoriteReordered:
                    Task.Run(UpdateCardsAync).LogAndContinueOnFaulted();
                     break;
                 

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Collections.Immutable;
 using System.IO;
-using Shared.Core.Diagnostics;
-using Shared.Core.Errors;
 
 namespace Shared.Core.Infrastructure.Configuration
 {

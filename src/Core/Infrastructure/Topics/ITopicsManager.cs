@@ -38,7 +38,7 @@ namespace Shared.Core.Infrastructure.Topics
         /// <summary>
         /// Gets topics in order set by the user along with if they're favorites
         /// </summary>
-        Task<IList<(Topic, FavoriteTopic)>> GetOrderedTopicsWithFavoritesAsync(CancellationToken cancellationToken = default);
+        Task<IList<(Topic Topic, FavoriteTopic FavoriteTopic)>> GetOrderedTopicsWithFavoritesAsync(CancellationToken cancellationToken = default);
 
         /// <summary>
         /// Returns the topics order based on the user settings

@@ -4,7 +4,6 @@ using Shared.Core.Infrastructure.Async;
 using Shared.Core.Infrastructure.Launch;
 using Shared.Core.Infrastructure.Logging;
 using Shared.Core.Infrastructure.Navigation;
-using Shared.Core.Infrastructure.Utils;
 
 namespace Shared.Android.Infrastructure.Helpers
 {

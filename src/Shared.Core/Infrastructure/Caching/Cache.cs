@@ -152,7 +152,7 @@ namespace Shared.Core.Infrastructure.Caching
                 var databasePath = System.IO.Path.Combine(cacheFolder.Path, sqliteFileName);
                 cacheRwStrategySqlite = new CacheRwStrategySqlite(sqlitePlatformStrategy, databasePath,
                     Policy.SqliteCacheFlushTimerMinPeriodInMilliseconds, Policy.SqliteCacheFlushTimerMaxPeriodInMilliseconds);
-                cacheRwStrategySqlite.Initialize(forceClear: false);
+                cacheRwStrategySqlite.Initialize(resetDoNotPurgeCounts: false);
                 System.Collections.Generic.IEnumerator<CacheEntry> enumerableList = cacheRwStrategySqlite.GetEnumerator();
                 cacheRwStrategyMemory.ReloadContent(enumerableList);
             }

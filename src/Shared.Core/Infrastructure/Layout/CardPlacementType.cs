@@ -4,6 +4,8 @@ namespace Shared.Core.Infrastructure.Layout
     {
         Regular = 0,
 
+        None = Regular,
+
         /// <summary>
         /// CES: Immediate will break the loop if streams and will return the first card Immediate found
         /// and we move to the next row and next column without evaluating anythingelse

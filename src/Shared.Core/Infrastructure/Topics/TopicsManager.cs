@@ -25,12 +25,12 @@ namespace Shared.Core.Infrastructure.Topics
 
         private readonly IConfigurationManager configurationManager;
         private readonly TopicsQuery topicsQuery;
-        private readonly IQueryExecutor<TopicsQuery, Topics> topicsQueryExecutor;
+        private readonly IQueryExecutor<TopicsQuery, Models.Topics> topicsQueryExecutor;
         private readonly IFavoritesManager favoritesManager;
 
         private IList<Topic> topics;
 
-        public TopicsManager(IConfigurationManager configurationManager, IQueryExecutor<TopicsQuery, Topics> topicsQueryExecutor, IFavoritesManager favoritesManager)
+        public TopicsManager(IConfigurationManager configurationManager, IQueryExecutor<TopicsQuery, Models.Topics> topicsQueryExecutor, IFavoritesManager favoritesManager)
         {
             ArgumentValidator.ValidateNull(nameof(topicsQueryExecutor), topicsQueryExecutor);
             ArgumentValidator.ValidateNull(nameof(favoritesManager), favoritesManager);
@@ -84,7 +84,7 @@ namespace Shared.Core.Infrastructure.Topics
             return OrderTopics(topics);
         }
 
-        public Task<IList<(Topic topic, FavoriteTopic favoriteTopic)>> GetOrderedTopicsWithFavoritesAsync(CancellationToken cancellationToken = new CancellationToken()) =>
+        public Task<IList<(Topic Topic, FavoriteTopic FavoriteTopic)>> GetOrderedTopicsWithFavoritesAsync(CancellationToken cancellationToken = new CancellationToken()) =>
             SingletonTasks.GetOrCreate(nameof(TopicsManager), () => InternalGetOrderedTopicsWithFavoritesAsync(cancellationToken));
 
         public async Task ReorderTopicsAsync(string topicIdToMove, string topicIdToMoveAfter = null)
@@ -137,7 +137,7 @@ namespace Shared.Core.Infrastructure.Topics
             topicsContainer.AddOrUpdateValue(TopicsOrderKey, json);
         }
 
-        private async Task<IList<(Topic topic, FavoriteTopic favoriteTopic)>> InternalGetOrderedTopicsWithFavoritesAsync(CancellationToken cancellationToken = new CancellationToken())
+        private async Task<IList<(Topic Topic, FavoriteTopic FavoriteTopic)>> InternalGetOrderedTopicsWithFavoritesAsync(CancellationToken cancellationToken = new CancellationToken())
         {
             var topics = await GetTopicsAsync(cancellationToken);
 

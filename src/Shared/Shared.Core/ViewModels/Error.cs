@@ -1,6 +1,5 @@
 using System;
 
-using Shared.Core.Infrastructure.Diagnostics;
 
 
 

@@ -21,5 +21,11 @@ namespace Plugins.People.Models
 
         [JsonProperty("topItems")]
         public List<PeopleResponse> TopItems { get; set; }
+
+        [JsonProperty(PropertyName = "members")]
+        public List<string> Members { get; set; }
+
+        [JsonProperty(PropertyName = "featuredPeople")]
+        public List<string> FeaturedPeople { get; set; }
     }
 }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Newtonsoft.Json;
 
 namespace Plugins.People.Models
@@ -32,5 +33,20 @@ namespace Plugins.People.Models
 
         [JsonProperty(PropertyName = "wikipedia")]
         public WikipediaPage Wikipedia { get; set; }
+
+        [JsonProperty(PropertyName = "firstName")]
+        public string FirstName { get; set; }
+
+        [JsonProperty(PropertyName = "lastName")]
+        public string LastName { get; set; }
+
+        [JsonProperty(PropertyName = "birthDate")]
+        public string? BirthDate { get; set; }
+
+        [JsonProperty(PropertyName = "gender")]
+        public string Gender { get; set; }
+
+        [JsonProperty(PropertyName = "people")]
+        public List<string> People { get; set; }
     }
 }

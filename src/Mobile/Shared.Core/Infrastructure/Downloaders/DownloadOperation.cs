@@ -338,7 +338,7 @@ namespace Shared.Core.Infrastructure.Downloaders
                             if (Preferences.ContainsKey("ForceCacheAllRequests"))
                             {
                                 taskDescriptor.CacheControl |= CacheControlType.Normal;
-                                taskDescriptor.CacheControl &= ~CacheControlType.NoCache;
+                                taskDescriptor.CacheControl &= ~CacheControlType.None;
                                 serverExpiryTime = DateTimeOffset.MaxValue;
                             }
 

@@ -1,5 +1,5 @@
 using System;
-using Shared.Core.Foundation.Extensions;
+using Shared.Core.Infrastructure.Extensions;
 using Shared.Core.Infrastructure.Configuration;
 using Shared.Core.Infrastructure.DeviceInformation;
 using Shared.Core.Infrastructure.Settings;

@@ -18,7 +18,7 @@ namespace Shared.Core.Infrastructure.Welcome
         /// <returns></returns>
         public static Func<Task> GetForWelcomeScreen(
             IConfigurationManager configurationManager,
-            IQueryExecutor<TopicsQuery, Topics> topicsQueryExecutor)
+            IQueryExecutor<TopicsQuery, Models.Topics> topicsQueryExecutor)
         {
             return async () =>
             {

@@ -1,19 +1,15 @@
 using System;
 using System.Threading.Tasks;
-using Shared.Core.Analytics;
 using Shared.Core.Infrastructure.Commands;
 using Shared.Core.Infrastructure.DataStore;
 using Shared.Core.Infrastructure;
 using Shared.Core.Infrastructure.Extensions;
 using Shared.Core.Infrastructure.Localization;
-using Shared.Core.Infrastructure.Logger;
 using Shared.Core.Infrastructure.Navigation;
-using Shared.Core.Infrastructure.Security;
 using Shared.Core.Infrastructure.Launch;
 using Shared.Core.Infrastructure.Configuration;
 using Shared.Core.Infrastructure.Themes;
 using Shared.Core.Infrastructure.URLs;
-using Shared.Core.ViewModels.Search;
 
 using Shared.Core.ViewModels.Topics;
 
@@ -112,14 +108,14 @@ namespace Shared.Core.ViewModels.Settings
                         Glyph = "Settings_Topics",
                         Label = this.strings.GetString("follow_topics"),
                         Value = string.Empty,
-                        NavigationCommand = new RelayCommand(() => this.navigator.NavigateTo(typeof(TopicCardsViewModel), source: this.strings.GetString("settings")))
+                        NavigationCommand = new RelayCommand(() => this.navigator.NavigateTo(typeof(TopicCardsViewModel), referrer: this.strings.GetString("settings")))
                     },
                     new SettingItem
                     {
                         Glyph = "Settings_Issues",
                         Label = this.strings.GetString("report_feedback"),
                         Value = string.Empty,
-                        NavigationCommand = new RelayCommand(() => this.navigator.NavigateTo(new Uri(Locator.Instance.Resolve<IUrls>().FeedbackReportUrl), source: this.strings.GetString("settings")))
+                        NavigationCommand = new RelayCommand(() => this.navigator.NavigateTo(new Uri(Locator.Instance.Resolve<IUrls>().FeedbackReportUrl), referrer: this.strings.GetString("settings")))
                     },
                 }
             });
@@ -165,7 +161,7 @@ namespace Shared.Core.ViewModels.Settings
                         Glyph = "Settings_ContactInfo",
                         Label = this.strings.GetString("settings_contact_info"),
                         Value = string.Empty,
-                        NavigationCommand = new RelayCommand(() => this.navigator.NavigateTo(new Uri(Locator.Instance.Resolve<IUrls>().ContactInfoUrl), source: this.strings.GetString("settings")))
+                        NavigationCommand = new RelayCommand(() => this.navigator.NavigateTo(new Uri(Locator.Instance.Resolve<IUrls>().ContactInfoUrl), referrer: this.strings.GetString("settings")))
                     }
                 }
             });

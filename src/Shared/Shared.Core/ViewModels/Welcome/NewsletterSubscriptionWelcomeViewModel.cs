@@ -1,13 +1,10 @@
 using System.Linq;
 using System.Threading.Tasks;
-using Shared.Core.Analytics;
 using Shared.Core.Infrastructure;
 using Shared.Core.Infrastructure.Extensions;
 using Shared.Core.Infrastructure.Localization;
-using Shared.Core.Infrastructure.Logger;
 using Shared.Core.Infrastructure.Newsletter;
 using Shared.Core.Infrastructure.Welcome;
-using Shared.Core.ViewModels.UserSettings;
 
 namespace Shared.Core.ViewModels
 {

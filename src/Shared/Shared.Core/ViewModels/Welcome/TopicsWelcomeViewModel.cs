@@ -1,8 +1,6 @@
 using System.Threading.Tasks;
-using Shared.Core.Analytics;
 using Shared.Core.Infrastructure.Localization;
 using Shared.Core.Infrastructure.Welcome;
-using Shared.Core.ViewModels.Member.Profile;
 using Shared.Core.ViewModels.Topics;
 
 namespace Shared.Core.ViewModels

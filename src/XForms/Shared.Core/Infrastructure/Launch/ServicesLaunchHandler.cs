@@ -36,7 +36,7 @@ namespace Shared.Core.Infrastructure.Launch
                 if (marketization.IsSupportedMarket(proposedMarket) && !String.Equals(proposedMarket, marketization.GetCurrentMarket(), StringComparison.OrdinalIgnoreCase))
                 {
                     MarketizationSettings.DisablePrimaryLanguageOverride = false;
-                    await marketChangeService.SetCurrentMarketAsync(proposedMarket, launchingFromProtocol: true);
+                    await marketChangeService.SetCurrentMarketAsync(proposedMarket, persistBetweenSessions: true);
                 }
                 else
                 {

@@ -4,17 +4,6 @@ using Shared.Core.Infrastructure.Screen;
 namespace Shared.Core.Infrastructure.Layout
 {
     /// <summary>
-    /// Text Card Layout Style we support
-    /// </summary>
-    public enum TextCardLayoutType
-    {
-        TwoColumnSlim,
-        TwoColumnWide,
-        FourColumnUltraSlim,
-        FourColumnWide
-    }
-
-    /// <summary>
     /// Style that returns Text card layout types depending on the screen size in the GetCurrentStyleInfo call
     /// </summary>
     public class TextCardLayoutStyle : ICardLayoutStyle

@@ -1,6 +1,5 @@
 using System;
 
-using Shared.Core.Infrastructure.Addressing;
 
 namespace Shared.Core.Infrastructure.Configuration
 {

@@ -106,7 +106,8 @@ namespace Shared.Core.Infrastructure.Queries
                         DataSourceId,
                         urlParameters,
                         urlParameters,
-                        options: DownloadOptions,
+                        dataTransformer: null,
+                        dataDownloadOptions: DownloadOptions,
                         cancellationToken: cancellationToken)
                     .ConfigureAwait(false);
 

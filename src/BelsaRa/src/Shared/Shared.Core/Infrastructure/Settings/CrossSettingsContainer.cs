@@ -103,7 +103,7 @@ namespace Shared.Core.Infrastructure.Settings
 
         public void OpenAppSettings()
         {
-            AppInfo.ShowSettingsUI();
+            Xamarin.Essentials.AppInfo.ShowSettingsUI();
         }
 
         public void Remove(string key, string fileName = null)
