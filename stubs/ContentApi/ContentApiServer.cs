@@ -66,6 +66,9 @@ namespace ContentApi
 
         public string DataFolder { get; }
 
+        /// <summary>The max-age of the Cache-Control header on every JSON answer.</summary>
+        public int MaxAgeSeconds { get; set; } = 60;
+
         /// <summary>Where one line a request is written (method, path, status, subscriber email); null for none.</summary>
         public TextWriter? Log { get; set; }
 
@@ -420,7 +423,7 @@ namespace ContentApi
             if (lastModified.HasValue)
             {
                 response.Headers["Last-Modified"] = lastModified.Value.ToString("r", CultureInfo.InvariantCulture);
-                response.Headers["Cache-Control"] = "max-age=60";
+                response.Headers["Cache-Control"] = "max-age=" + this.MaxAgeSeconds.ToString(CultureInfo.InvariantCulture);
                 var since = context.Request.Headers["If-Modified-Since"];
                 if (status == 200 && since != null
                     && DateTime.TryParse(since, CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal | DateTimeStyles.AssumeUniversal, out var sinceTime)

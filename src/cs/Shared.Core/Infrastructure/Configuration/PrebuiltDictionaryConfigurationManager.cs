@@ -6,6 +6,8 @@ namespace Shared.Core.Infrastructure.Configuration
 {
 	public sealed class PrebuiltDictionaryConfigurationManager : IConfigurationManager
 	{
+		public const string ConfigurationOverridesKey = "ConfigurationOverrides";
+
 		readonly IMarketization marketization;
 
 		public PrebuiltDictionaryConfigurationManager (
@@ -39,11 +41,29 @@ namespace Shared.Core.Infrastructure.Configuration
 
 			if (PrebuiltDictionary.HasDictionary (market)) {
 				var dictionary = PrebuiltDictionary.GetDictionary (market);
+				ApplyOverrides (dictionary);
 
 				Manifest = new AppManifest (dictionary.GetDictionary ("Manifest"));
 				this.Custom = dictionary.GetDictionary ("Custom");
 
 				IsInitialized = true;
+			}
+		}
+
+		/// <summary>
+		/// Applies the setting ConfigurationOverrides: lines of path=value, e.g.
+		/// Manifest.DataSources.NewsEndpoint.URLTemplate=http://127.0.0.1:5080/news/{Path}/page/{Page}/
+		/// </summary>
+		static void ApplyOverrides (DictionaryConfigurationItem dictionary)
+		{
+			var overrides = Xamarin.Essentials.Preferences.Get (ConfigurationOverridesKey, null);
+			if (string.IsNullOrWhiteSpace (overrides))
+				return;
+
+			foreach (var line in overrides.Split ('\n')) {
+				var pair = line.Trim ().Split (new [] { '=' }, 2);
+				if (pair.Length == 2)
+					dictionary.SetItemByPath (pair [0].Trim (), pair [1].Trim ());
 			}
 		}
 	}
