@@ -20,10 +20,19 @@ namespace Shared.Core.Infrastructure.Layout
 			manager.CardStreamFactoryConverter.RegisterCreationType("ReferenceCardStream", typeof(ReferenceCardStreamFactory));
 			manager.CardStreamFactoryConverter.RegisterCreationType("LinearCompositeCardStream", typeof(LinearCompositeCardStreamFactory));
 			manager.CardStreamFactoryConverter.RegisterCreationType("RandomCompositeCardStream", typeof(RandomCompositeCardStreamFactory));
+			manager.CardStreamFactoryConverter.RegisterCreationType("PlaceholderCardStream", typeof(PlaceholderCardStreamFactory));
+			manager.CardStreamFactoryConverter.RegisterCreationType("SponsoredContentCardStream", typeof(SponsoredContentCardStreamFactory));
+			manager.CardStreamFactoryConverter.RegisterCreationType("TopicPromoCardStream", typeof(TopicPromoCardStreamFactory));
 			
 			manager.PlacementBehaviourFactoryConverter.RegisterCreationType("CardSizesBehaviour", typeof(CardSizesBehaviourFactory));
 			manager.PlacementBehaviourFactoryConverter.RegisterCreationType("IntervalPlacementBehaviour", typeof(IntervalPlacementBehaviourFactory));
 			manager.PlacementBehaviourFactoryConverter.RegisterCreationType("MaxCardsPlacementBehaviour", typeof(MaxCardsPlacementBehaviourFactory));
+			manager.PlacementBehaviourFactoryConverter.RegisterCreationType("StandardCardBehaviour", typeof(StandardCardBehaviourFactory));
+			manager.PlacementBehaviourFactoryConverter.RegisterCreationType("StandardContentCardBehaviour", typeof(StandardContentCardBehaviourFactory));
+			manager.PlacementBehaviourFactoryConverter.RegisterCreationType("StandardPlaceholderCardBehaviour", typeof(StandardPlaceholderCardBehaviourFactory));
+			manager.PlacementBehaviourFactoryConverter.RegisterCreationType("StandardPromoCardBehaviour", typeof(StandardPromoCardBehaviourFactory));
+			manager.PlacementBehaviourFactoryConverter.RegisterCreationType("SponsoredContentCardBehaviour", typeof(SponsoredContentCardBehaviourFactory));
+			manager.PlacementBehaviourFactoryConverter.RegisterCreationType("TextCardBehaviour", typeof(TextCardBehaviourFactory));
 		}
 	}
 }

@@ -69,7 +69,7 @@ namespace Shared.Core.Infrastructure.Layout
 		/// </summary>
 		/// /// <param name="cardSizes">The CardSizes to provide unique sizes for.</param>
 		/// <returns>Sequence of unique, uncombined CardSizes</returns>
-		public static IEnumerable<CardSizes> GetUniqueSizes(CardSizes cardSizes)
+		public static IEnumerable<CardSizes> GetUniqueSizes(this CardSizes cardSizes)
 		{
 			foreach (var cardSize in UniqueSizes)
 			{
@@ -124,7 +124,7 @@ namespace Shared.Core.Infrastructure.Layout
 		/// <param name="cardSize"></param>
 		/// <param name="width"></param>
 		/// <param name="height"></param>
-		public static void GetSize(CardSizes cardSize, out int width, out int height)
+		public static void GetSize(this CardSizes cardSize, out int width, out int height)
 		{
 			switch (cardSize)
 			{

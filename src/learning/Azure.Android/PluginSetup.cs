@@ -37,6 +37,7 @@ namespace Plugins.Learning
         {
             manager.CardStreamFactoryConverter.RegisterCreationType("LearningCardStream", typeof(LearningCardStreamFactory));
             manager.CardStreamFactoryConverter.RegisterCreationType("UrlLearningCardStream", typeof(UrlLearningCardStreamFactory));
+            manager.CardStreamFactoryConverter.RegisterCreationType("SearchLearningCardStream", typeof(SearchLearningCardStreamFactory));
         }
     }
 }

@@ -7,6 +7,8 @@ namespace Shared.Core.ViewModels.Content
         FeaturedContent,
         Collection,
         Topic,
-        Message
+        Message,
+        WebsiteSearch,
+        LatestNewsPlugin
     }
 }

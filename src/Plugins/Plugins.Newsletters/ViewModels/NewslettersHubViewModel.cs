@@ -25,6 +25,8 @@ namespace Plugins.Newsletters.ViewModels
             PagesLoadingError = 3,
         }
 
+        private const string LogTag = nameof(NewslettersHubViewModel);
+
         private readonly IStrings strings;
         private readonly IConfigurationManager configurationManager;
         private readonly INetworkManager networkManager;

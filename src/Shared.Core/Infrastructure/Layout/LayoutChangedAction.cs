@@ -4,6 +4,8 @@ namespace Shared.Core.Infrastructure.Layout
     {
         Extend = 0,
 
+        Insert = Extend,
+
         Refresh = 1,
 
         Replace = 2,

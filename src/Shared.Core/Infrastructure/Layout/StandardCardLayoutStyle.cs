@@ -10,7 +10,10 @@ namespace Shared.Core.Infrastructure.Layout
     {
         MobileTwoColumns,
         TabletFourColumns,
-        TabletSixColumns
+        TabletSixColumns,
+        SingleColumn = MobileTwoColumns,
+        TwoColumn = TabletFourColumns,
+        ThreeColumn = TabletSixColumns
     }
 
     /// <summary>
@@ -60,7 +63,7 @@ namespace Shared.Core.Infrastructure.Layout
             }
         }
 
-        public static StandardCardLayoutType Create(string layoutType)
+        public static StandardCardLayoutType Create(this string layoutType)
         {
             StandardCardLayoutType result;
             if (!System.Enum.TryParse(layoutType, out result))

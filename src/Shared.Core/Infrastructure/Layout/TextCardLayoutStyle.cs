@@ -10,6 +10,16 @@ namespace Shared.Core.Infrastructure.Layout
 
         FourColumnSlim = 3,
 
-        FourColumnWide = 4
+        FourColumnWide = 4,
+
+        SingleColumn = TwoColumnSlim,
+
+        TwoColumn = TwoColumnWide,
+
+        FourColumnCondensed = FourColumnUltraSlim,
+
+        FourColumnExpanded = FourColumnWide,
+
+        FourColumnNewsFeedCondensed = FourColumnSlim
     }
 }

@@ -132,7 +132,7 @@ namespace Shared.Core.ViewModels.Content
                 }
                 catch (Exception e)
                 {
-                    Logger.Instance.LogMessage(nameof(EntityClusterData), LoggingLevel.Error,
+                    Logger.Instance.LogMessage(nameof(LogCategory.EntityClusterData), LoggingLevel.Error,
                         $"Exception occured while initializing layout. Exception: {e}");
                     success = false;
                 }
@@ -346,7 +346,7 @@ namespace Shared.Core.ViewModels.Content
             {
                 CardLayout.LayoutUpdated -= OnCardLayoutUpdated;
                 CardLayout.CardLoadFailed -= OnCardLoadFailed;
-                CardLayout.Reset();
+                CardLayout.Reset(CardLayout.NumColumns);
             }
 
             CardStreams?.OnDestroy();
@@ -366,7 +366,7 @@ namespace Shared.Core.ViewModels.Content
             Interlocked.Exchange(ref cardLayoutStateInt, (int)State.Uninitialized);
         }
 
-        public (CardLayoutStyleInfo layoutStyleInfo, AbstractLayout layout) GetCurrentLayoutState()
+        public (CardLayoutStyleInfo info, AbstractLayout layout) GetCurrentLayoutState()
         {
             CardLayoutStyleInfo outputLayoutStyleInfo;
             AbstractLayout outputOldLayout;
@@ -437,7 +437,7 @@ namespace Shared.Core.ViewModels.Content
             }
             catch (Exception e)
             {
-                Logger.Instance.LogMessage(nameof(EntityClusterData), LoggingLevel.Error,
+                Logger.Instance.LogMessage(nameof(LogCategory.EntityClusterData), LoggingLevel.Error,
                     $"Exception occured while rebuilding layout. Exception: {e}");
 
                 return false;
@@ -477,7 +477,7 @@ namespace Shared.Core.ViewModels.Content
             {
                 CancelPlaceholders();
 
-                ErrorContext.SetError(e, reloadAction, showReloadButton: true);
+                ErrorContext.SetError(e, reloadAction, throwIfNotHandled: true);
             }
 
             return isLoadAsyncSuccessful;

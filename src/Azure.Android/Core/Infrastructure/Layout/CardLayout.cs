@@ -282,7 +282,7 @@ namespace Shared.Core.Infrastructure.Layout
 		private void OnCardLoadFailed(object sender, EventArgs args)
 		{
 			var card = sender as IAsyncCard;
-			if (sender != null)
+			if (card != null)
 			{
 				card.LoadFailed -= OnCardLoadFailed;
 				CardLoadFailed?.Invoke(this, new CardLoadFailedEventArgs(card));

@@ -4,7 +4,6 @@ using Shared.Core.Infrastructure.Layout;
 using Shared.Core.Infrastructure.Localization;
 using Shared.Core.Infrastructure.Sponsorships;
 using Shared.Core.ViewModels.Content;
-using Shared.Core.ViewModels.Plugins;
 using System;
 
 namespace Plugins.News.ViewModels

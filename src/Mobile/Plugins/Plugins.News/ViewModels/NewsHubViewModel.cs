@@ -353,7 +353,7 @@ namespace Plugins.News.ViewModels
         {
             Logger.Instance.LogMessage(nameof(NewsHubViewModel), LoggingLevel.Verbose, "RefreshMyNews");
             myNewsRefreshNeeded = false;
-            Task.Run(() => myNews.RefreshAsync(forceRefresh: false, forceLoadMore: true))
+            Task.Run(() => myNews.RefreshAsync(usePlaceholders: false, forceRefresh: true))
                 .LogAndContinueOnFaulted();
         }
 

@@ -338,7 +338,7 @@ namespace Plugins.People.ViewModels
 
             myPeopleRefreshNeeded = false;
 
-            Task.Run(() => { return myPeople.RefreshAsync(forceRefresh: false, isPersonalized: true); })
+            Task.Run(() => { return myPeople.RefreshAsync(usePlaceholders: false, forceRefresh: true); })
                 .LogAndContinueOnFaulted();
         }
 

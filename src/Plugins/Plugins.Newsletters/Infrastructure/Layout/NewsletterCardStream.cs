@@ -24,6 +24,7 @@ namespace Plugins.Newsletters.Infrastructure.Layout
     public class NewsletterCardStream : LinearCardStream, INewsletterCardStream
     {
         private const string ServiceName = "newsletters";
+        private const string LogTag = nameof(NewsletterCardStream);
 
         private NewslettersQuery query;
         private readonly IConfigurationManager configurationManager;

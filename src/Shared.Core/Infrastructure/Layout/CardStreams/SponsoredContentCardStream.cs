@@ -84,8 +84,8 @@ namespace Shared.Core.Infrastructure.Layout
                         var card = new SponsoredContentCardViewModel(
                         Locator.Instance.Resolve<INavigator>(),
                         Locator.Instance.Resolve<IAnalyticsManager>(),
-                        isPollSupported: true,
-                        isPlaylistSupported: false)
+                        notifyVisibleEnabled: true,
+                        notifyAvailableRequired: false)
                         {
                             Title = message.Title,
                             Description = message.Description,

@@ -396,7 +396,7 @@ namespace Shared.Android.Views.Content
             {
                 try
                 {
-                    await ViewModel.RefreshAsync(isInitialLoad: false, animateChanges: true);
+                    await ViewModel.RefreshAsync(usePlaceholders: false, forceRefresh: true);
                 }
                 finally
                 {

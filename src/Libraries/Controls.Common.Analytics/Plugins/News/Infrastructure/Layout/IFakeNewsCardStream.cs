@@ -1,0 +1,8 @@
+using Shared.Core.Infrastructure.Layout;
+
+namespace Plugins.News.Infrastructure.Layout
+{
+    public interface IFakeNewsCardStream : ICardStreamWithBehaviour
+    {
+    }
+}

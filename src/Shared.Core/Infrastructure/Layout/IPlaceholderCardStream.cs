@@ -1,0 +1,6 @@
+namespace Shared.Core.Infrastructure.Layout
+{
+    public interface IPlaceholderCardStream : ICardStreamWithBehaviour, ICardStream
+    {
+    }
+}
