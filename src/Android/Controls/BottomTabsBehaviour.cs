@@ -11,7 +11,6 @@ using AndroidX.ConstraintLayout.Widget;
 using AndroidX.Core.Content.Resources;
 using AndroidX.Core.Graphics.Drawable;
 using AndroidX.VectorDrawable.Graphics.Drawable;
-using Shared.Android.Controls.Drawables;
 using Shared.Core.ViewModels;
 using ITabItemsProvider = Shared.Core.ViewModels.ITabItemsProvider;
 

@@ -2,16 +2,12 @@ using Android.Views;
 using Android.Widget;
 using Android.Provider;
 using Shared.Android.Controls;
-using Shared.Android.Infrastructure.ExtensionMethods;
 using Shared.Android.Infrastructure.Utilities;
 using Shared.Core.Infrastructure.Layout;
 using Shared.Core.Infrastructure;
-using Shared.Core.Services;
 using Shared.Core.ViewModels.Content;
-using Shared.Core.ViewModels.Sidebar;
 using Shared.Core.ViewModels;
 using Shared.Core.Infrastructure.URLs;
-using Shared.Android.Infrastructure.Listsners;
 using Android.OS;
 using Resource = Shared.Android.Resource;
 

@@ -1,6 +1,5 @@
 using Android.OS;
 using PCLStorage;
-using Shared.Core.Infrastructure.Core;
 using Shared.Core.Infrastructure.FileSystem;
 using System.Threading.Tasks;
 

@@ -3,10 +3,8 @@ using Android.OS;
 using System;
 
 using Shared.Core.Infrastructure;
-using Shared.Core.Infrastructure.Core;
 using Shared.Core.Infrastructure.Memory;
 using Android.App;
-using Shared.Core.Design;
 using Shared.Android.Infrastructure.Utilities;
 using Shared.Android;
 

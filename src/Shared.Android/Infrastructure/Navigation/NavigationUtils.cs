@@ -4,12 +4,10 @@ using System;
 using Shared.Android.Infrastructure.Utilities;
 using Shared.Android.Views;
 using Shared.Core.Infrastructure;
-using Shared.Core.Infrastructure.ErrorHandling;
 using Shared.Core.Infrastructure.Logging;
 using Shared.Core.Infrastructure.Navigation;
 using Shared.Core.ViewModels;
 using Activity = Android.App.Activity;
-using Shared.Core.Design;
 
 namespace Shared.Android.Infrastructure.Navigation
 {

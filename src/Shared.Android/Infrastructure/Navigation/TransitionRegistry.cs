@@ -5,7 +5,6 @@ using System.Linq;
 
 using Shared.Core.Infrastructure.Extensions;
 using Shared.Core.Infrastructure.Logging;
-using Shared.Core.Design;
 
 namespace Shared.Android.Infrastructure.Navigation
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Shared.Core.Models;
 using Shared.Core.Infrastructure.Layout;
 using Shared.Core.Infrastructure.Navigation;
-using Shared.Core.Infrastructure.Globalization;
 using Shared.Core.Infrastructure.URLs;
 using Shared.Core.Infrastructure;
 using Shared.Core.Infrastructure.Extensions;

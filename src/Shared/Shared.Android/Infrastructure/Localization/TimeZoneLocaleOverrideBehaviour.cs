@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Java.Text;
 using Java.Util;
 using Shared.Core.Infrastructure.Logging;
 

@@ -1,5 +1,4 @@
 using AndroidX.AppCompat.App;
-using AndroidX.AppCompat.View.Menu;
 using Android.Content;
 using Android.Text;
 using Android.Views;

@@ -1,0 +1,223 @@
+// Stand-in for the Android.OS namespace of Mono.Android: a Bundle keeps its values, a Looper keeps a queue of
+// posted work that the thread it belongs to runs, and Build reports API level 29.
+using System;
+using System.Collections.Generic;
+using System.Threading;
+using Android.Runtime;
+
+namespace Android.OS
+{
+    public enum BuildVersionCodes
+    {
+        JellyBeanMr1 = 17,
+        Kitkat = 19,
+        Lollipop = 21,
+        M = 23,
+        O = 26,
+        Q = 29
+    }
+
+    public static class Build
+    {
+        public static class VERSION
+        {
+            public static BuildVersionCodes SdkInt { get; set; } = BuildVersionCodes.Q;
+        }
+    }
+
+    public sealed class Bundle : Java.Lang.Object
+    {
+        private readonly Dictionary<string, object> values = new Dictionary<string, object>();
+
+        public Bundle()
+        {
+        }
+
+        public Bundle(Bundle other)
+        {
+            if (other != null)
+            {
+                foreach (var pair in other.values)
+                {
+                    values[pair.Key] = pair.Value;
+                }
+            }
+        }
+
+        public ICollection<string> KeySet() => values.Keys;
+
+        public bool ContainsKey(string key) => values.ContainsKey(key);
+
+        public object Get(string key) => values.TryGetValue(key, out var value) ? value : null;
+
+        public void Remove(string key) => values.Remove(key);
+
+        internal void Put(string key, object value) => values[key] = value;
+
+        public void PutString(string key, string value) => values[key] = value;
+
+        public string GetString(string key) => Get(key) as string;
+
+        public void PutInt(string key, int value) => values[key] = value;
+
+        public int GetInt(string key, int defaultValue = 0) => Get(key) is int value ? value : defaultValue;
+
+        public void PutLong(string key, long value) => values[key] = value;
+
+        public long GetLong(string key, long defaultValue = 0) => Get(key) is long value ? value : defaultValue;
+
+        public void PutBoolean(string key, bool value) => values[key] = value;
+
+        public bool GetBoolean(string key, bool defaultValue = false) => Get(key) is bool value ? value : defaultValue;
+
+        public void PutBundle(string key, Bundle value) => values[key] = value;
+
+        public Bundle GetBundle(string key) => Get(key) as Bundle;
+    }
+
+    public sealed class Looper : Java.Lang.Object
+    {
+        private readonly Queue<Action> queue = new Queue<Action>();
+
+        public static Looper MainLooper { get; } = new Looper();
+
+        /// <summary>The thread that runs this looper's queue; null until one calls PrepareMainLooper.</summary>
+        public System.Threading.Thread OwnerThread { get; private set; }
+
+        public static Looper MyLooper() => MainLooper.OwnerThread == System.Threading.Thread.CurrentThread ? MainLooper : null;
+
+        /// <summary>Makes the calling thread the one that runs the main looper's queue (the UI thread).</summary>
+        public static void PrepareMainLooper()
+        {
+            MainLooper.OwnerThread = System.Threading.Thread.CurrentThread;
+        }
+
+        public bool IsCurrentThread => OwnerThread == System.Threading.Thread.CurrentThread;
+
+        public int PendingCount
+        {
+            get
+            {
+                lock (queue)
+                {
+                    return queue.Count;
+                }
+            }
+        }
+
+        internal void Enqueue(Action action)
+        {
+            lock (queue)
+            {
+                queue.Enqueue(action);
+            }
+        }
+
+        internal void Remove(Action action)
+        {
+            lock (queue)
+            {
+                var kept = new List<Action>(queue);
+                kept.RemoveAll(queued => queued == action);
+                queue.Clear();
+                kept.ForEach(queue.Enqueue);
+            }
+        }
+
+        /// <summary>Runs the oldest posted piece of work, if any; the looper's thread calls this.</summary>
+        public bool RunNext()
+        {
+            Action next;
+            lock (queue)
+            {
+                if (queue.Count == 0)
+                {
+                    return false;
+                }
+
+                next = queue.Dequeue();
+            }
+
+            next();
+            return true;
+        }
+    }
+
+    public class Handler : Java.Lang.Object
+    {
+        private readonly Looper looper;
+
+        public Handler() : this(Looper.MyLooper() ?? Looper.MainLooper)
+        {
+        }
+
+        public Handler(Looper looper)
+        {
+            this.looper = looper;
+        }
+
+        public Looper Looper => looper;
+
+        public bool Post(Action action)
+        {
+            looper.Enqueue(action);
+            return true;
+        }
+
+        public bool Post(Java.Lang.IRunnable runnable) => Post(runnable.Run);
+
+        /// <summary>Queues the work once the delay has passed (a timer adds it to the looper's queue).</summary>
+        public bool PostDelayed(Action action, long delayMillis)
+        {
+            if (delayMillis <= 0)
+            {
+                return Post(action);
+            }
+
+            Timer timer = null;
+            timer = new Timer(_ =>
+            {
+                looper.Enqueue(action);
+                timer.Dispose();
+            }, null, delayMillis, Timeout.Infinite);
+            return true;
+        }
+
+        public void RemoveCallbacks(Action action) => looper.Remove(action);
+    }
+
+    public class Message : Java.Lang.Object
+    {
+        public Java.Lang.Object Obj { get; set; }
+
+        public Handler Target { get; set; }
+
+        public Action Callback { get; set; }
+
+        public void SendToTarget()
+        {
+            if (Callback != null)
+            {
+                (Target ?? new Handler(Looper.MainLooper)).Post(Callback);
+            }
+        }
+    }
+
+    public static class SystemClock
+    {
+        public static long UptimeMillis() => System.Environment.TickCount64;
+    }
+
+    public interface IBinder : IJavaObject
+    {
+    }
+
+    public class Binder : Java.Lang.Object, IBinder
+    {
+    }
+
+    public static class Environment
+    {
+        public const string DirectoryDownloads = "Download";
+    }
+}
