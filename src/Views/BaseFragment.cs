@@ -69,7 +69,7 @@ namespace Shared.Android.Views
             }
             else
             {
-                base.OnAttach(LocaleManager.SetLocale(context, null));
+                base.OnAttach(LocaleManager.SetLocale(context, (IMarketization)null));
             }
         }
     }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using Android.Content;
 using Android.Util;
 using Android.Views;
+using Android.Widget;
 using AndroidX.CardView.Widget;
 using AndroidX.Core.View;
 using Shared.Android.Infrastructure.Extensions;

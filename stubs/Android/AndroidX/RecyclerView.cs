@@ -490,6 +490,12 @@ namespace AndroidX.RecyclerView.Widget
                 child.Layout(left + insets.Left, top + insets.Top, right - insets.Right, bottom - insets.Bottom);
             }
 
+            public void CalculateItemDecorationsForChild(View child, Rect outRect)
+            {
+                var insets = RecyclerView.GetItemDecorInsets(child);
+                outRect.Set(insets.Left, insets.Top, insets.Right, insets.Bottom);
+            }
+
             public int GetDecoratedTop(View child) => child.Top - RecyclerView.GetItemDecorInsets(child).Top;
 
             public int GetDecoratedMeasuredWidth(View child)

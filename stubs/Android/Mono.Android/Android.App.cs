@@ -223,6 +223,8 @@ namespace Android.App
 
         public T FindViewById<T>(int id) where T : View => Window.DecorView.FindViewById<T>(id);
 
+        public View FindViewById(int id) => Window.DecorView.FindViewById(id);
+
         public bool RequestWindowFeature(WindowFeatures featureId)
         {
             Window.Features |= featureId;

@@ -133,6 +133,15 @@ namespace Android.Content.Res
         }
     }
 
+    public class TypedArray : Java.Lang.Object
+    {
+        public bool GetBoolean(int index, bool defValue) => defValue;
+
+        public void Recycle()
+        {
+        }
+    }
+
     public class ColorStateList : Java.Lang.Object
     {
         private readonly int[][] states;

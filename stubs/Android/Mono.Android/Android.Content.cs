@@ -117,6 +117,9 @@ namespace Android.Content
             return new ConfigurationContext(this, new Resources(Resources, overrideConfiguration));
         }
 
+        /// <summary>The attributes' values; the layout reader hands no attribute values over, so each is its default.</summary>
+        public TypedArray ObtainStyledAttributes(IAttributeSet set, int[] attrs) => new TypedArray();
+
         public virtual Java.IO.File GetFileStreamPath(string name)
         {
             return new Java.IO.File(System.IO.Path.Combine(FilesDir, name));
@@ -182,6 +185,13 @@ namespace Android.Content
         }
     }
 
+    public class ActivityNotFoundException : Java.Lang.RuntimeException
+    {
+        public ActivityNotFoundException(string message) : base(message)
+        {
+        }
+    }
+
     public sealed class ComponentName : Java.Lang.Object
     {
         public ComponentName(string packageName, string className)
@@ -193,6 +203,10 @@ namespace Android.Content
         public ComponentName(Context context, System.Type type) : this(context?.PackageName, type.FullName)
         {
             Type = type;
+        }
+
+        public ComponentName(Context context, Java.Lang.Class cls) : this(context, cls.Type)
+        {
         }
 
         public string PackageName { get; }

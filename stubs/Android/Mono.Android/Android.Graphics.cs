@@ -307,7 +307,15 @@ namespace Android.Graphics.Drawables
         {
         }
 
+        public interface ICallback : IJavaObject
+        {
+        }
+
         public int Alpha { get; private set; } = 255;
+
+        public ICallback Callback { get; private set; }
+
+        public void SetCallback(ICallback cb) => Callback = cb;
 
         /// <summary>The tint color set with DrawableCompat.SetTint, if any.</summary>
         public Color? Tint { get; set; }

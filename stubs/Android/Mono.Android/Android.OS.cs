@@ -203,6 +203,19 @@ namespace Android.OS
         }
     }
 
+    /// <summary>The free space of the drive a path is on.</summary>
+    public class StatFs : Java.Lang.Object
+    {
+        private readonly System.IO.DriveInfo drive;
+
+        public StatFs(string path)
+        {
+            drive = new System.IO.DriveInfo(System.IO.Path.GetPathRoot(System.IO.Path.GetFullPath(path)));
+        }
+
+        public long AvailableBytes => drive.AvailableFreeSpace;
+    }
+
     public static class SystemClock
     {
         public static long UptimeMillis() => System.Environment.TickCount64;

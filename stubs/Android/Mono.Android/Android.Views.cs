@@ -185,6 +185,8 @@ namespace Android.Views
 
         public bool KeepScreenOn { get; set; }
 
+        public bool IsFocused { get; private set; }
+
         public bool VerticalScrollBarEnabled { get; set; } = true;
 
         public bool HorizontalScrollBarEnabled { get; set; } = true;
@@ -215,6 +217,12 @@ namespace Android.Views
         public void SetTag(int key, Java.Lang.Object tag) => keyedTags[key] = tag;
 
         public void SetOnClickListener(IOnClickListener listener) => OnClickListener = listener;
+
+        public bool RequestFocus() => IsFocused = Focusable || FocusableInTouchMode;
+
+        public void ClearFocus() => IsFocused = false;
+
+        public float GetY() => Top;
 
         public void SetPadding(int left, int top, int right, int bottom)
         {

@@ -164,11 +164,15 @@ namespace Android.Widget
 
         public Drawable Drawable { get; private set; }
 
-        public ScaleType ScaleTypeValue { get; private set; } = ScaleType.FitCenter;
+        private ScaleType scaleType = ScaleType.FitCenter;
 
         public virtual void SetImageDrawable(Drawable drawable) => Drawable = drawable;
 
-        public void SetScaleType(ScaleType scaleType) => ScaleTypeValue = scaleType;
+        public void SetImageBitmap(Bitmap bm) => Drawable = bm == null ? null : new BitmapDrawable(Context?.Resources, bm);
+
+        public ScaleType GetScaleType() => scaleType;
+
+        public void SetScaleType(ScaleType scaleType) => this.scaleType = scaleType;
 
         public sealed class ScaleType : Java.Lang.Object
         {
