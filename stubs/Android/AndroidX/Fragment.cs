@@ -46,10 +46,6 @@ namespace AndroidX.Fragment.App
         /// <summary>The id of the container view the fragment was added to.</summary>
         public int Id { get; internal set; }
 
-        public bool IsAdded => ParentFragmentManager != null;
-
-        public bool IsHidden { get; internal set; }
-
         public FragmentManager ParentFragmentManager { get; internal set; }
 
         public FragmentManager ChildFragmentManager => childFragmentManager ??= new FragmentManager(null, this);
@@ -68,10 +64,6 @@ namespace AndroidX.Fragment.App
         }
 
         public virtual View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState) => null;
-
-        public virtual void OnViewCreated(View view, Bundle savedInstanceState)
-        {
-        }
 
         public virtual void OnStart()
         {
@@ -94,10 +86,6 @@ namespace AndroidX.Fragment.App
         }
 
         public virtual void OnDestroy()
-        {
-        }
-
-        public virtual void OnDetach()
         {
         }
 

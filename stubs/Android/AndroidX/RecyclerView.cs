@@ -214,8 +214,6 @@ namespace AndroidX.RecyclerView.Widget
             }
 
             public int ItemCount { get; }
-
-            public bool IsPreLayout => false;
         }
 
         public abstract class ItemDecoration : Java.Lang.Object
@@ -252,8 +250,6 @@ namespace AndroidX.RecyclerView.Widget
                     held.Pop();
                 }
             }
-
-            public int GetRecycledViewCount(int viewType) => Held(viewType).Count;
 
             public ViewHolder GetRecycledView(int viewType)
             {

@@ -67,8 +67,6 @@ namespace AndroidX.ViewPager.Widget
             }
         }
 
-        public int OffscreenPageLimit { get; set; } = 1;
-
         public void AddOnPageChangeListener(IOnPageChangeListener listener) => listeners.Add(listener);
 
         public void RemoveOnPageChangeListener(IOnPageChangeListener listener) => listeners.Remove(listener);

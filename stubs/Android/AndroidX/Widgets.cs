@@ -65,8 +65,6 @@ namespace AndroidX.CardView.Widget
         protected CardView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
         {
         }
-
-        public float Radius { get; set; }
     }
 }
 

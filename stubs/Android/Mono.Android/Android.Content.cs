@@ -179,7 +179,7 @@ namespace Android.Content
             }
         }
 
-        protected virtual void AttachBaseContext(Context @base)
+        protected internal virtual void AttachBaseContext(Context @base)
         {
             baseContext = @base;
         }

@@ -44,13 +44,9 @@ namespace Android.OS
             }
         }
 
-        public ICollection<string> KeySet() => values.Keys;
-
         public bool ContainsKey(string key) => values.ContainsKey(key);
 
         public object Get(string key) => values.TryGetValue(key, out var value) ? value : null;
-
-        public void Remove(string key) => values.Remove(key);
 
         internal void Put(string key, object value) => values[key] = value;
 
@@ -60,19 +56,6 @@ namespace Android.OS
 
         public void PutInt(string key, int value) => values[key] = value;
 
-        public int GetInt(string key, int defaultValue = 0) => Get(key) is int value ? value : defaultValue;
-
-        public void PutLong(string key, long value) => values[key] = value;
-
-        public long GetLong(string key, long defaultValue = 0) => Get(key) is long value ? value : defaultValue;
-
-        public void PutBoolean(string key, bool value) => values[key] = value;
-
-        public bool GetBoolean(string key, bool defaultValue = false) => Get(key) is bool value ? value : defaultValue;
-
-        public void PutBundle(string key, Bundle value) => values[key] = value;
-
-        public Bundle GetBundle(string key) => Get(key) as Bundle;
     }
 
     public sealed class Looper : Java.Lang.Object
@@ -110,17 +93,6 @@ namespace Android.OS
             lock (queue)
             {
                 queue.Enqueue(action);
-            }
-        }
-
-        internal void Remove(Action action)
-        {
-            lock (queue)
-            {
-                var kept = new List<Action>(queue);
-                kept.RemoveAll(queued => queued == action);
-                queue.Clear();
-                kept.ForEach(queue.Enqueue);
             }
         }
 
@@ -182,8 +154,6 @@ namespace Android.OS
             }, null, delayMillis, Timeout.Infinite);
             return true;
         }
-
-        public void RemoveCallbacks(Action action) => looper.Remove(action);
     }
 
     public class Message : Java.Lang.Object

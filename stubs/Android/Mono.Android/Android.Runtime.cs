@@ -25,8 +25,6 @@ namespace Android.Runtime
         }
 
         public string Name { get; }
-
-        public bool DoNotGenerateAcw { get; set; }
     }
 
     [AttributeUsage(AttributeTargets.Parameter | AttributeTargets.ReturnValue)]

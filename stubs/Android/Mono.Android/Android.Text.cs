@@ -91,8 +91,6 @@ namespace Android.Text
             this.lineHeight = lineHeight;
         }
 
-        public int LineCount => lines.Length;
-
         public int GetLineForVertical(int vertical) => Math.Clamp((int)(vertical / lineHeight), 0, lines.Length - 1);
 
         public int GetOffsetForHorizontal(int line, float horiz)

@@ -177,8 +177,6 @@ namespace Android.Views
 
         public virtual bool Enabled { get; set; } = true;
 
-        public virtual bool Selected { get; set; }
-
         public bool Focusable { get; set; }
 
         public bool FocusableInTouchMode { get; set; }
@@ -306,10 +304,6 @@ namespace Android.Views
         public void RequestLayout()
         {
             IsLaidOut = false;
-        }
-
-        public void Invalidate()
-        {
         }
 
         public void GetLocationOnScreen(int[] outLocation)
@@ -460,8 +454,6 @@ namespace Android.Views
 
         public View GetChildAt(int index) => index >= 0 && index < children.Count ? children[index] : null;
 
-        public int IndexOfChild(View child) => children.IndexOf(child);
-
         public void AddView(View child) => AddView(child, -1, child.LayoutParameters);
 
         public void AddView(View child, int index) => AddView(child, index, child.LayoutParameters);
@@ -497,8 +489,6 @@ namespace Android.Views
                 RequestLayout();
             }
         }
-
-        public void RemoveViewAt(int index) => RemoveView(GetChildAt(index));
 
         public virtual void RemoveAllViews()
         {

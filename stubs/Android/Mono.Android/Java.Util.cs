@@ -84,7 +84,5 @@ namespace Java.Security
         public static MessageDigest GetInstance(string algorithm) => new MessageDigest();
 
         public void Update(byte[] bytes) => input.Write(bytes, 0, bytes.Length);
-
-        public byte[] Digest() => System.Security.Cryptography.SHA256.HashData(input.ToArray());
     }
 }
