@@ -33,17 +33,6 @@ namespace Android.OS
         {
         }
 
-        public Bundle(Bundle other)
-        {
-            if (other != null)
-            {
-                foreach (var pair in other.values)
-                {
-                    values[pair.Key] = pair.Value;
-                }
-            }
-        }
-
         public bool ContainsKey(string key) => values.ContainsKey(key);
 
         public object Get(string key) => values.TryGetValue(key, out var value) ? value : null;
@@ -119,10 +108,6 @@ namespace Android.OS
     {
         private readonly Looper looper;
 
-        public Handler() : this(Looper.MyLooper() ?? Looper.MainLooper)
-        {
-        }
-
         public Handler(Looper looper)
         {
             this.looper = looper;
@@ -135,8 +120,6 @@ namespace Android.OS
             looper.Enqueue(action);
             return true;
         }
-
-        public bool Post(Java.Lang.IRunnable runnable) => Post(runnable.Run);
 
         /// <summary>Queues the work once the delay has passed (a timer adds it to the looper's queue).</summary>
         public bool PostDelayed(Action action, long delayMillis)
@@ -160,17 +143,10 @@ namespace Android.OS
     {
         public Java.Lang.Object Obj { get; set; }
 
-        public Handler Target { get; set; }
+        /// <summary>Whether the message was sent back to its sender (there is no browser engine to act on it).</summary>
+        public bool IsSent { get; private set; }
 
-        public Action Callback { get; set; }
-
-        public void SendToTarget()
-        {
-            if (Callback != null)
-            {
-                (Target ?? new Handler(Looper.MainLooper)).Post(Callback);
-            }
-        }
+        public void SendToTarget() => IsSent = true;
     }
 
     /// <summary>The free space of the drive a path is on.</summary>

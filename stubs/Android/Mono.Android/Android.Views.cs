@@ -269,7 +269,13 @@ namespace Android.Views
 
         protected virtual void OnMeasure(int widthMeasureSpec, int heightMeasureSpec)
         {
-            SetMeasuredDimension(MeasureSpec.GetSize(widthMeasureSpec), MeasureSpec.GetSize(heightMeasureSpec));
+            SetMeasuredDimension(DefaultSize(widthMeasureSpec), DefaultSize(heightMeasureSpec));
+        }
+
+        /// <summary>As Android's getDefaultSize with no minimum: the spec's size, or 0 when unspecified.</summary>
+        private static int DefaultSize(int measureSpec)
+        {
+            return MeasureSpec.GetMode(measureSpec) == MeasureSpecMode.Unspecified ? 0 : MeasureSpec.GetSize(measureSpec);
         }
 
         protected void SetMeasuredDimension(int measuredWidth, int measuredHeight)

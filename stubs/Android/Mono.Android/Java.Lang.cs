@@ -72,18 +72,6 @@ namespace Java.Lang
         void Run();
     }
 
-    public class Runnable : Object, IRunnable
-    {
-        private readonly Action action;
-
-        public Runnable(Action action)
-        {
-            this.action = action;
-        }
-
-        public virtual void Run() => action?.Invoke();
-    }
-
     public class Throwable : System.Exception, IJavaObject
     {
         public Throwable()
