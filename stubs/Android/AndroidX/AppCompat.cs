@@ -68,6 +68,7 @@ namespace AndroidX.AppCompat.App
 
 namespace AndroidX.AppCompat.Widget
 {
+    [Android.Runtime.Register("androidx/appcompat/widget/Toolbar")]
     public class Toolbar : Android.Views.ViewGroup
     {
         public Toolbar(Context context) : base(context)

@@ -14,6 +14,7 @@ using Android.Views;
 
 namespace AndroidX.RecyclerView.Widget
 {
+    [Register("androidx/recyclerview/widget/RecyclerView")]
     public class RecyclerView : ViewGroup
     {
         private readonly List<ItemDecoration> decorations = new List<ItemDecoration>();
@@ -152,6 +153,7 @@ namespace AndroidX.RecyclerView.Widget
             {
                 foreach (var recyclerView in RecyclerViews.ToList())
                 {
+                    recyclerView.RecyclerValue.Invalidate();
                     if (recyclerView.layoutManager != null)
                     {
                         tell(recyclerView.layoutManager);
@@ -276,6 +278,7 @@ namespace AndroidX.RecyclerView.Widget
         {
             private readonly RecyclerView recyclerView;
             private readonly List<ViewHolder> scrap = new List<ViewHolder>();
+            private readonly HashSet<ViewHolder> stale = new HashSet<ViewHolder>();
 
             internal Recycler(RecyclerView recyclerView)
             {
@@ -291,6 +294,11 @@ namespace AndroidX.RecyclerView.Widget
                 if (holder != null)
                 {
                     scrap.Remove(holder);
+                    if (stale.Remove(holder))
+                    {
+                        adapter.BindViewHolder(holder, position);
+                    }
+
                     return holder.ItemView;
                 }
 
@@ -304,14 +312,28 @@ namespace AndroidX.RecyclerView.Widget
                 var holder = ViewHolder.Of(view);
                 if (view.Parent is ViewGroup parent)
                 {
-                    parent.RemoveView(view);
+                    parent.RemoveViewInLayout(view);
                 }
 
                 scrap.Remove(holder);
                 if (holder != null)
                 {
+                    stale.Remove(holder);
                     recyclerView.adapter?.OnViewRecycled(holder);
                     recyclerView.pool.PutRecycledView(holder);
+                }
+            }
+
+            /// <summary>After a data change: the views showing now are bound again when next laid out.</summary>
+            internal void Invalidate()
+            {
+                stale.UnionWith(scrap);
+                for (var index = 0; index < recyclerView.ChildCount; index++)
+                {
+                    if (ViewHolder.Of(recyclerView.GetChildAt(index)) is ViewHolder holder)
+                    {
+                        stale.Add(holder);
+                    }
                 }
             }
 
@@ -443,14 +465,14 @@ namespace AndroidX.RecyclerView.Widget
             /// <summary>Puts back a child taken off with DetachView.</summary>
             public void AttachView(View child) => AddView(child);
 
-            public void DetachView(View child) => RecyclerView.RemoveView(child);
+            public void DetachView(View child) => RecyclerView.RemoveViewInLayout(child);
 
             public void DetachAndScrapAttachedViews(Recycler recycler)
             {
                 for (var index = ChildCount - 1; index >= 0; index--)
                 {
                     var child = GetChildAt(index);
-                    RecyclerView.RemoveView(child);
+                    RecyclerView.RemoveViewInLayout(child);
                     recycler.Scrap(child);
                 }
             }

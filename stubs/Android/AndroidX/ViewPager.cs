@@ -1,5 +1,6 @@
 // Stand-in for the AndroidX ViewPager binding (AndroidX.ViewPager.Widget): a pager keeps its adapter, current
 // page and page-change listeners; the device asks the adapter for the pages it shows.
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using Android.Content;
@@ -23,12 +24,21 @@ namespace AndroidX.ViewPager.Widget
 
         public virtual Java.Lang.ICharSequence GetPageTitleFormatted(int position) => null;
 
-        public void NotifyDataSetChanged() => DataSetChangedCount++;
+        /// <summary>Raised by NotifyDataSetChanged (a linked TabLayout refills its tabs).</summary>
+        internal event Action Changed;
+
+        public void NotifyDataSetChanged()
+        {
+            DataSetChangedCount++;
+            Changed?.Invoke();
+        }
     }
 
+    [Android.Runtime.Register("androidx/viewpager/widget/ViewPager")]
     public class ViewPager : ViewGroup
     {
         private readonly List<IOnPageChangeListener> listeners = new List<IOnPageChangeListener>();
+        private PagerAdapter adapter;
         private int currentItem;
 
         public ViewPager(Context context) : base(context)
@@ -48,7 +58,18 @@ namespace AndroidX.ViewPager.Widget
             void OnPageScrollStateChanged(int state);
         }
 
-        public PagerAdapter Adapter { get; set; }
+        public PagerAdapter Adapter
+        {
+            get => adapter;
+            set
+            {
+                adapter = value;
+                AdapterChanged?.Invoke();
+            }
+        }
+
+        /// <summary>Raised when the adapter is set (a linked TabLayout refills its tabs).</summary>
+        internal event Action AdapterChanged;
 
         public int CurrentItem
         {

@@ -9,6 +9,7 @@ using Android.Widget;
 
 namespace AndroidX.ConstraintLayout.Widget
 {
+    [Register("androidx/constraintlayout/widget/ConstraintLayout")]
     public class ConstraintLayout : ViewGroup
     {
         public ConstraintLayout(Context context) : base(context)
@@ -29,6 +30,7 @@ namespace AndroidX.ConstraintLayout.Widget
         }
     }
 
+    [Register("androidx/constraintlayout/widget/Guideline")]
     public class Guideline : View
     {
         public Guideline(Context context) : base(context)
@@ -52,6 +54,7 @@ namespace AndroidX.ConstraintLayout.Widget
 
 namespace AndroidX.CardView.Widget
 {
+    [Register("androidx/cardview/widget/CardView")]
     public class CardView : FrameLayout
     {
         public CardView(Context context) : base(context)
@@ -70,6 +73,7 @@ namespace AndroidX.CardView.Widget
 
 namespace AndroidX.SwipeRefreshLayout.Widget
 {
+    [Register("androidx/swiperefreshlayout/widget/SwipeRefreshLayout")]
     public class SwipeRefreshLayout : ViewGroup
     {
         public SwipeRefreshLayout(Context context) : base(context)

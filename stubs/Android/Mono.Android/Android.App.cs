@@ -69,6 +69,14 @@ namespace Android.App
         public string[] Actions { get; }
 
         public string[] Categories { get; set; }
+
+        public string DataScheme { get; set; }
+
+        public string[] DataSchemes { get; set; }
+
+        public string DataHost { get; set; }
+
+        public string[] DataHosts { get; set; }
     }
 
     [AttributeUsage(AttributeTargets.Assembly | AttributeTargets.Class, AllowMultiple = true)]
@@ -86,7 +94,8 @@ namespace Android.App
 
     public class Application : ContextWrapper
     {
-        private static Context _context;
+        /// <summary>The application's context; the device sets it to the application it creates.</summary>
+        internal static Context _context;
 
         public Application() : base(null)
         {

@@ -16,11 +16,20 @@ namespace Android.Content.Res
         {
             Locale = other.Locale;
             FontScale = other.FontScale;
+            ScreenWidthDp = other.ScreenWidthDp;
+            ScreenHeightDp = other.ScreenHeightDp;
+            SmallestScreenWidthDp = other.SmallestScreenWidthDp;
         }
 
         public Java.Util.Locale Locale { get; set; } = Java.Util.Locale.Default;
 
         public float FontScale { get; set; } = 1f;
+
+        public int ScreenWidthDp { get; set; } = 411;
+
+        public int ScreenHeightDp { get; set; } = 731;
+
+        public int SmallestScreenWidthDp { get; set; } = 411;
 
         public void SetLocale(Java.Util.Locale locale) => Locale = locale;
     }

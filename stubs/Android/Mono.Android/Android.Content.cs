@@ -61,7 +61,8 @@ namespace Android.Content
         public const string WindowService = "window";
 
         private static readonly ConcurrentDictionary<string, Java.Lang.Object> Services = new ConcurrentDictionary<string, Java.Lang.Object>();
-        private static readonly Resources AppResources = new Resources();
+        /// <summary>The app's resources, which the device fills from src/Resources.</summary>
+        internal static readonly Resources AppResources = new Resources();
         private Resources.Theme theme;
 
         protected Context()

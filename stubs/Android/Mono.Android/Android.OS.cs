@@ -50,6 +50,7 @@ namespace Android.OS
     public sealed class Looper : Java.Lang.Object
     {
         private readonly Queue<Action> queue = new Queue<Action>();
+        private readonly AutoResetEvent posted = new AutoResetEvent(false);
 
         public static Looper MainLooper { get; } = new Looper();
 
@@ -83,7 +84,12 @@ namespace Android.OS
             {
                 queue.Enqueue(action);
             }
+
+            posted.Set();
         }
+
+        /// <summary>Waits until work is posted or the time is up; true if work was posted.</summary>
+        public bool WaitForWork(int millisecondsTimeout) => PendingCount > 0 || posted.WaitOne(millisecondsTimeout);
 
         /// <summary>Runs the oldest posted piece of work, if any; the looper's thread calls this.</summary>
         public bool RunNext()

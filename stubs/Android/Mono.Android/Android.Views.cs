@@ -204,6 +204,9 @@ namespace Android.Views
         /// <summary>The click listener set with SetOnClickListener, if any.</summary>
         public IOnClickListener OnClickListener { get; private set; }
 
+        /// <summary>Whether a tap on the view reaches a handler (for the device).</summary>
+        internal bool HasClickHandler => OnClickListener != null || Click != null;
+
         public T FindViewById<T>(int id) where T : View => FindViewTraversal(id) as T;
 
         public View FindViewById(int id) => FindViewTraversal(id);
@@ -488,12 +491,23 @@ namespace Android.Views
 
         public virtual void RemoveView(View view)
         {
-            if (children.Remove(view))
+            if (RemoveViewInLayout(view))
             {
-                view.Parent = null;
-                view.DispatchAttached(false);
                 RequestLayout();
             }
+        }
+
+        /// <summary>Removes a child while laying out, without asking for another layout.</summary>
+        public bool RemoveViewInLayout(View view)
+        {
+            if (!children.Remove(view))
+            {
+                return false;
+            }
+
+            view.Parent = null;
+            view.DispatchAttached(false);
+            return true;
         }
 
         public virtual void RemoveAllViews()
