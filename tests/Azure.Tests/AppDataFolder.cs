@@ -8,7 +8,8 @@ using Xunit;
 namespace Azure.Tests
 {
     /// <summary>
-    /// Points the app's data folder (the home folder, where settings and caches live) at a fresh temporary folder.
+    /// Points the app's data folder (the home folder, where settings and caches live) at a fresh temporary folder
+    /// (also as the XDG documents folder, which .NET on Linux gives for SpecialFolder.Personal).
     /// </summary>
     public static class AppDataFolder
     {
@@ -20,6 +21,7 @@ namespace Azure.Tests
             var folder = Path.Combine(Path.GetTempPath(), "azure-tests", Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);
             Environment.SetEnvironmentVariable("HOME", folder);
+            Environment.SetEnvironmentVariable("XDG_DOCUMENTS_DIR", folder);
             return folder;
         }
     }
