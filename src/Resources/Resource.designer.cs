@@ -47,6 +47,9 @@ public partial class Resource
         // aapt resource value: 0x7F050001
         public const int colorSecondary = 2131034113;
 
+        // aapt resource value: 0x7F050002
+        public const int bottomTabUnselected = 2131034114;
+
         private Color()
         {
         }
@@ -458,6 +461,15 @@ public partial class Resource
         // aapt resource value: 0x7F0B006D
         public const int Web_View = 2131427437;
 
+        // aapt resource value: 0x7F0B006E
+        public const int chrome_content = 2131427438;
+
+        // aapt resource value: 0x7F0B006F
+        public const int chrome_bottom_tabs = 2131427439;
+
+        // aapt resource value: 0x7F0B0070
+        public const int chrome_bottom_tabs_guideline = 2131427440;
+
         private Id()
         {
         }
@@ -549,6 +561,9 @@ public partial class Resource
 
         // aapt resource value: 0x7F0C001C
         public const int topic_toolbar_overflow_menu = 2131492892;
+
+        // aapt resource value: 0x7F0C001D
+        public const int activity_chrome = 2131492893;
 
         private Layout()
         {

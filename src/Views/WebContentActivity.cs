@@ -26,7 +26,6 @@ using Shared.Core.Infrastructure.Localization;
 using Shared.Core.Infrastructure.Navigation;
 using Shared.Core.Infrastructure.Screen;
 using Shared.Core.Infrastructure.Settings;
-using Shared.Core.Infrastructure.Tracking;
 using Shared.Core.Infrastructure.URLs;
 using Shared.Core.ViewModels;
 

@@ -16,6 +16,7 @@ using Shared.Core.Infrastructure.Extensions;
 using Shared.Core.Infrastructure.Json;
 using Shared.Core.Infrastructure.Logging;
 using Shared.Core.Infrastructure.Logging.Listeners;
+using Activity = Android.App.Activity;
 using Exception = System.Exception;
 using Thread = Java.Lang.Thread;
 

@@ -69,6 +69,8 @@ namespace Android.App
         public string[] Actions { get; }
 
         public string[] Categories { get; set; }
+
+        public string[] DataSchemes { get; set; }
     }
 
     [AttributeUsage(AttributeTargets.Assembly | AttributeTargets.Class, AllowMultiple = true)]

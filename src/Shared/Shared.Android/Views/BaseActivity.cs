@@ -24,6 +24,7 @@ using Shared.Core.Infrastructure.Screen;
 using Shared.Core.Infrastructure.Themes;
 using Shared.Core.Infrastructure.Welcome;
 using Shared.Core.ViewModels;
+using Configuration = Android.Content.Res.Configuration;
 using Uri = Android.Net.Uri;
 
 namespace Shared.Android.Views

@@ -1,0 +1,110 @@
+using System;
+using System.Linq;
+using Android.App;
+using Android.Content;
+using Android.Content.Res;
+using Android.OS;
+using AndroidX.ConstraintLayout.Widget;
+using Shared.Android.Controls;
+using Shared.Android.Infrastructure.Extensions;
+using Shared.Android.Infrastructure.Navigation;
+using Shared.Core.Infrastructure;
+using Shared.Core.Infrastructure.Constants;
+using Shared.Core.Infrastructure.DataStore;
+using Shared.Core.Infrastructure.Navigation;
+using Shared.Core.Infrastructure.Screen;
+using Shared.Core.ViewModels;
+
+namespace Shared.Android.Views
+{
+    /// <summary>
+    /// The main shell: the bottom tabs of the chrome view model, each showing its hub fragment in the content frame.
+    /// </summary>
+    [Activity(Label = "@string/app_name", MainLauncher = true)]
+    [IntentFilter(new[] { Intent.ActionView }, Categories = new[] { Intent.CategoryDefault, Intent.CategoryBrowsable }, DataSchemes = new[] { "launch", "chrome" })]
+    public class ChromeActivity : BaseActivity<ChromeViewModel>, ICanChangeContent, INavigationHandler
+    {
+        private const string ForwardUriExtra = "ForwardUri";
+
+        private BottomTabsBehaviour bottomTabs;
+        private BaseFragment content;
+
+        protected override ChromeViewModel CreateViewModel()
+        {
+            return Locator.Instance.Resolve<ChromeViewModel>();
+        }
+
+        protected override void InitializeView(Bundle savedInstanceState)
+        {
+            // A restart after an early launch carries the link it was launched with
+            if (LaunchUri == NavigationUrlConstants.RestartToCurrentLocation)
+            {
+                LaunchUri = Intent.GetStringExtra(ForwardUriExtra);
+            }
+
+            SetContentView(Resource.Layout.activity_chrome);
+        }
+
+        protected override void InitializeOnce(Bundle savedInstanceState)
+        {
+            ViewModel.SetupTabs();
+            ViewModel.Init(Locator.Instance.Resolve<IDataStore>());
+
+            var tabColors = new ColorStateList(
+                new[] { new[] { global::Android.Resource.Attribute.StateChecked }, new int[0] },
+                new[] { Resources.GetColor(Resource.Color.colorSecondary), Resources.GetColor(Resource.Color.bottomTabUnselected) });
+            bottomTabs = new BottomTabsBehaviour(ViewModel, FindViewById<ConstraintLayout>(Resource.Id.chrome_bottom_tabs), tabColors, Locator.Instance.Resolve<IScreen>());
+            bottomTabs.AdjustLayoutAndSize(FindViewById<Guideline>(Resource.Id.chrome_bottom_tabs_guideline));
+            bottomTabs.OnNavigationSelected += OnTabSelected;
+            bottomTabs.Enabled = true;
+        }
+
+        protected override void BindActivityOnce(Bundle savedInstanceState)
+        {
+            bottomTabs.SelectTabItem(ViewModel.TabItems[Math.Max(ViewModel.SelectedTabIndex, 0)]);
+        }
+
+        public BaseFragment ChangeContent(Type fragmentType)
+        {
+            content = (BaseFragment)Activator.CreateInstance(fragmentType);
+            SupportFragmentManager.BeginTransaction().Replace(Resource.Id.chrome_content, content).Commit();
+            return content;
+        }
+
+        public bool HandleNavigation(Type viewModelType, object parameters = null, bool animated = true)
+        {
+            if (content is INavigationHandler handler && handler.HandleNavigation(viewModelType, parameters, animated))
+            {
+                return true;
+            }
+
+            // A page of a tab's hub: show that hub first, then let it show the page
+            var tab = ViewModel.TabItems.FirstOrDefault(t => t.ChildViewModelTypes?.Contains(viewModelType) == true);
+            if (tab == null)
+            {
+                return false;
+            }
+
+            bottomTabs.SelectTabItem(tab);
+            this.PostOnUiThreadIfNotDestroyed(() => (content as INavigationHandler)?.HandleNavigation(viewModelType, parameters, animated));
+            return true;
+        }
+
+        protected override void OnDestroy()
+        {
+            if (bottomTabs != null)
+            {
+                bottomTabs.OnNavigationSelected -= OnTabSelected;
+                bottomTabs.Dispose();
+            }
+
+            base.OnDestroy();
+        }
+
+        private void OnTabSelected(object sender, TabItemDefinition tab)
+        {
+            ViewModel.SelectedTabIndex = ViewModel.TabItems.IndexOf(tab);
+            ViewModel.TabSelectCommand.Execute(tab);
+        }
+    }
+}
