@@ -245,6 +245,15 @@ public partial class Resource
         // aapt resource value: 0x7F0B0026
         public const int emailTextError = 2131427366;
 
+        // aapt resource value: 0x7F0B006F
+        public const int errorDetailsTextView = 2131427439;
+
+        // aapt resource value: 0x7F0B006E
+        public const int errorMessageTextView = 2131427438;
+
+        // aapt resource value: 0x7F0B0070
+        public const int errorRetryButton = 2131427440;
+
         // aapt resource value: 0x7F0B0027
         public const int featuredCollectionFragment = 2131427367;
 
@@ -272,20 +281,20 @@ public partial class Resource
         // aapt resource value: 0x7F0B002F
         public const int hub_fragment_ibMarkets = 2131427375;
 
-        // aapt resource value: 0x7F0B0030
-        public const int hub_fragment_xtabslayout = 2131427376;
-
-        // aapt resource value: 0x7F0B0031
-        public const int hub_tab_layout = 2131427377;
-
         // aapt resource value: 0x7F0B0032
         public const int hub_tablayout = 2131427378;
+
+        // aapt resource value: 0x7F0B0071
+        public const int hub_viewpager = 2131427441;
 
         // aapt resource value: 0x7F0B0033
         public const int More_Actions = 2131427379;
 
         // aapt resource value: 0x7F0B0034
         public const int moreActionsButton = 2131427380;
+
+        // aapt resource value: 0x7F0B0072
+        public const int newsletter_subscription_banner = 2131427442;
 
         // aapt resource value: 0x7F0B0035
         public const int open_collection = 2131427381;
@@ -335,6 +344,21 @@ public partial class Resource
         // aapt resource value: 0x7F0B0044
         public const int secondaryButton = 2131427396;
 
+        // aapt resource value: 0x7F0B0075
+        public const int settingsItemLabel = 2131427445;
+
+        // aapt resource value: 0x7F0B0077
+        public const int settingsItemToggle = 2131427447;
+
+        // aapt resource value: 0x7F0B0076
+        public const int settingsItemValue = 2131427446;
+
+        // aapt resource value: 0x7F0B0073
+        public const int settingsRecyclerView = 2131427443;
+
+        // aapt resource value: 0x7F0B0074
+        public const int settingsSectionTitle = 2131427444;
+
         // aapt resource value: 0x7F0B0045
         public const int Share = 2131427397;
 
@@ -352,9 +376,6 @@ public partial class Resource
 
         // aapt resource value: 0x7F0B004A
         public const int Swipe_Refresh_Layout = 2131427402;
-
-        // aapt resource value: 0x7F0B004B
-        public const int tab_layout = 2131427403;
 
         // aapt resource value: 0x7F0B004C
         public const int TabItem_ClickDelegate_Events = 2131427404;
@@ -416,9 +437,6 @@ public partial class Resource
         // aapt resource value: 0x7F0B005F
         public const int TabItem_Topics = 2131427423;
 
-        // aapt resource value: 0x7F0B0060
-        public const int tabLayout = 2131427424;
-
         // aapt resource value: 0x7F0B0061
         public const int textActionBarTitle = 2131427425;
 
@@ -445,6 +463,15 @@ public partial class Resource
 
         // aapt resource value: 0x7F0B0069
         public const int topic_toolbar_report_an_issue = 2131427433;
+
+        // aapt resource value: 0x7F0B0079
+        public const int topicCardAddRemoveIcon = 2131427449;
+
+        // aapt resource value: 0x7F0B007A
+        public const int topicCardReorderHandle = 2131427450;
+
+        // aapt resource value: 0x7F0B0078
+        public const int topicCardServicesTextView = 2131427448;
 
         // aapt resource value: 0x7F0B006A
         public const int topicPromoCardAddRemoveContainer = 2131427434;
@@ -475,29 +502,14 @@ public partial class Resource
         // aapt resource value: 0x7F0C0003
         public const int Activity_WebContent = 2131492867;
 
-        // aapt resource value: 0x7F0C0004
-        public const int card_collection_2x2 = 2131492868;
-
-        // aapt resource value: 0x7F0C0005
-        public const int card_featured_2x2 = 2131492869;
-
-        // aapt resource value: 0x7F0C0006
-        public const int card_message_2x2 = 2131492870;
-
-        // aapt resource value: 0x7F0C0007
-        public const int card_regular_1x2 = 2131492871;
-
-        // aapt resource value: 0x7F0C0008
-        public const int card_regular_2x2 = 2131492872;
-
-        // aapt resource value: 0x7F0C0009
-        public const int card_sponsored_2x2 = 2131492873;
-
-        // aapt resource value: 0x7F0C000A
-        public const int card_topic_2x2 = 2131492874;
+        // aapt resource value: 0x7F0C0023
+        public const int cardview_service = 2131492899;
 
         // aapt resource value: 0x7F0C000B
         public const int cardview_topic = 2131492875;
+
+        // aapt resource value: 0x7F0C001D
+        public const int error_view = 2131492893;
 
         // aapt resource value: 0x7F0C000C
         public const int featured_2x2_content_card_layout = 2131492876;
@@ -505,35 +517,32 @@ public partial class Resource
         // aapt resource value: 0x7F0C000D
         public const int fragment_content = 2131492877;
 
+        // aapt resource value: 0x7F0C001E
+        public const int fragment_hub = 2131492894;
+
+        // aapt resource value: 0x7F0C0022
+        public const int fragment_service_cards = 2131492898;
+
+        // aapt resource value: 0x7F0C001F
+        public const int fragment_settings = 2131492895;
+
         // aapt resource value: 0x7F0C000E
         public const int fragment_topic_cards = 2131492878;
-
-        // aapt resource value: 0x7F0C000F
-        public const int GridItemCollectionContentCardLayout = 2131492879;
-
-        // aapt resource value: 0x7F0C0010
-        public const int GridItemFeaturedContentCardLayout = 2131492880;
-
-        // aapt resource value: 0x7F0C0011
-        public const int GridItemImageContentCardLayout = 2131492881;
-
-        // aapt resource value: 0x7F0C0012
-        public const int GridItemMessagingCardLayout = 2131492882;
-
-        // aapt resource value: 0x7F0C0013
-        public const int GridItemMultiContentCardLayout = 2131492883;
-
-        // aapt resource value: 0x7F0C0014
-        public const int GridItemSponsoredContentCardLayout = 2131492884;
-
-        // aapt resource value: 0x7F0C0015
-        public const int GridItemTopicPromoCardLayout = 2131492885;
 
         // aapt resource value: 0x7F0C0016
         public const int message_2x1_card_layout = 2131492886;
 
         // aapt resource value: 0x7F0C0017
         public const int news_activity = 2131492887;
+
+        // aapt resource value: 0x7F0C0021
+        public const int settings_item = 2131492897;
+
+        // aapt resource value: 0x7F0C0020
+        public const int settings_section_header = 2131492896;
+
+        // aapt resource value: 0x7F0C0024
+        public const int sponsored_2x2_content_card_layout = 2131492900;
 
         // aapt resource value: 0x7F0C0018
         public const int standard_2x1_content_card_layout = 2131492888;
@@ -546,9 +555,6 @@ public partial class Resource
 
         // aapt resource value: 0x7F0C001B
         public const int topic_2x1_card_layout = 2131492891;
-
-        // aapt resource value: 0x7F0C001C
-        public const int topic_toolbar_overflow_menu = 2131492892;
 
         private Layout()
         {
@@ -569,6 +575,9 @@ public partial class Resource
 
         // aapt resource value: 0x7F0E0004
         public const int people_actions = 2131623940;
+
+        // aapt resource value: 0x7F0E0005
+        public const int topic_toolbar_overflow_menu = 2131623941;
 
         private Menu()
         {
@@ -593,6 +602,9 @@ public partial class Resource
         // aapt resource value: 0x7F0F0005
         public const int done = 2131689477;
 
+        // aapt resource value: 0x7F0F0044
+        public const int error_message = 2131689540;
+
         // aapt resource value: 0x7F0F0006
         public const int events_service_notification_channel_name = 2131689478;
 
@@ -614,11 +626,20 @@ public partial class Resource
         // aapt resource value: 0x7F0F000C
         public const int learning_service_content_title = 2131689484;
 
+        // aapt resource value: 0x7F0F004A
+        public const int learning_service_description = 2131689546;
+
+        // aapt resource value: 0x7F0F004C
+        public const int learning_service_featured_content_message = 2131689548;
+
         // aapt resource value: 0x7F0F000D
         public const int learning_service_home_tab = 2131689485;
 
         // aapt resource value: 0x7F0F000E
         public const int learning_service_name = 2131689486;
+
+        // aapt resource value: 0x7F0F0047
+        public const int learning_service_short_name = 2131689543;
 
         // aapt resource value: 0x7F0F000F
         public const int more = 2131689487;
@@ -626,11 +647,17 @@ public partial class Resource
         // aapt resource value: 0x7F0F0010
         public const int n_followers = 2131689488;
 
+        // aapt resource value: 0x7F0F004D
+        public const int n_learning_resources = 2131689549;
+
         // aapt resource value: 0x7F0F0011
         public const int n_people = 2131689489;
 
         // aapt resource value: 0x7F0F0012
         public const int n_scholar_citations = 2131689490;
+
+        // aapt resource value: 0x7F0F0048
+        public const int news_service_description = 2131689544;
 
         // aapt resource value: 0x7F0F0013
         public const int news_service_earlier_tab = 2131689491;
@@ -646,6 +673,9 @@ public partial class Resource
 
         // aapt resource value: 0x7F0F0017
         public const int news_service_report_an_issue = 2131689495;
+
+        // aapt resource value: 0x7F0F0045
+        public const int news_service_short_name = 2131689541;
 
         // aapt resource value: 0x7F0F0018
         public const int news_service_today_sponsor_banner_text = 2131689496;
@@ -667,6 +697,9 @@ public partial class Resource
 
         // aapt resource value: 0x7F0F001E
         public const int newsletter_subscription_title = 2131689502;
+
+        // aapt resource value: 0x7F0F004B
+        public const int newsletters_service_description = 2131689547;
 
         // aapt resource value: 0x7F0F001F
         public const int newsletters_service_name = 2131689503;
@@ -695,6 +728,9 @@ public partial class Resource
         // aapt resource value: 0x7F0F0027
         public const int people_service_content_title = 2131689511;
 
+        // aapt resource value: 0x7F0F0049
+        public const int people_service_description = 2131689545;
+
         // aapt resource value: 0x7F0F0028
         public const int people_service_featured_content_message = 2131689512;
 
@@ -703,6 +739,9 @@ public partial class Resource
 
         // aapt resource value: 0x7F0F002A
         public const int people_service_name = 2131689514;
+
+        // aapt resource value: 0x7F0F0046
+        public const int people_service_short_name = 2131689542;
 
         // aapt resource value: 0x7F0F002B
         public const int prompt_to_rate_cancel_button = 2131689515;

@@ -1,4 +1,6 @@
 using System;
+using Plugins.Newsletters.Infrastructure.Layout;
+using Shared.Core.Infrastructure.Layout;
 using Shared.Core.Models;
 
 namespace Plugins.Newsletters
@@ -10,6 +12,11 @@ namespace Plugins.Newsletters
             viewModelType = null;
 
             return false;
+        }
+
+        public void RegisterCardStreamFactories(CardLayoutFactoryManager manager)
+        {
+            manager.CardStreamFactoryConverter.RegisterCreationType("NewsletterCardStream", typeof(NewsletterCardStreamFactory));
         }
     }
 }

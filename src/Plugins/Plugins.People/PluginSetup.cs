@@ -1,6 +1,8 @@
 using System;
 using System.Text.RegularExpressions;
+using Shared.Core.Infrastructure.Layout;
 using Shared.Core.Models;
+using Plugins.People.Infrastructure.Layout;
 using Plugins.People.ViewModels;
 
 namespace Plugins.People
@@ -22,5 +24,12 @@ namespace Plugins.People
         }
 
         #endregion
+
+        public void RegisterCardStreamFactories(CardLayoutFactoryManager manager)
+        {
+            manager.CardStreamFactoryConverter.RegisterCreationType("PeopleCardStream", typeof(PeopleCardStreamFactory));
+            manager.CardStreamFactoryConverter.RegisterCreationType("SearchPeopleCardStream", typeof(SearchPeopleCardStreamFactory));
+            manager.CardStreamFactoryConverter.RegisterCreationType("UrlPeopleCardStream", typeof(UrlPeopleCardStreamFactory));
+        }
     }
 }

@@ -1,5 +1,7 @@
 // Stand-in for the AndroidX Browser binding (AndroidX.Browser.CustomTabs): no browser offers a Custom Tabs service
-// here, so ConnectAndInitialize answers false; a custom tabs intent launches as a plain ACTION_VIEW intent.
+// here, so GetPackageName finds none and ConnectAndInitialize answers false; a custom tabs intent launches as a plain
+// ACTION_VIEW intent.
+using System.Collections.Generic;
 using Android.Content;
 
 namespace AndroidX.Browser.CustomTabs
@@ -7,6 +9,9 @@ namespace AndroidX.Browser.CustomTabs
     public static class CustomTabsClient
     {
         public static bool ConnectAndInitialize(Context context, string packageName) => false;
+
+        /// <summary>The package of the browser offering a Custom Tabs service (of those given, else any): none here.</summary>
+        public static string GetPackageName(Context context, IList<string> packages) => null;
     }
 
     public class CustomTabsIntent : Java.Lang.Object

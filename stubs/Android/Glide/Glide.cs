@@ -1,7 +1,10 @@
 // Stand-in for the Glide binding (Bumptech.*): images are not fetched or decoded; Glide records each image request
-// (the model, usually a URL, and its options) in Requests, and its bitmap pool makes fresh bitmaps.
+// (the model, usually a URL, and its options) in Requests. Glide starts at the first Get, applying the app's
+// AppGlideModule (the one concrete subclass loaded, as Glide's generated code finds it); its bitmap pool is the one the
+// module sets, else one that makes fresh bitmaps.
 using System;
 using System.Collections.Concurrent;
+using System.Linq;
 using Android.Content;
 using Android.Graphics;
 using Bumptech.Load;
@@ -21,23 +24,68 @@ namespace Bumptech
 
     public class Glide : Java.Lang.Object
     {
-        private static readonly Glide Instance = new Glide();
+        private static readonly object InstanceLock = new object();
+        private static Glide instance;
+
+        private Glide(IBitmapPool bitmapPool)
+        {
+            BitmapPool = bitmapPool;
+        }
 
         /// <summary>The image requests made (Preload), oldest first.</summary>
         public static ConcurrentQueue<RequestBuilder> Requests { get; } = new ConcurrentQueue<RequestBuilder>();
 
-        public IBitmapPool BitmapPool { get; } = new BitmapPoolAdapter();
+        public IBitmapPool BitmapPool { get; }
 
         public int MemoryClearedCount { get; private set; }
 
-        public static Glide Get(Context context) => Instance;
+        public static Glide Get(Context context)
+        {
+            lock (InstanceLock)
+            {
+                if (instance == null)
+                {
+                    var builder = new GlideBuilder();
+                    var moduleType = AppDomain.CurrentDomain.GetAssemblies()
+                        .SelectMany(LoadableTypes)
+                        .FirstOrDefault(type => type.IsSubclassOf(typeof(Module.AppGlideModule)) && !type.IsAbstract);
+                    ((Module.AppGlideModule)moduleType?.GetConstructor(Type.EmptyTypes)?.Invoke(null))?.ApplyOptions(context, builder);
+                    instance = new Glide(builder.BitmapPool ?? new BitmapPoolAdapter());
+                }
+
+                return instance;
+            }
+        }
 
         public static RequestManager With(Context context) => new RequestManager();
+
+        private static Type[] LoadableTypes(System.Reflection.Assembly assembly)
+        {
+            try
+            {
+                return assembly.GetTypes();
+            }
+            catch (System.Reflection.ReflectionTypeLoadException e)
+            {
+                return e.Types.Where(type => type != null).ToArray();
+            }
+        }
 
         public void ClearMemory()
         {
             BitmapPool.ClearMemory();
             MemoryClearedCount++;
+        }
+    }
+
+    public class GlideBuilder : Java.Lang.Object
+    {
+        internal IBitmapPool BitmapPool { get; private set; }
+
+        public GlideBuilder SetBitmapPool(IBitmapPool bitmapPool)
+        {
+            BitmapPool = bitmapPool;
+            return this;
         }
     }
 
@@ -80,6 +128,17 @@ namespace Bumptech
         }
 
         public override string ToString() => Model?.ToString();
+    }
+}
+
+namespace Bumptech.Module
+{
+    /// <summary>The app's Glide configuration; Glide calls ApplyOptions once, before it first starts.</summary>
+    public abstract class AppGlideModule : Java.Lang.Object
+    {
+        public virtual void ApplyOptions(Context context, GlideBuilder builder)
+        {
+        }
     }
 }
 
@@ -218,6 +277,8 @@ namespace Bumptech.Request
 
         public DecodeFormat DecodeFormat { get; private set; }
 
+        public Load.ITransformation[] Transformations { get; private set; } = Array.Empty<Load.ITransformation>();
+
         public static RequestOptions PriorityOf(Priority priority) => new RequestOptions { Priority = priority };
 
         public RequestOptions Override(int width, int height)
@@ -241,6 +302,12 @@ namespace Bumptech.Request
         public RequestOptions Format(DecodeFormat format)
         {
             DecodeFormat = format;
+            return this;
+        }
+
+        public RequestOptions Transform(params Load.ITransformation[] transformations)
+        {
+            Transformations = transformations;
             return this;
         }
     }

@@ -1,5 +1,5 @@
-// Stand-in for the Google.Android.Material binding: TabLayout keeps its tabs and the selected one; AppBarLayout and
-// MaterialCardView are plain view groups.
+// Stand-in for the Google.Android.Material binding: TabLayout keeps its tabs and the selected one (set up with a
+// ViewPager, a tab for each of its adapter's pages); AppBarLayout and MaterialCardView are plain view groups.
 using System.Collections.Generic;
 using Android.Content;
 using Android.Util;
@@ -34,6 +34,21 @@ namespace Google.Android.Material.Tabs
             if (SelectedTabPosition < 0)
             {
                 SelectedTabPosition = 0;
+            }
+        }
+
+        public void SetupWithViewPager(AndroidX.ViewPager.Widget.ViewPager viewPager)
+        {
+            tabs.Clear();
+            SelectedTabPosition = -1;
+            for (var position = 0; position < (viewPager?.Adapter?.Count ?? 0); position++)
+            {
+                AddTab(new Tab(this) { Text = viewPager.Adapter.GetPageTitleFormatted(position)?.ToString() });
+            }
+
+            if (tabs.Count > 0)
+            {
+                SelectedTabPosition = System.Math.Min(viewPager.CurrentItem, tabs.Count - 1);
             }
         }
 

@@ -379,6 +379,12 @@ namespace Android.Content
             return this;
         }
 
+        public Intent PutExtra(string name, Intent value)
+        {
+            extras.Put(name, value);
+            return this;
+        }
+
         public string GetStringExtra(string name) => extras.GetString(name);
 
         /// <summary>The activity that would handle the intent: its named component, or for an implicit intent the

@@ -133,6 +133,19 @@ namespace Android.Widget
         }
     }
 
+    public class Switch : Button
+    {
+        public Switch(Context context) : base(context)
+        {
+        }
+
+        public Switch(Context context, IAttributeSet attrs) : base(context, attrs)
+        {
+        }
+
+        public bool Checked { get; set; }
+    }
+
     public class EditText : TextView
     {
         public EditText(Context context) : base(context)
@@ -185,6 +198,8 @@ namespace Android.Widget
 
             public static ScaleType CenterCrop { get; } = new ScaleType("CENTER_CROP");
 
+            public static ScaleType CenterInside { get; } = new ScaleType("CENTER_INSIDE");
+
             public static ScaleType FitCenter { get; } = new ScaleType("FIT_CENTER");
 
             public override string ToString() => name;
@@ -211,6 +226,8 @@ namespace Android.Widget
         public ProgressBar(Context context, IAttributeSet attrs) : base(context, attrs)
         {
         }
+
+        public bool Indeterminate { get; set; }
 
         public int Max { get; set; } = 100;
 

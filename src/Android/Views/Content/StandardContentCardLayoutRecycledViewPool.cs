@@ -42,11 +42,11 @@ namespace Shared.Android.Views.Content
 
                 switch (info.LayoutType.Create())
                 {
-                    case StandardCardLayoutType.TwoColumn:
+                    case StandardCardLayoutType.MobileTwoColumns:
                         SetMobileTwoColumnPoolMaxSizes();
                         break;
-                    case StandardCardLayoutType.MultiColumn:
-                    case StandardCardLayoutType.FourColumn:
+                    case StandardCardLayoutType.TabletSixColumns:
+                    case StandardCardLayoutType.TabletFourColumns:
                         SetTabletMultiColumnPoolMaxSizes();
                         break;
                     default:

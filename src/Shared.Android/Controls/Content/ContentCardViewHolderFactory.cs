@@ -10,23 +10,23 @@ namespace Shared.Android.Views.Content
         {
             switch (viewType)
             {
-                case Resource.Layout.GridItemMultiContentCardLayout:
-                case Resource.Layout.GridItemImageContentCardLayout:
+                case Resource.Layout.standard_2x1_content_card_layout:
+                case Resource.Layout.standard_2x2_content_card_layout:
                     return new ContentCardViewHolder(cardView, true, true);
 
-                case Resource.Layout.GridItemFeaturedContentCardLayout:
+                case Resource.Layout.featured_2x2_content_card_layout:
                     return new FeaturedContentCardViewHolder(cardView, true, false);
 
-                case Resource.Layout.GridItemCollectionContentCardLayout:
+                case Resource.Layout.thumbnail_2x2_collection_card_layout:
                     return new CollectionCardViewHolder(cardView, true, false);
 
-                case Resource.Layout.GridItemMessagingCardLayout:
+                case Resource.Layout.message_2x1_card_layout:
                     return new MessageCardViewHolder(cardView);
 
-                case Resource.Layout.GridItemSponsoredContentCardLayout:
+                case Resource.Layout.sponsored_2x2_content_card_layout:
                     return new SponsoredContentCardViewHolder(cardView, true);
 
-                case Resource.Layout.GridItemTopicPromoCardLayout:
+                case Resource.Layout.topic_2x1_card_layout:
                     return new TopicPromoCardViewHolder(cardView, false);
 
                 default:

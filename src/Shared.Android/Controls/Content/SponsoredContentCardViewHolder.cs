@@ -4,7 +4,6 @@ using System.Threading;
 using Android.Views;
 using Android.Widget;
 using Shared.Android.Controls;
-using Shared.Android.Infrastructure.ExtensionMethods;
 using Shared.Core.Infrastructure.Layout;
 using Shared.Core.Infrastructure.Themes;
 using Shared.Core.Infrastructure;

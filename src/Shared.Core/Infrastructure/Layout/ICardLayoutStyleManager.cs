@@ -19,5 +19,7 @@ namespace Shared.Core.Infrastructure.Layout
         bool IsInitialized { get; }
 
         void Initialize();
+
+        ICardLayoutStyle CreateLayoutStyle();
     }
 }

@@ -4,9 +4,7 @@ using Android.Views;
 using Android.Widget;
 using Google.Android.Material.Tabs;
 using Plugins.Learning.ViewModels;
-using Shared.Android.Extensions;
 using Shared.Android.Views;
-using Shared.Android.Views.Extensions;
 using Shared.Core.Infrastructure;
 using Shared.Core.Infrastructure.Logging;
 using Shared.Core.Infrastructure.Navigation;
@@ -32,7 +30,7 @@ namespace Plugins.Learning.Views.Android
         {
             View view = base.OnCreateView(inflater, container, savedInstanceState);
 
-            tabLayout = view.FindViewById<TabLayout>(Resource.Id.hub_tab_layout);
+            tabLayout = view.FindViewById<TabLayout>(Resource.Id.hub_tablayout);
 
             return view;
         }

@@ -1,4 +1,6 @@
 using System;
+using Plugins.News.Infrastructure.Layout;
+using Shared.Core.Infrastructure.Layout;
 using Shared.Core.Models;
 
 namespace Plugins.News
@@ -9,6 +11,13 @@ namespace Plugins.News
         {
             viewModelType = null;
             return false;
+        }
+
+        public void RegisterCardStreamFactories(CardLayoutFactoryManager manager)
+        {
+            manager.CardStreamFactoryConverter.RegisterCreationType("NewsCardStream", typeof(NewsCardStreamFactory));
+            manager.CardStreamFactoryConverter.RegisterCreationType("SearchNewsCardStream", typeof(SearchNewsCardStreamFactory));
+            manager.CardStreamFactoryConverter.RegisterCreationType("FakeNewsCardStream", typeof(FakeNewsCardStreamFactory));
         }
     }
 }

@@ -8,7 +8,6 @@ using Android.Widget;
 using Plugins.Newsletters.ViewModels;
 
 using Shared.Android.Views;
-using Shared.Android.Extensions;
 using Google.Android.Material.Tabs;
 using Shared.Core.Infrastructure.Navigation;
 
@@ -24,7 +23,7 @@ namespace Plugins.Newsletters.Views.Android
         {
             var view = base.OnCreateView(inflater, container, savedInstanceState);
 
-            tabLayout = view.FindViewById<TabLayout>(Resource.Id.hub_fragment_xtabslayout);
+            tabLayout = view.FindViewById<TabLayout>(Resource.Id.hub_tablayout);
 
             // Disable Navigation UP button
             var marketsButton = view.FindViewById<ImageButton>(Resource.Id.hub_fragment_ibMarkets);

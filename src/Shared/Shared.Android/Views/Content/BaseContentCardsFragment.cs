@@ -17,7 +17,6 @@ using Shared.Android.Controls;
 using Shared.Android.Controls.RecylerView;
 using Shared.Android.Infrastructure.Extensions;
 using Shared.Android.Infrastructure.Utilities;
-using Shared.Android.MVVM.ViewModel;
 using Shared.Core.Infrastructure;
 using Shared.Core.Infrastructure.Extensions;
 using Shared.Core.Infrastructure.Layout;
@@ -276,7 +275,7 @@ namespace Shared.Android.Views.Content
 
                 UpdateAdapterForCurrentCardLayout();
 
-                Task.Run(() => ViewModel.TriggerRefreshForLayoutChangeAsync(animateChanges: false)).LogAndContinueOnFaulted();
+                Task.Run(() => ViewModel.TriggerRefreshForLayoutChangeAsync(forceRefresh: false)).LogAndContinueOnFaulted();
             }
             
             if (errorView == null)
@@ -312,7 +311,7 @@ namespace Shared.Android.Views.Content
         {
             if (ViewModel != null)
             {
-                await ViewModel.TriggerRefreshForLayoutChangeAsync(animateChanges: false);
+                await ViewModel.TriggerRefreshForLayoutChangeAsync(forceRefresh: false);
             }
             Activity.RunOnUiThreadIfNotDestroyed(() =>
             {
@@ -478,7 +477,7 @@ namespace Shared.Android.Views.Content
 
         private void UpdateAdapterForCurrentCardLayout()
         {
-            Logger.Instance.LogMessage(nameof(ContentCardsFragment), LoggingLevel.Information, $"{ViewModel?.Title}: Card Layout Changed: Update Current Layout");
+            Logger.Instance.LogMessage(nameof(BaseContentCardsFragment<TViewModel>), LoggingLevel.Information, $"{ViewModel?.Title}: Card Layout Changed: Update Current Layout");
             var (layoutStyleInfo, layout) = ViewModel.GetCurrentLayoutState();
             var args = new LayoutChangedEventArgs(LayoutChangedAction.Refresh, layout, layout);
             OnLayoutUpdated(new CardLayoutUpdatedEventArgs(args, layoutStyleInfo, layoutStyleInfo), true);
@@ -486,7 +485,7 @@ namespace Shared.Android.Views.Content
 
         private void OnLayoutUpdated(object sender, CardLayoutUpdatedEventArgs e)
         {
-            Logger.Instance.LogMessage(nameof(ContentCardsFragment), LoggingLevel.High, $"{ViewModel?.Title}: Card Layout Changed: {e?.Action.ToString()}");
+            Logger.Instance.LogMessage(nameof(BaseContentCardsFragment<TViewModel>), LoggingLevel.Information, $"{ViewModel?.Title}: Card Layout Changed: {e?.Action.ToString()}");
             Activity.RunOnUiThreadIfNotDestroyed(() => OnLayoutUpdated(e, false));
         }
 
@@ -495,18 +494,18 @@ namespace Shared.Android.Views.Content
             if (isInitialUpdate && receivedLayoutUpdate)
             {
                 // Skip initial card layout update as updates are now applied immediately if view is resumed
-                Logger.Instance.LogMessage(nameof(ContentCardsFragment), LoggingLevel.Information, "OnLayoutUpdated - Skipping initial card layout update");
+                Logger.Instance.LogMessage(nameof(BaseContentCardsFragment<TViewModel>), LoggingLevel.Information, "OnLayoutUpdated - Skipping initial card layout update");
                 return;
             }
 
             receivedLayoutUpdate = true;
 
-            Logger.Instance.LogMessage(nameof(ContentCardsFragment), LoggingLevel.Information, $"{nameof(OnLayoutUpdated)} - isInitialUpdate:{isInitialUpdate}");
+            Logger.Instance.LogMessage(nameof(BaseContentCardsFragment<TViewModel>), LoggingLevel.Information, $"{nameof(OnLayoutUpdated)} - isInitialUpdate:{isInitialUpdate}");
             try
             {
                 if (adapter == null || ViewModel == null || e == null)
                 {
-                    Logger.Instance.LogMessage(nameof(ContentCardsFragment), LoggingLevel.Information, "Adapter, ViewModel or e is null");
+                    Logger.Instance.LogMessage(nameof(BaseContentCardsFragment<TViewModel>), LoggingLevel.Information, "Adapter, ViewModel or e is null");
                     return;
                 }
 
@@ -540,7 +539,7 @@ namespace Shared.Android.Views.Content
                         }
                         else
                         {
-                            Logger.Instance.LogMessage(nameof(ContentCardsFragment), LoggingLevel.Error, $"Card replacement position could not be determined");
+                            Logger.Instance.LogMessage(nameof(BaseContentCardsFragment<TViewModel>), LoggingLevel.Error, $"Card replacement position could not be determined");
                         }
                     }
                 }
@@ -552,7 +551,7 @@ namespace Shared.Android.Views.Content
             }
             catch (Exception ex)
             {
-                Logger.Instance.LogMessage(nameof(ContentCardsFragment), LoggingLevel.Error, ex);
+                Logger.Instance.LogMessage(nameof(BaseContentCardsFragment<TViewModel>), LoggingLevel.Error, ex);
             }
         }
 
@@ -683,7 +682,7 @@ namespace Shared.Android.Views.Content
                     sponsorBannerImage.Tag = sponsorship.Sponsor.Url;
 
                     var settings = Locator.Instance.Resolve<IThemeSettings>();
-                    sponsorBannerImage.ImageUrl = settings.CurrentTheme == Theme.Light
+                    sponsorBannerImage.ImageUrl = settings.CurrentTheme == Themes.Light
                         ? sponsorship.Sponsor.LogoForLightTheme
                         : sponsorship.Sponsor.LogoForDarkTheme;
                 }

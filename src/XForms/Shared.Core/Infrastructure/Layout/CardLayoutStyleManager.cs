@@ -186,6 +186,19 @@ namespace Shared.Core.Infrastructure.Layout
             cardLayoutStyles.Add(cardLayoutStyle);
         }
 
+        /// <summary>
+        /// Makes sure the current card layout style exists, initializing the manager on first use, and returns it.
+        /// </summary>
+        public ICardLayoutStyle CreateLayoutStyle()
+        {
+            if (!IsInitialized)
+            {
+                Initialize();
+            }
+
+            return CurrentStyle;
+        }
+
         #endregion
 
         #region Private Interface

@@ -26,7 +26,7 @@ namespace Plugins.News.Views.Android
         {
             var view = base.OnCreateView(inflater, container, savedInstanceState);
 
-            tabLayout = view.FindViewById<TabLayout>(Resource.Id.tab_layout);
+            tabLayout = view.FindViewById<TabLayout>(Resource.Id.hub_tablayout);
 
             return view;
         }
@@ -102,7 +102,7 @@ namespace Plugins.News.Views.Android
         protected override void OnMoreActionsButtonClick(object sender, EventArgs e)
         {
             PopupMenu menu = new PopupMenu(new ContextThemeWrapper(Context, Resource.Style.Widget_Everyday_MoreActionsPopupMenu), moreActionsButton);
-            menu.Inflate(Resource.Layout.topic_toolbar_overflow_menu);
+            menu.Inflate(Resource.Menu.topic_toolbar_overflow_menu);
             menu.MenuItemClick += OnPopupMenuItemClick;
             menu.Show();
         }

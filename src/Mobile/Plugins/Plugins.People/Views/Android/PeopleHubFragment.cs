@@ -30,7 +30,7 @@ namespace Plugins.People.Views.Android
         {
             var view = base.OnCreateView(inflater, container, savedInstanceState);
             
-            tabLayout = view.FindViewById<TabLayout>(Resource.Id.tabLayout);
+            tabLayout = view.FindViewById<TabLayout>(Resource.Id.hub_tablayout);
 
             return view;
         }

@@ -15,13 +15,10 @@ using Orientation = Android.Widget.Orientation;
 using Android.Graphics;
 using Android.Content;
 using Android.Runtime;
-using Glide.Android.Bindings.Extensions.List;
-using LibraryGlide;
 using Android.Graphics.Drawables;
 using Android.Util;
 
 using App = Android.App.Application;
-using Shared.Core.Infrastructure.Imaging;
 
 namespace Shared.Android.Views.Content
 {
@@ -36,7 +33,7 @@ namespace Shared.Android.Views.Content
 		protected CancellationTokenSource cancellationToken;
 
 		public AsyncThumbnailCardViewHolder(View itemView, bool hasThumbnail, bool hasTopic)
-			: base(itemView, hasThumbnail, hasTopic)
+			: base(itemView, hasThumbnail, hasTopic, false)
 		{
 			progressBar = viewContainer.FindViewById<ProgressBar>(Resource.Id.progressLayout);
 			cardBody = viewContainer.FindViewById<ViewGroup>(Resource.Id.cardBody);
