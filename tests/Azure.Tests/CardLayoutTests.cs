@@ -2,10 +2,8 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
-using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Shared.Core.Infrastructure;
-using Shared.Core.Infrastructure.Json;
 using Shared.Core.Infrastructure.Layout;
 using Shared.Core.ViewModels.Content;
 using Xunit;
@@ -14,23 +12,21 @@ namespace Azure.Tests
 {
     public class CardLayoutTests
     {
-        // What CardLayoutFactoryManager.Initialize and the registrations do for the placeholder page;
-        // the manager itself needs the AppCenter stand-in (issue 5).
-        private static CardLayoutStyleFactory LoadPlaceholderStandardStyle()
-        {
-            var sections = new CustomCreationConverter<ISectionFactory>();
-            sections.RegisterCreationType("TwoColumnStandardSection", typeof(TwoColumnStandardSectionFactory));
-            sections.RegisterCreationType("MosaicSection", typeof(MosaicSectionFactory));
-            var streams = new CustomCreationConverter<ICardStreamFactory>();
-            streams.RegisterCreationType("PlaceholderCardStream", typeof(PlaceholderCardStreamFactory));
-            var behaviours = new CustomCreationConverter<IPlacementBehaviourFactory>();
-            behaviours.RegisterCreationType("StandardPlaceholderCardBehaviour", typeof(StandardPlaceholderCardBehaviourFactory));
-            behaviours.RegisterCreationType("StandardCardBehaviour", typeof(StandardCardBehaviourFactory));
-            var serializer = JsonSerializer.CreateDefault(new JsonSerializerSettings { Converters = { sections, streams, behaviours } });
+        private static Stream DefaultLayout() => typeof(CardLayout).Assembly.GetManifestResourceStream(App.AssetPaths.DefaultLayoutAssetPath);
 
-            using var reader = new StreamReader(typeof(CardLayout).Assembly.GetManifestResourceStream(App.AssetPaths.DefaultLayoutAssetPath));
-            return JObject.Parse(reader.ReadToEnd())["Pages"]["PlaceholderPage"]["LayoutStyles"]["StandardCardLayoutStyle"]
-                .ToObject<CardLayoutStyleFactory>(serializer);
+        // As the app joins them: the manager's converters, the shared registrations and each plugin's card streams,
+        // then DefaultLayout.json.
+        private static async Task<CardLayoutFactoryManager> LoadDefaultLayoutAsync()
+        {
+            var manager = new CardLayoutFactoryManager();
+            manager.Initialize();
+            CardLayoutFactoryRegistration.RegisterFactories(manager);
+            new Plugins.News.PluginSetup().RegisterCardStreamFactories(manager);
+            new Plugins.People.PluginSetup().RegisterCardStreamFactories(manager);
+            new Plugins.Learning.PluginSetup().RegisterCardStreamFactories(manager);
+            new Plugins.Newsletters.PluginSetup().RegisterCardStreamFactories(manager);
+            await manager.InitializeLayoutsAsync(DefaultLayout(), null);
+            return manager;
         }
 
         [Theory]
@@ -40,12 +36,17 @@ namespace Azure.Tests
         {
             Locator.Instance.Register<IPlaceholderCardStream>(() => new PlaceholderCardStream());
             var info = new CardLayoutStyleInfo("StandardCardLayoutStyle", layoutType, columns, 200);
-            var style = LoadPlaceholderStandardStyle();
+            var manager = await LoadDefaultLayoutAsync();
             var random = new Random(4);
 
+            // every page of the file loads, so every $type in it is registered
+            using var reader = new StreamReader(DefaultLayout());
+            var pages = ((JObject)JObject.Parse(reader.ReadToEnd())["Pages"]).Properties().Select(page => page.Name);
+            Assert.Equal(pages.OrderBy(name => name), manager.GetLoadedPageNames().OrderBy(name => name));
+
             // BaseContentCardsViewModel.UpdateScreenLayoutAsync, with the placeholder page
-            var streams = style.CreateCardStreams(random);
-            var cardLayout = style.CreateCardLayout(info, streams, random);
+            var streams = manager.BuildStreams("PlaceholderPage", info, random);
+            var cardLayout = manager.BuildCardLayout("PlaceholderPage", info, streams, random);
             streams.Reset(info);
             await streams.LoadCardsAsync();
             LayoutChangedEventArgs update = null;
