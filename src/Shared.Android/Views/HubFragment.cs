@@ -28,6 +28,12 @@ namespace Shared.Android.Views
         {
             base.InitializeView(rootView, savedInstanceState);
 
+            if (ViewModel == null)
+            {
+                // the app is being relaunched (BaseFragment.OnCreate)
+                return;
+            }
+
             viewPager = rootView.FindViewById<ViewPager>(Resource.Id.hub_viewpager);
             tabLayout = rootView.FindViewById<TabLayout>(Resource.Id.hub_tablayout);
 
@@ -46,9 +52,13 @@ namespace Shared.Android.Views
 
         public override void OnDestroyView()
         {
-            moreActionsButton.Click -= OnMoreActionsButtonClick;
-            viewPager.Adapter = null;
-            viewPagerAdapter.Dispose();
+            if (viewPagerAdapter != null)
+            {
+                moreActionsButton.Click -= OnMoreActionsButtonClick;
+                viewPager.Adapter = null;
+                viewPagerAdapter.Dispose();
+                viewPagerAdapter = null;
+            }
 
             base.OnDestroyView();
         }
