@@ -502,6 +502,27 @@ public partial class Resource
         // aapt resource value: 0x7F0C0003
         public const int Activity_WebContent = 2131492867;
 
+        // aapt resource value: 0x7F0C0004
+        public const int card_collection_2x2 = 2131492868;
+
+        // aapt resource value: 0x7F0C0005
+        public const int card_featured_2x2 = 2131492869;
+
+        // aapt resource value: 0x7F0C0006
+        public const int card_message_2x2 = 2131492870;
+
+        // aapt resource value: 0x7F0C0007
+        public const int card_regular_1x2 = 2131492871;
+
+        // aapt resource value: 0x7F0C0008
+        public const int card_regular_2x2 = 2131492872;
+
+        // aapt resource value: 0x7F0C0009
+        public const int card_sponsored_2x2 = 2131492873;
+
+        // aapt resource value: 0x7F0C000A
+        public const int card_topic_2x2 = 2131492874;
+
         // aapt resource value: 0x7F0C0023
         public const int cardview_service = 2131492899;
 
@@ -510,9 +531,6 @@ public partial class Resource
 
         // aapt resource value: 0x7F0C001D
         public const int error_view = 2131492893;
-
-        // aapt resource value: 0x7F0C000C
-        public const int featured_2x2_content_card_layout = 2131492876;
 
         // aapt resource value: 0x7F0C000D
         public const int fragment_content = 2131492877;
@@ -529,9 +547,6 @@ public partial class Resource
         // aapt resource value: 0x7F0C000E
         public const int fragment_topic_cards = 2131492878;
 
-        // aapt resource value: 0x7F0C0016
-        public const int message_2x1_card_layout = 2131492886;
-
         // aapt resource value: 0x7F0C0017
         public const int news_activity = 2131492887;
 
@@ -540,21 +555,6 @@ public partial class Resource
 
         // aapt resource value: 0x7F0C0020
         public const int settings_section_header = 2131492896;
-
-        // aapt resource value: 0x7F0C0024
-        public const int sponsored_2x2_content_card_layout = 2131492900;
-
-        // aapt resource value: 0x7F0C0018
-        public const int standard_2x1_content_card_layout = 2131492888;
-
-        // aapt resource value: 0x7F0C0019
-        public const int standard_2x2_content_card_layout = 2131492889;
-
-        // aapt resource value: 0x7F0C001A
-        public const int thumbnail_2x2_collection_card_layout = 2131492890;
-
-        // aapt resource value: 0x7F0C001B
-        public const int topic_2x1_card_layout = 2131492891;
 
         private Layout()
         {

@@ -60,22 +60,22 @@ namespace Shared.Android.Views.Content
 
         private void SetMobileTwoColumnPoolMaxSizes()
         {
-            pool.SetMaxRecycledViews(Resource.Layout.standard_2x1_content_card_layout, TwoColumnMax2x1StandardContentCards);
-            pool.SetMaxRecycledViews(Resource.Layout.standard_2x2_content_card_layout, TwoColumnMax2x2StandardContentCards);
-            pool.SetMaxRecycledViews(Resource.Layout.featured_2x2_content_card_layout, TwoColumnMax2x2FeaturedContentCards);
-            pool.SetMaxRecycledViews(Resource.Layout.thumbnail_2x2_collection_card_layout, TwoColumnMax2x2CollectionCards);
-            pool.SetMaxRecycledViews(Resource.Layout.message_2x1_card_layout, TwoColumnMax2x1MessgeCards);
-            pool.SetMaxRecycledViews(Resource.Layout.topic_2x1_card_layout, TwoColumnMaxTopicCards);
+            pool.SetMaxRecycledViews(Resource.Layout.card_regular_1x2, TwoColumnMax2x1StandardContentCards);
+            pool.SetMaxRecycledViews(Resource.Layout.card_regular_2x2, TwoColumnMax2x2StandardContentCards);
+            pool.SetMaxRecycledViews(Resource.Layout.card_featured_2x2, TwoColumnMax2x2FeaturedContentCards);
+            pool.SetMaxRecycledViews(Resource.Layout.card_collection_2x2, TwoColumnMax2x2CollectionCards);
+            pool.SetMaxRecycledViews(Resource.Layout.card_message_2x2, TwoColumnMax2x1MessgeCards);
+            pool.SetMaxRecycledViews(Resource.Layout.card_topic_2x2, TwoColumnMaxTopicCards);
         }
 
         private void SetTabletMultiColumnPoolMaxSizes()
         {
-            pool.SetMaxRecycledViews(Resource.Layout.standard_2x1_content_card_layout, MultiColumnMax2x1StandardContentCards);
-            pool.SetMaxRecycledViews(Resource.Layout.standard_2x2_content_card_layout, MultiColumnMax2x2StandardContentCards);
-            pool.SetMaxRecycledViews(Resource.Layout.featured_2x2_content_card_layout, MultiColumnMax2x2FeaturedContentCards);
-            pool.SetMaxRecycledViews(Resource.Layout.thumbnail_2x2_collection_card_layout, MultiColumnMax2x2CollectionCards);
-            pool.SetMaxRecycledViews(Resource.Layout.message_2x1_card_layout, MultiColumnMax2x1MessgeCards);
-            pool.SetMaxRecycledViews(Resource.Layout.topic_2x1_card_layout, MultiColumnMaxTopicCards);
+            pool.SetMaxRecycledViews(Resource.Layout.card_regular_1x2, MultiColumnMax2x1StandardContentCards);
+            pool.SetMaxRecycledViews(Resource.Layout.card_regular_2x2, MultiColumnMax2x2StandardContentCards);
+            pool.SetMaxRecycledViews(Resource.Layout.card_featured_2x2, MultiColumnMax2x2FeaturedContentCards);
+            pool.SetMaxRecycledViews(Resource.Layout.card_collection_2x2, MultiColumnMax2x2CollectionCards);
+            pool.SetMaxRecycledViews(Resource.Layout.card_message_2x2, MultiColumnMax2x1MessgeCards);
+            pool.SetMaxRecycledViews(Resource.Layout.card_topic_2x2, MultiColumnMaxTopicCards);
         }
     }
 }

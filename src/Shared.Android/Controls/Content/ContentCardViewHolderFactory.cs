@@ -10,23 +10,23 @@ namespace Shared.Android.Views.Content
         {
             switch (viewType)
             {
-                case Resource.Layout.standard_2x1_content_card_layout:
-                case Resource.Layout.standard_2x2_content_card_layout:
+                case Resource.Layout.card_regular_1x2:
+                case Resource.Layout.card_regular_2x2:
                     return new ContentCardViewHolder(cardView, true, true);
 
-                case Resource.Layout.featured_2x2_content_card_layout:
+                case Resource.Layout.card_featured_2x2:
                     return new FeaturedContentCardViewHolder(cardView, true, false);
 
-                case Resource.Layout.thumbnail_2x2_collection_card_layout:
+                case Resource.Layout.card_collection_2x2:
                     return new CollectionCardViewHolder(cardView, true, false);
 
-                case Resource.Layout.message_2x1_card_layout:
+                case Resource.Layout.card_message_2x2:
                     return new MessageCardViewHolder(cardView);
 
-                case Resource.Layout.sponsored_2x2_content_card_layout:
+                case Resource.Layout.card_sponsored_2x2:
                     return new SponsoredContentCardViewHolder(cardView, true);
 
-                case Resource.Layout.topic_2x1_card_layout:
+                case Resource.Layout.card_topic_2x2:
                     return new TopicPromoCardViewHolder(cardView, false);
 
                 default:

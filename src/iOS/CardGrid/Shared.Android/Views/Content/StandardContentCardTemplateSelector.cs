@@ -18,20 +18,20 @@ namespace Shared.Android.Views.Content
 			{
 				case ContentCardType.RegularContent:
 					if (forItemObject.ColumnSpan == 2 && forItemObject.RowSpan == 1)
-						return Resource.Layout.standard_2x1_content_card_layout;
+						return Resource.Layout.card_regular_1x2;
 					if (forItemObject.ColumnSpan == 2 && forItemObject.RowSpan == 2)
-						return Resource.Layout.standard_2x2_content_card_layout;
-					return Resource.Layout.standard_2x1_content_card_layout;
+						return Resource.Layout.card_regular_2x2;
+					return Resource.Layout.card_regular_1x2;
 				case ContentCardType.SponsoredContent:
-					return Resource.Layout.sponsored_2x2_content_card_layout;
+					return Resource.Layout.card_sponsored_2x2;
 				case ContentCardType.FeaturedContent:
-					return Resource.Layout.featured_2x2_content_card_layout;
+					return Resource.Layout.card_featured_2x2;
 				case ContentCardType.Collection:
-					return Resource.Layout.thumbnail_2x2_collection_card_layout;
+					return Resource.Layout.card_collection_2x2;
 				case ContentCardType.Topic:
-					return Resource.Layout.topic_2x1_card_layout;
+					return Resource.Layout.card_topic_2x2;
 				case ContentCardType.Message:
-					return Resource.Layout.message_2x1_card_layout;
+					return Resource.Layout.card_message_2x2;
 				default:
 					throw new NotSupportedException("Card Type Not Supported");
 			}
