@@ -10,23 +10,23 @@ namespace Shared.Android.Views.Content
         {
             switch (viewType)
             {
-                case Resource.Layout.GridItemMultiContentCardLayout:
-                case Resource.Layout.GridItemImageContentCardLayout:
+                case Resource.Layout.card_regular_1x2:
+                case Resource.Layout.card_regular_2x2:
                     return new ContentCardViewHolder(cardView, true, true);
 
-                case Resource.Layout.GridItemFeaturedContentCardLayout:
+                case Resource.Layout.card_featured_2x2:
                     return new FeaturedContentCardViewHolder(cardView, true, false);
 
-                case Resource.Layout.GridItemCollectionContentCardLayout:
+                case Resource.Layout.card_collection_2x2:
                     return new CollectionCardViewHolder(cardView, true, false);
 
-                case Resource.Layout.GridItemMessagingCardLayout:
+                case Resource.Layout.card_message_2x2:
                     return new MessageCardViewHolder(cardView);
 
-                case Resource.Layout.GridItemSponsoredContentCardLayout:
+                case Resource.Layout.card_sponsored_2x2:
                     return new SponsoredContentCardViewHolder(cardView, true);
 
-                case Resource.Layout.GridItemTopicPromoCardLayout:
+                case Resource.Layout.card_topic_2x2:
                     return new TopicPromoCardViewHolder(cardView, false);
 
                 default:

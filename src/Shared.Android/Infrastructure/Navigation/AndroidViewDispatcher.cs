@@ -10,7 +10,6 @@ using Shared.Core.Infrastructure.Navigation;
 using Shared.Core.Infrastructure.DataStore;
 using Android.App;
 using Android.Views;
-using Shared.Core.Design;
 
 namespace Shared.Android.Infrastructure.Navigation
 {
