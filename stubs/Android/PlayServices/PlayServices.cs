@@ -1,5 +1,6 @@
-// Stand-in for the Google Play Services bindings (Android.Gms.Common, Android.Gms.Gcm): the phone reports Play
-// Services available (settable); GcmNetworkManager does not run tasks, it records the tasks scheduled, by tag.
+// Stand-in for the Google Play Services bindings (Android.Gms.Common, Android.Gms.Gcm): Play Services cannot be had
+// here, so the phone reports them missing (settable); GcmNetworkManager does not run tasks, it records the tasks
+// scheduled, by tag.
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
@@ -11,6 +12,8 @@ namespace Android.Gms.Common
     public static class ConnectionResult
     {
         public const int Success = 0;
+
+        public const int ServiceMissing = 1;
     }
 
     public class GoogleApiAvailability : Java.Lang.Object
@@ -18,7 +21,7 @@ namespace Android.Gms.Common
         public static GoogleApiAvailability Instance { get; } = new GoogleApiAvailability();
 
         /// <summary>What IsGooglePlayServicesAvailable answers (a ConnectionResult).</summary>
-        public int Availability { get; set; } = ConnectionResult.Success;
+        public int Availability { get; set; } = ConnectionResult.ServiceMissing;
 
         public int IsGooglePlayServicesAvailable(Context context) => Availability;
     }

@@ -52,9 +52,9 @@ namespace Shared.Android.Infrastructure.Utilities
             // This is the task method
             try
             {
-                AppCenterSetup.RegisterAsync(AppInfo).LogAndContinueOnFaulted();
-
                 AsyncHelpers.RunSync(() => MainBackgroundUpdaterHelper.Run(Application));
+
+                AppCenterSetup.RegisterAsync(AppInfo).LogAndContinueOnFaulted();
 
                 return GcmNetworkManager.ResultSuccess;
             }
@@ -78,9 +78,10 @@ namespace Shared.Android.Infrastructure.Utilities
             {
                 // Set up Android project correctly in order to find resources
                 var setup = AndroidSetup.GetInstance(ApplicationContext);
-                if (setup.State == AndroidSetup.SetupStates.None)
+                if (setup.State == AndroidSetup.SetupStates.NotInitialized)
                 {
                     setup.InitializeLocator();
+                    setup.InitializeAppInfo();
                     setup.InitializeLoggerAndAppCenter();
                     AsyncHelpers.RunSync(() => setup.InitializeSignInStartAsync());
                 }

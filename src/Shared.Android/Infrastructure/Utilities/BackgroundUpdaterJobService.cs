@@ -20,9 +20,9 @@ namespace Shared.Android.Infrastructure.Utilities
         {
             try
             {
-                AppCenterSetup.RegisterAsync(AppInfo).LogAndContinueOnFaulted();
-
                 AsyncHelpers.RunSync(() => MainBackgroundUpdaterHelper.Run(Application));
+
+                AppCenterSetup.RegisterAsync(AppInfo).LogAndContinueOnFaulted();
 
                 return true;
             }

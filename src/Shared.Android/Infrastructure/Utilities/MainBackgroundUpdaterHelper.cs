@@ -10,16 +10,15 @@ namespace Shared.Android.Infrastructure.Utilities
         public static async Task Run(Application application)
         {
             var setup = AndroidSetup.GetInstance(application);
+            var initialState = setup.State;
 
-            //Start tracking
-            Locator.Instance.Resolve<IAnalyticsManager>().TrackBackgroundUpdater(setup.State.ToString());
-
-            if (setup.State == AndroidSetup.SetupStates.None)
+            if (setup.State == AndroidSetup.SetupStates.NotInitialized)
             {
                 //It is possible that the SyncAdapter or Service runs while the application is shutting down.
                 //This is okay since the context is need by the data manager.
                 //Thus we call the setup that initializes the most critical part.
                 setup.InitializeLocator();
+                setup.InitializeAppInfo();
                 setup.InitializeLoggerAndAppCenter();
                 setup.InitializeCardLayoutFactoryManager();
                 await setup.InitializeSignInStartAsync().ConfigureAwait(false);
@@ -40,6 +39,9 @@ namespace Shared.Android.Infrastructure.Utilities
                 //And it is time decoupled from the data updating.
                 await setup.PreloadViewModelsAsync().ConfigureAwait(false);
             }
+
+            //Start tracking
+            Locator.Instance.Resolve<IAnalyticsManager>().TrackBackgroundUpdater(initialState.ToString());
         }        
     }
 }
