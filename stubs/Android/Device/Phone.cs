@@ -23,31 +23,31 @@ using Google.Android.Material.Tabs;
 
 namespace Android.Device
 {
-    /// <summary>A screen's size in dp and its density.</summary>
+    /// <summary>A screen's size in pixels and its density.</summary>
     public sealed class ScreenSize
     {
-        public ScreenSize(int widthDp, int heightDp, int densityDpi)
+        public ScreenSize(int widthPixels, int heightPixels, int densityDpi)
         {
-            WidthDp = widthDp;
-            HeightDp = heightDp;
+            WidthPixels = widthPixels;
+            HeightPixels = heightPixels;
             DensityDpi = densityDpi;
         }
 
-        /// <summary>A 1080 x 1920 px phone at 420 dpi.</summary>
-        public static ScreenSize Phone { get; } = new ScreenSize(411, 731, 420);
+        /// <summary>A 1080 x 1920 px phone at 420 dpi: 411 x 731 dp.</summary>
+        public static ScreenSize Phone { get; } = new ScreenSize(1080, 1920, 420);
 
-        /// <summary>A 2560 x 1600 px tablet, landscape, at 320 dpi.</summary>
-        public static ScreenSize Tablet { get; } = new ScreenSize(1280, 800, 320);
+        /// <summary>A 2560 x 1600 px tablet, landscape, at 320 dpi: 1280 x 800 dp.</summary>
+        public static ScreenSize Tablet { get; } = new ScreenSize(2560, 1600, 320);
 
-        public int WidthDp { get; }
+        public int WidthPixels { get; }
 
-        public int HeightDp { get; }
+        public int HeightPixels { get; }
 
         public int DensityDpi { get; }
 
-        public int WidthPixels => (int)Math.Round(WidthDp * DensityDpi / 160.0);
+        public int WidthDp => WidthPixels * 160 / DensityDpi;
 
-        public int HeightPixels => (int)Math.Round(HeightDp * DensityDpi / 160.0);
+        public int HeightDp => HeightPixels * 160 / DensityDpi;
     }
 
     public sealed class Phone : IDisposable
@@ -246,11 +246,17 @@ namespace Android.Device
                 {
                     var child = group.GetChildAt(index);
                     var lp = child.LayoutParameters;
-                    worked |= Layout(child, lp != null && lp.Width >= 0 ? lp.Width : parent.Width, lp != null && lp.Height >= 0 ? lp.Height : parent.Height);
+                    worked |= Layout(child, Size(lp?.Width, parent.Width), Size(lp?.Height, parent.Height));
                 }
             }
 
             return worked;
+        }
+
+        /// <summary>A child's size: its own, else (match or wrap its content, 0dp weighted or matching constraints) its parent's.</summary>
+        private static int Size(int? own, int parent)
+        {
+            return own == null || own <= 0 ? parent : own.Value;
         }
 
         private string Do(string verb, string argument)
@@ -389,7 +395,7 @@ namespace Android.Device
             }
 
             var tab = Shown().OfType<TabLayout>().SelectMany(tabs => Enumerable.Range(0, tabs.TabCount).Select(tabs.GetTabAt))
-                .FirstOrDefault(t => string.Equals(t.Text, target, StringComparison.OrdinalIgnoreCase));
+                .FirstOrDefault(t => string.Equals(ScreenText.TabLabel(t), target, StringComparison.OrdinalIgnoreCase));
             var view = Find(target).FirstOrDefault();
             if (tab != null && (view == null || (view as TextView)?.Text != target))
             {

@@ -102,12 +102,15 @@ namespace Android.Device
             return string.Join(", ", shown);
         }
 
-        private void Views(View view, StringBuilder text)
+        /// <summary>Prints the shown views; a text inside a view that takes taps is marked (tap).</summary>
+        private void Views(View view, StringBuilder text, bool inTappable = false)
         {
             if (view.Visibility != ViewStates.Visible)
             {
                 return;
             }
+
+            var tappable = inTappable || view.HasClickHandler;
 
             var name = resources.NameOf(view.Id);
             var label = name != null ? "#" + name : view.GetType().Name;
@@ -130,7 +133,7 @@ namespace Android.Device
                     return;
                 case TabLayout tabs:
                     text.AppendLine("  " + label + " tabs: " + string.Join(" | ", Enumerable.Range(0, tabs.TabCount)
-                        .Select(tabs.GetTabAt).Select(tab => (tab.IsSelected ? "*" : string.Empty) + tab.Text)));
+                        .Select(tabs.GetTabAt).Select(tab => (tab.IsSelected ? "*" : string.Empty) + TabLabel(tab))));
                     break;
                 case WebView web:
                     text.AppendLine("  " + label + " web page: " + (web.Url ?? "(none)"));
@@ -139,7 +142,7 @@ namespace Android.Device
                     text.AppendLine("  " + label + " field: \"" + field.Text + "\"");
                     break;
                 case TextView textView when textView.Text.Length > 0:
-                    text.AppendLine("  " + label + " \"" + textView.Text.Replace("\n", " ") + "\"" + (view.HasClickHandler ? " (tap)" : string.Empty));
+                    text.AppendLine("  " + label + " \"" + textView.Text.Replace("\n", " ") + "\"" + (tappable ? " (tap)" : string.Empty));
                     break;
                 case ProgressBar _:
                     text.AppendLine("  " + label + " (busy)");
@@ -148,7 +151,9 @@ namespace Android.Device
                     text.AppendLine("  " + label + " (refreshing)");
                     break;
                 default:
-                    if (view.HasClickHandler)
+                    var inside = new List<string>();
+                    Texts(view, inside);
+                    if (view.HasClickHandler && !inTappable && inside.Count == 0)
                     {
                         text.AppendLine("  " + label + " (tap)");
                     }
@@ -160,10 +165,13 @@ namespace Android.Device
             {
                 for (var index = 0; index < group.ChildCount; index++)
                 {
-                    Views(group.GetChildAt(index), text);
+                    Views(group.GetChildAt(index), text, tappable);
                 }
             }
         }
+
+        /// <summary>A tab's title, or "tab N" for an untitled one.</summary>
+        public static string TabLabel(TabLayout.Tab tab) => string.IsNullOrEmpty(tab.Text) ? "tab " + (tab.Position + 1) : tab.Text;
 
         private static void Texts(View view, List<string> texts)
         {
