@@ -34,8 +34,12 @@ namespace AndroidX.Fragment.App
         /// <summary>The activity hosting the fragment; set when it is added.</summary>
         public FragmentActivity Activity => ParentFragmentManager?.Activity;
 
-        /// <summary>The context given to OnAttach.</summary>
-        public Context Context { get; private set; }
+        /// <summary>The host activity once the fragment is attached, as Android's getContext (whatever context an
+        /// override hands on to base.OnAttach).</summary>
+        public Context Context => IsAttached ? Activity : null;
+
+        /// <summary>Set by the device from OnAttach until OnDestroy.</summary>
+        internal bool IsAttached { get; set; }
 
         public View View { get; internal set; }
 
@@ -57,7 +61,9 @@ namespace AndroidX.Fragment.App
             (Context ?? throw new InvalidOperationException("Fragment " + this + " not attached to a context.")).StartActivity(intent);
         }
 
-        public virtual void OnAttach(Context context) => Context = context;
+        public virtual void OnAttach(Context context)
+        {
+        }
 
         public virtual void OnCreate(Bundle savedInstanceState)
         {

@@ -149,6 +149,7 @@ namespace Android.Device
                 switch (state)
                 {
                     case Created:
+                        fragment.IsAttached = true;
                         fragment.OnAttach(fragment.Activity);
                         fragment.OnCreate(null);
                         break;
@@ -195,6 +196,7 @@ namespace Android.Device
                         break;
                     case Created:
                         fragment.OnDestroy();
+                        fragment.IsAttached = false;
                         break;
                 }
 

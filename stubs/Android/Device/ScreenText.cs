@@ -138,14 +138,17 @@ namespace Android.Device
                 case WebView web:
                     text.AppendLine("  " + label + " web page: " + (web.Url ?? "(none)"));
                     return;
+                case Switch toggle:
+                    text.AppendLine("  " + label + (toggle.Checked ? " [on]" : " [off]"));
+                    break;
                 case EditText field:
                     text.AppendLine("  " + label + " field: \"" + field.Text + "\"");
                     break;
                 case TextView textView when textView.Text.Length > 0:
                     text.AppendLine("  " + label + " \"" + textView.Text.Replace("\n", " ") + "\"" + (tappable ? " (tap)" : string.Empty));
                     break;
-                case ProgressBar _:
-                    text.AppendLine("  " + label + " (busy)");
+                case ProgressBar progress:
+                    text.AppendLine("  " + label + (progress.Indeterminate ? " (busy)" : " (progress " + progress.Progress + " of " + progress.Max + ")"));
                     break;
                 case SwipeRefreshLayout swipe when swipe.Refreshing:
                     text.AppendLine("  " + label + " (refreshing)");
@@ -180,7 +183,11 @@ namespace Android.Device
                 return;
             }
 
-            if (view is TextView textView && textView.Text.Length > 0)
+            if (view is Switch toggle)
+            {
+                texts.Add(toggle.Checked ? "[on]" : "[off]");
+            }
+            else if (view is TextView textView && textView.Text.Length > 0)
             {
                 texts.Add(textView.Text.Replace("\n", " "));
             }
@@ -305,7 +312,7 @@ namespace Android.Device
                 return "chooser \"" + intent.GetStringExtra("android.intent.extra.TITLE") + "\" for " + Describe(target);
             }
 
-            var text = intent.GetStringExtra(Intent.ExtraText);
+            var text = intent.GetStringExtra(Intent.ExtraText)?.Trim().Replace("\n", " ");
             return intent.Action + (intent.Data != null ? " " + intent.Data : string.Empty) + (text != null ? " text \"" + text + "\"" : string.Empty);
         }
 
