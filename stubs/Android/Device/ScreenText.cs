@@ -11,6 +11,7 @@ using Android.App;
 using Android.App.Job;
 using Android.Content;
 using Android.Gms.Gcm;
+using Android.Util;
 using Android.Views;
 using Android.Webkit;
 using Android.Widget;
@@ -24,6 +25,7 @@ namespace Android.Device
     internal sealed class ScreenText
     {
         private const int ShownImages = 3;
+        private const int ShownLogErrors = 3;
 
         private readonly ResourceFiles resources;
         private readonly Activities activities;
@@ -37,6 +39,7 @@ namespace Android.Device
         private int toastsSeen;
         private int crashesSeen;
         private int errorsSeen;
+        private long logCountSeen;
 
         public ScreenText(ResourceFiles resources, Activities activities, MainThread mainThread)
         {
@@ -258,6 +261,15 @@ namespace Android.Device
             var crashes = mainThread.Crashes.ToList();
             Add(lines, "crash", crashes.Skip(crashesSeen).Select(Describe));
             crashesSeen = crashes.Count;
+            var logged = Log.Lines.ToList();
+            var logErrors = logged.Skip(Math.Max(0, logged.Count - (int)(Log.Count - logCountSeen))).Where(line => line.StartsWith("E/") || line.StartsWith("A/")).ToList();
+            logCountSeen = Log.Count;
+            lines.AddRange(logErrors.Take(ShownLogErrors).Select(line => "error logged: " + line.Split('\n')[0].Trim()));
+            if (logErrors.Count > ShownLogErrors)
+            {
+                lines.Add("errors logged: " + (logErrors.Count - ShownLogErrors) + " more");
+            }
+
             var errors = Microsoft.AppCenter.Crashes.Crashes.Errors.ToList();
             Add(lines, "error reported", errors.Skip(errorsSeen).Select(Describe));
             errorsSeen = errors.Count;

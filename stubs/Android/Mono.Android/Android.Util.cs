@@ -72,9 +72,15 @@ namespace Android.Util
 
         public static int Wtf(string tag, string msg) => Write("A", tag, msg);
 
+        private static long count;
+
+        /// <summary>How many lines were ever logged (Lines keeps the last ones).</summary>
+        public static long Count => System.Threading.Interlocked.Read(ref count);
+
         private static int Write(string priority, string tag, string msg)
         {
             Lines.Enqueue(priority + "/" + tag + ": " + msg);
+            System.Threading.Interlocked.Increment(ref count);
             while (Lines.Count > Kept && Lines.TryDequeue(out _))
             {
             }
