@@ -21,6 +21,7 @@ namespace Plugins.News.ViewModels
                                   : base(strings, featureService, cardLayoutStyleManager, cardLayoutFactoryManager)
         {
             SponsorshipsManager = sponsorshipsManager;
+            PageName = NewsPageName;
         }
 
         public ISponsorshipsManager SponsorshipsManager { get; }
