@@ -283,6 +283,10 @@ namespace Shared.Android
         {
             var registry = new NavigationUrlDispatcherRegistry();
             registry.RegisterDispatcher("settings", new SettingsDispatcher());
+            foreach (var service in Locator.Instance.Resolve<IServicesManager>().GetOrderedServices())
+            {
+                registry.RegisterDispatcher(service.Id, new ViewModelDispatcher(service.ViewModelType));
+            }
             return registry;
         }
     }

@@ -2,11 +2,13 @@ using System;
 using System.Linq;
 using Android.App;
 using Android.Content;
+using Android.Content.PM;
 using Android.Content.Res;
 using Android.OS;
 using AndroidX.ConstraintLayout.Widget;
 using Shared.Android.Controls;
 using Shared.Android.Infrastructure.Extensions;
+using Shared.Android.Infrastructure.Helpers;
 using Shared.Android.Infrastructure.Navigation;
 using Shared.Core.Infrastructure;
 using Shared.Core.Infrastructure.Constants;
@@ -20,7 +22,7 @@ namespace Shared.Android.Views
     /// <summary>
     /// The main shell: the bottom tabs of the chrome view model, each showing its hub fragment in the content frame.
     /// </summary>
-    [Activity(Label = "@string/app_name", MainLauncher = true)]
+    [Activity(Label = "@string/app_name", MainLauncher = true, LaunchMode = LaunchMode.SingleTop)]
     [IntentFilter(new[] { Intent.ActionView }, Categories = new[] { Intent.CategoryDefault, Intent.CategoryBrowsable }, DataSchemes = new[] { "launch", "chrome" })]
     public class ChromeActivity : BaseActivity<ChromeViewModel>, ICanChangeContent, INavigationHandler
     {
@@ -62,6 +64,17 @@ namespace Shared.Android.Views
         protected override void BindActivityOnce(Bundle savedInstanceState)
         {
             bottomTabs.SelectTabItem(ViewModel.TabItems[Math.Max(ViewModel.SelectedTabIndex, 0)]);
+        }
+
+        protected override void OnNewIntent(Intent intent)
+        {
+            base.OnNewIntent(intent);
+
+            // A link opened while the app runs
+            if (intent.Action == Intent.ActionView)
+            {
+                LaunchUriHelper.ProcessDeepLink(LaunchUri);
+            }
         }
 
         public BaseFragment ChangeContent(Type fragmentType)
