@@ -34,7 +34,7 @@ namespace Shared.Core.Infrastructure.Sponsorships
 
         private async Task InitializeSponsorshipsAsync()
         {
-            if (todaySponsorships != null)
+            if (todaySponsorships?.Count > 0)
             {
                 return;
             }
