@@ -253,10 +253,12 @@ namespace Shared.Android
         }
 
         /// <summary>
-        /// Loads the topics and the shell's view model, so the first screen has its data.
+        /// Loads the topics (a new query through the caches, so a background run refreshes them) and the shell's view
+        /// model, so the first screen has its data.
         /// </summary>
         public async Task PreloadViewModelsAsync()
         {
+            await WelcomePrefetch.GetForWelcomeScreen(Locator.Instance.Resolve<IConfigurationManager>(), Locator.Instance.Resolve<IQueryExecutor<TopicsQuery, Core.Models.Topics>>())().ConfigureAwait(false);
             await Locator.Instance.Resolve<ITopicsManager>().GetOrderedTopicsAsync().ConfigureAwait(false);
             Locator.Instance.Resolve<Core.ViewModels.ChromeViewModel>();
         }
