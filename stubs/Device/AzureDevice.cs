@@ -14,9 +14,11 @@ namespace Device
     {
         private readonly AppProcess process = new AppProcess();
         private readonly dynamic phone;
+        private readonly string locale;
 
-        public AzureDevice(string apiAddress, string dataFolder, string screen = "phone")
+        public AzureDevice(string apiAddress, string dataFolder, string screen = "phone", string locale = null)
         {
+            this.locale = locale;
             ApiAddress = apiAddress.EndsWith("/", StringComparison.Ordinal) ? apiAddress : apiAddress + "/";
             DataFolder = Path.GetFullPath(dataFolder);
             var size = process.Stub("Android.Device.ScreenSize").GetProperty(screen == "tablet" ? "Tablet" : screen == "phone" ? "Phone"
@@ -64,6 +66,14 @@ namespace Device
             Environment.SetEnvironmentVariable("XDG_DOCUMENTS_DIR", DataFolder);
             process.Stub("Xamarin.Essentials.Preferences").GetMethod("Set", new[] { typeof(string), typeof(string), typeof(string) })
                 .Invoke(null, new object[] { PrebuiltDictionaryConfigurationManager.ConfigurationOverridesKey, ConfigurationOverrides(ApiAddress), null });
+            if (locale != null)
+            {
+                // The phone's language and region (e.g. ja-JP); without it, the machine's culture
+                var parts = locale.Split('-');
+                var javaLocale = process.Stub("Java.Util.Locale");
+                javaLocale.GetProperty("Default").SetValue(null, Activator.CreateInstance(javaLocale, parts[0], parts.Length > 1 ? parts[^1] : string.Empty));
+            }
+
             return phone.Start();
         }
 

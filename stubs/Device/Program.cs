@@ -1,6 +1,6 @@
 // Stand-in for the phone the app runs on, from the command line: starts the app, then reads commands from standard
 // input, one a line, and prints the screen after each; it stops at "quit" or at the end of the input.
-// Command line: Device [--api http://127.0.0.1:5080/] [--data DIR] [--screen phone|tablet]
+// Command line: Device [--api http://127.0.0.1:5080/] [--data DIR] [--screen phone|tablet] [--locale ja-JP]
 using System;
 
 namespace Device
@@ -12,6 +12,7 @@ namespace Device
             var api = "http://127.0.0.1:5080/";
             var data = "device-data";
             var screen = "phone";
+            string locale = null;
             for (var index = 0; index < args.Length; index++)
             {
                 var value = index + 1 < args.Length ? args[index + 1] : null;
@@ -26,15 +27,18 @@ namespace Device
                     case "--screen" when value == "phone" || value == "tablet":
                         screen = value;
                         break;
+                    case "--locale" when value != null:
+                        locale = value;
+                        break;
                     default:
-                        Console.Error.WriteLine("usage: Device [--api http://127.0.0.1:5080/] [--data DIR] [--screen phone|tablet]");
+                        Console.Error.WriteLine("usage: Device [--api http://127.0.0.1:5080/] [--data DIR] [--screen phone|tablet] [--locale ja-JP]");
                         return 2;
                 }
 
                 index++;
             }
 
-            using (var device = new AzureDevice(api, data, screen))
+            using (var device = new AzureDevice(api, data, screen, locale))
             {
                 Console.Write(device.Start());
                 string line;

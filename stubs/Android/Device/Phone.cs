@@ -1,6 +1,7 @@
 // Stand-in for the phone itself: its screen (size and density), its main thread, the system that starts the app's
 // [Application] class and its MainLauncher activity, and the user's fingers: typed commands (open a URL, tap, type,
-// back, scroll, pull to refresh, choose a menu item, run the scheduled job, trim memory) and the screen as text.
+// back, scroll, pull to refresh, choose a menu item, run the scheduled job, trim memory, crash the app as
+// `adb shell am crash` does) and the screen as text.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -52,7 +53,7 @@ namespace Android.Device
 
     public sealed class Phone : IDisposable
     {
-        private const string Commands = "open URL | tap ID-or-TEXT | type ID TEXT | back | scroll [ID] | refresh | menu ITEM | job | trim | print | quit";
+        private const string Commands = "open URL | tap ID-or-TEXT | type ID TEXT | back | scroll [ID] | refresh | menu ITEM | job | trim | crash | print | quit";
 
         private readonly Assembly app;
         private readonly ScreenSize screen;
@@ -319,6 +320,8 @@ namespace Android.Device
                     }
 
                     return null;
+                case "crash":
+                    throw new InvalidOperationException("crash asked for by the device");
                 default:
                     return "unknown command \"" + verb + "\"; commands: " + Commands;
             }

@@ -1,7 +1,7 @@
 // Stand-in for the phone's display: the screen as plain text. The current activity, its visible fragments (nested),
 // its visible views with ids and texts (lists item by item, tabs, web pages, dialogs, popup menus), and what the
 // recording stand-ins were asked since the last print (web pages, intents sent outside the app, analytics events,
-// images, notification channels and topics, jobs, toasts, crashes).
+// images and Glide's memory clears, notification channels and topics, jobs, toasts, crashes).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -38,6 +38,7 @@ namespace Android.Device
         private int imagesSeen;
         private int toastsSeen;
         private int crashesSeen;
+        private int imageMemoryClearedSeen;
         private int errorsSeen;
         private long logCountSeen;
 
@@ -254,6 +255,9 @@ namespace Android.Device
                     .Select(job => "job " + job.Id + " " + job.Service?.Type?.Name + " every " + job.IntervalMillis / 1000 + " s")
                     .Concat(GcmNetworkManager.GetInstance(context).ScheduledTasks.Select(task => "task " + task.Tag + " " + task.Service?.Type?.Name + " every " + task.PeriodSeconds + " s"));
                 Add(lines, "jobs scheduled", New("job", jobs));
+                var imageMemoryCleared = Bumptech.Glide.Get(context).MemoryClearedCount;
+                Add(lines, "image memory cleared", Enumerable.Repeat("Glide", imageMemoryCleared - imageMemoryClearedSeen));
+                imageMemoryClearedSeen = imageMemoryCleared;
             }
 
             Add(lines, "toast", Toast.Shown.Skip(toastsSeen).Select(toast => "\"" + toast.Text + "\""));
