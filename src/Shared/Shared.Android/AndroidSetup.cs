@@ -159,7 +159,15 @@ namespace Shared.Android
             locator.RegisterLazySingleton<IScreen>(() => new AndroidScreen(application));
             locator.RegisterLazySingleton<IAutoSizeTextManager>(() => new AutoSizeTextManager());
             locator.RegisterLazySingleton(() => new RecyclerView.RecycledViewPool());
-            locator.RegisterLazySingleton(() => new CardLayoutFragmentHelperFactory(locator.Resolve<RecyclerView.RecycledViewPool>()));
+            locator.RegisterLazySingleton(() =>
+            {
+                var fragmentHelperFactory = new CardLayoutFragmentHelperFactory(locator.Resolve<RecyclerView.RecycledViewPool>());
+                fragmentHelperFactory.RegisterProvider("StandardCardLayoutStyle", new CardLayoutFragmentHelperFactory.LayoutFragmentProvider(
+                    info => new StandardContentCardTemplateSelector(info),
+                    info => new ContentCardViewHolderFactory(),
+                    (info, pool) => new StandardContentCardLayoutRecycledViewPool(pool)));
+                return fragmentHelperFactory;
+            });
             locator.RegisterLazySingleton<RenderScript>(() => RenderScript.Create(application));
             locator.RegisterLazySingleton<IServicesManager>(() => new ServicesManager(locator.Resolve<IStrings>()));
             locator.RegisterLazySingleton<IAnalyticsManager>(() => new AndroidAnalyticsManager(application, locator.Resolve<IServicesManager>()));
