@@ -488,14 +488,14 @@ public partial class Resource
         // aapt resource value: 0x7F0B006D
         public const int Web_View = 2131427437;
 
-        // aapt resource value: 0x7F0B006E
-        public const int chrome_content = 2131427438;
+        // aapt resource value: 0x7F0B007B
+        public const int chrome_content = 2131427451;
 
-        // aapt resource value: 0x7F0B006F
-        public const int chrome_bottom_tabs = 2131427439;
+        // aapt resource value: 0x7F0B007C
+        public const int chrome_bottom_tabs = 2131427452;
 
-        // aapt resource value: 0x7F0B0070
-        public const int chrome_bottom_tabs_guideline = 2131427440;
+        // aapt resource value: 0x7F0B007D
+        public const int chrome_bottom_tabs_guideline = 2131427453;
 
         private Id()
         {
@@ -568,8 +568,8 @@ public partial class Resource
         // aapt resource value: 0x7F0C0020
         public const int settings_section_header = 2131492896;
 
-        // aapt resource value: 0x7F0C001D
-        public const int activity_chrome = 2131492893;
+        // aapt resource value: 0x7F0C0024
+        public const int activity_chrome = 2131492900;
 
         private Layout()
         {
