@@ -103,6 +103,8 @@ namespace Plugins.People.Infrastructure.Layout
             {
                 people = new PeopleResponses
                 {
+                    Title = people.Title,
+                    Path = people.Path,
                     Page = people.Page,
                     Value = people.Value.Where(p => " ".Concat(p is PeopleProfile profile ? profile.Name : (p as PeopleCollectionSnapshot).Title,
                                                                p is PeopleProfile profile1 ? profile1.Bio : (p as PeopleCollectionSnapshot).Excerpt,

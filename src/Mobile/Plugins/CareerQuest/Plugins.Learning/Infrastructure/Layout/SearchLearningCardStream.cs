@@ -112,6 +112,8 @@ namespace Plugins.Learning.Infrastructure.Layout
             {
                 learningResources = new LearningResources
                 {
+                    Title = learningResources.Title,
+                    Path = learningResources.Path,
                     Page = learningResources.Page,
                     Value = learningResources.Value.Where(d =>
                                                             StringExtensions.ContainsAll(

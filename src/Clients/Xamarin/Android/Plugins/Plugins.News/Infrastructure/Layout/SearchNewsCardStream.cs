@@ -102,6 +102,8 @@ namespace Plugins.News.Infrastructure.Layout
 
 				newsEntries = new NewsEntries
 				{
+					Title = newsEntries.Title,
+					Path = newsEntries.Path,
 					Page = newsEntries.Page,
 					Value = newsEntries.Value
 									   .Where(d => StringExtensions.Concat(" ", d.Title, d.Excerpt, StringExtensions.Concat(" ", d.Topics))
