@@ -130,7 +130,9 @@ namespace Android.Device
                     {
                         var texts = new List<string>();
                         Texts(item, texts);
-                        text.AppendLine("    [" + position + "] " + string.Join(" | ", texts));
+                        var dp = item.Context.Resources.DisplayMetrics.Density;
+                        text.AppendLine("    [" + position + "] " + string.Join(" | ", texts)
+                            + " @" + (int)(item.Left / dp) + "," + (int)(item.Top / dp) + " w" + (int)(item.Width / dp));
                     }
 
                     return;
