@@ -123,6 +123,8 @@ namespace Plugins.Learning.Infrastructure.Layout
                     Topic appTopic = await topicsManager.GetAppTopicAsync();
                     learningResources = new LearningResources
                     {
+                        Title = learningResources.Title,
+                        Path = learningResources.Path,
                         Page = learningResources.Page,
                         Value = learningResources.Value.Where(r => r.Topics.IsNullOrEmpty() || r.Topics.OnlyContains(appTopic.Name) ||
                                                             r.Topics.Intersect(favoriteLearningTopics).Any())

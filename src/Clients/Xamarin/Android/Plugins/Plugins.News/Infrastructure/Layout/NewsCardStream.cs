@@ -113,6 +113,8 @@ namespace Plugins.News.Infrastructure.Layout
 
 					result = new NewsEntries
 					{
+						Title = result.Title,
+						Path = result.Path,
 						Page = result.Page,
 						Value = result.Value
 									  .Where(d => d.Topics.IsNullOrEmpty() || d.Topics.OnlyContains(appTopic.Name) || d.Topics.Intersect(favoriteNewsTopics).Any())
