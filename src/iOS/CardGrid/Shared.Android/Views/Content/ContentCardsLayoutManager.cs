@@ -189,12 +189,12 @@ namespace Shared.Android.Views.Content
 			firstRenderedRow++;
 			// firstRenderedRow is invalid at this point, so we need to manage
 			// one row behind.
-			offscreenRowHeights += state.RowHeights[firstRenderedRow];
+			offscreenRowHeights += state.RowHeights[firstRenderedRow - 1];
 		}
 
 		public void DecrementFirstRenderedRow()
 		{
-			offscreenRowHeights -= state.RowHeights[firstRenderedRow];
+			offscreenRowHeights -= state.RowHeights[firstRenderedRow - 1];
 			firstRenderedRow--;
 		}
 
