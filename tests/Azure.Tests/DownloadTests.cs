@@ -7,6 +7,8 @@ using System.Threading.Tasks;
 using ContentApi;
 using Plugins.News.Infrastructure.Queries;
 using Plugins.News.Models;
+using Shared.Android.Infrastructure.FileSystem;
+using Shared.Android.Infrastructure.Networking;
 using Shared.Core.Infrastructure;
 using Shared.Core.Infrastructure.AppInfo;
 using Shared.Core.Infrastructure.Caching;
@@ -28,19 +30,6 @@ namespace Azure.Tests
 {
     public class DownloadTests
     {
-        private sealed class UserAgent : IUserAgentInfo
-        {
-            public string ProductName => "Azure";
-            public string ProductVersion => "1.0";
-        }
-
-        private sealed class Folder : PCLStorageFolderWrapper
-        {
-            public Folder(PCLStorage.IFolder folder) : base(folder) { }
-            public override async Task<IFolderWrapper> CreateOrOpenFolderAsync(string name) => new Folder(await Folder.CreateFolderAsync(name, PCLStorage.CreationCollisionOption.OpenIfExists));
-            public override Task<long> GetFreeSpaceBytesAsync() => Task.FromResult(1L << 30);
-        }
-
         private static readonly Dictionary<string, string> FirstNewsPage = new Dictionary<string, string> { { "Path", "" }, { "Page", "1" } };
 
         internal static string FreeLoopbackPrefix()
@@ -69,11 +58,11 @@ namespace Azure.Tests
             locator.RegisterSingleton<IAppInfo>(new AppInfoBase());
             var settings = new CrossSettingsContainer();
             var cacheManager = new CommonCacheManager(new Lazy<IConfigurationManager>(() => configuration), new Lazy<ISqlitePlatformStrategy>(() => new SqlitePlatformStrategy()),
-                new Lazy<ISettingsContainer>(() => settings), new Lazy<IFolderWrapper>(() => new Folder(PCLStorage.FileSystem.Current.LocalStorage)));
+                new Lazy<ISettingsContainer>(() => settings), new Lazy<IFolderWrapper>(() => new AndroidFolderWrapper(PCLStorage.FileSystem.Current.LocalStorage)));
             await cacheManager.InitializeCacheAsync();
             var features = new FeatureService(configuration, Logger.Instance);
             var downloader = new DataDownloader(new DataSourceManager(configuration), configuration,
-                new HttpDownloader(new CrossConnectivityNetworkManager(), new HttpClientManager(features, new UserAgent())), cacheManager);
+                new HttpDownloader(new CrossConnectivityNetworkManager(), new AndroidHttpClientManager(features, new AndroidUserAgentInfo("Azure"))), cacheManager);
             locator.RegisterSingleton<IDataDownloader>(downloader);
             return downloader;
         }
