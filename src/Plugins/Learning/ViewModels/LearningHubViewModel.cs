@@ -17,7 +17,7 @@ using Shared.Core.ViewModels;
 
 namespace Plugins.Learning.ViewModels
 {
-    public class LearningHubViewModel : BaseViewModel, IHubViewModel
+    public class LearningHubViewModel : BaseViewModel, IHubViewModel, ICanHandleFavoritesChanged
     {
         private enum LearningHubViewModelState
         {

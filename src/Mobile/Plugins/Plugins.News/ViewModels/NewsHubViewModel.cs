@@ -19,7 +19,7 @@ using System.Threading.Tasks;
 
 namespace Plugins.News.ViewModels
 {
-    public sealed class NewsHubViewModel : BaseViewModel, IHubViewModel
+    public sealed class NewsHubViewModel : BaseViewModel, IHubViewModel, ICanHandleFavoritesChanged
     {
         #region private members
 

@@ -22,7 +22,7 @@ using Shared.Core.ViewModels.Topics;
 
 namespace Plugins.People.ViewModels
 {
-    public class PeopleHubViewModel : BaseViewModel, IHubViewModel
+    public class PeopleHubViewModel : BaseViewModel, IHubViewModel, ICanHandleFavoritesChanged
     {
         private enum PeopleHubViewModelState : int
         {
