@@ -1,8 +1,10 @@
 // Stand-in for the phone the app runs on: gives the app a data folder (its home, where settings and caches live),
-// points its configuration at a ContentApi address, and runs it on the device of the Android stand-in.
+// points its configuration at a ContentApi address, and runs it on the device of the Android stand-in. Each device
+// loads the app and the stand-in afresh, as a phone starts an app in a new process: devices share no static state.
 using System;
 using System.IO;
-using Android.Device;
+using System.Reflection;
+using System.Runtime.Loader;
 using Shared.Core.Infrastructure.Configuration;
 
 namespace Device
@@ -10,15 +12,16 @@ namespace Device
     /// <summary>The app on a phone or tablet: Start, then Execute one command at a time; each returns the screen.</summary>
     public sealed class AzureDevice : IDisposable
     {
-        private readonly Phone phone;
+        private readonly AppProcess process = new AppProcess();
+        private readonly dynamic phone;
 
         public AzureDevice(string apiAddress, string dataFolder, string screen = "phone")
         {
             ApiAddress = apiAddress.EndsWith("/", StringComparison.Ordinal) ? apiAddress : apiAddress + "/";
             DataFolder = Path.GetFullPath(dataFolder);
-            var size = screen == "tablet" ? ScreenSize.Tablet : screen == "phone" ? ScreenSize.Phone
-                : throw new ArgumentException("screen is phone or tablet, not " + screen, nameof(screen));
-            phone = new Phone(typeof(global::Resource).Assembly, size);
+            var size = process.Stub("Android.Device.ScreenSize").GetProperty(screen == "tablet" ? "Tablet" : screen == "phone" ? "Phone"
+                : throw new ArgumentException("screen is phone or tablet, not " + screen, nameof(screen))).GetValue(null);
+            phone = Activator.CreateInstance(process.Stub("Android.Device.Phone"), process.App, size, null);
         }
 
         public string ApiAddress { get; }
@@ -59,12 +62,29 @@ namespace Device
             // .NET on Linux answers SpecialFolder.Personal with the XDG documents folder ("" when it does not exist);
             // the app and the stand-ins keep their files there, so it is the data folder too.
             Environment.SetEnvironmentVariable("XDG_DOCUMENTS_DIR", DataFolder);
-            Xamarin.Essentials.Preferences.Set(PrebuiltDictionaryConfigurationManager.ConfigurationOverridesKey, ConfigurationOverrides(ApiAddress));
+            process.Stub("Xamarin.Essentials.Preferences").GetMethod("Set", new[] { typeof(string), typeof(string), typeof(string) })
+                .Invoke(null, new object[] { PrebuiltDictionaryConfigurationManager.ConfigurationOverridesKey, ConfigurationOverrides(ApiAddress), null });
             return phone.Start();
         }
 
         public string Execute(string command) => phone.Execute(command);
 
         public void Dispose() => phone.Dispose();
+
+        /// <summary>The app's process: its own copies of the app and of the Android stand-in; other assemblies are shared.</summary>
+        private sealed class AppProcess : AssemblyLoadContext
+        {
+            private static readonly Assembly[] Own = { typeof(global::Resource).Assembly, typeof(Android.App.Activity).Assembly };
+
+            public Assembly App => LoadFromAssemblyName(Own[0].GetName());
+
+            public Type Stub(string name) => LoadFromAssemblyName(Own[1].GetName()).GetType(name, true);
+
+            protected override Assembly Load(AssemblyName name)
+            {
+                var own = Array.Find(Own, assembly => assembly.GetName().Name == name.Name);
+                return own == null ? null : LoadFromAssemblyPath(own.Location);
+            }
+        }
     }
 }
