@@ -476,6 +476,9 @@ public partial class Resource
         // aapt resource value: 0x7F0B0078
         public const int topicCardServicesTextView = 2131427448;
 
+        // aapt resource value: 0x7F0B007E
+        public const int topicsWelcomeCards = 2131427454;
+
         // aapt resource value: 0x7F0B006A
         public const int topicPromoCardAddRemoveContainer = 2131427434;
 

@@ -90,7 +90,7 @@ namespace Shared.Core.ViewModels
             var navigationParams = dataStore.GetNavigationParameter<ProtocolNavigationParameters>();
             if ( navigationParams != null )
             {
-                if ( string.Equals("Settings", navigationParams.Protocol?.Path, StringComparison.OrdinalIgnoreCase) &&
+                if ( string.Equals("Settings", navigationParams.Protocol?.Host, StringComparison.OrdinalIgnoreCase) &&
                     TabItems.Count > 0)
                 {
                     SelectedTabIndex = TabItems.Count - 1;

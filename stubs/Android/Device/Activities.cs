@@ -37,6 +37,9 @@ namespace Android.Device
         /// <summary>The intents no activity of the app handles (a browser, the share sheet, system settings ...), oldest first.</summary>
         public List<Intent> SentOutside { get; } = new List<Intent>();
 
+        /// <summary>The activities made anew by Recreate (as a theme change asks), oldest first.</summary>
+        public List<Activity> Recreated { get; } = new List<Activity>();
+
         /// <summary>The fragment state an activity's state allows: created, started or resumed.</summary>
         public int StateOf(Activity activity) => states.TryGetValue(activity, out var state) ? state : Fragments.Gone;
 
@@ -205,6 +208,7 @@ namespace Android.Device
             var wasTop = activity == Top;
             Destroy(activity);
             Launch(activity.GetType(), activity.Intent, saved, index == 0, fragments, index);
+            Recreated.Add(Stack[index]);
             if (!wasTop)
             {
                 Stop(Stack[index]);

@@ -111,7 +111,7 @@ namespace Android.Device
                 application = (Application)(withHandle != null
                     ? withHandle.Invoke(new object[] { IntPtr.Zero, JniHandleOwnership.DoNotTransfer })
                     : Activator.CreateInstance(applicationType));
-                Application._context = application;
+                Application._context = Application.Running = application;
                 application.OnCreate();
 
                 var launcher = app.GetTypes().FirstOrDefault(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true);

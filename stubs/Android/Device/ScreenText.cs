@@ -1,7 +1,7 @@
 // Stand-in for the phone's display: the screen as plain text. The current activity, its visible fragments (nested),
 // its visible views with ids and texts (lists item by item, tabs, web pages, dialogs, popup menus), and what the
-// recording stand-ins were asked since the last print (web pages, intents sent outside the app, analytics events,
-// images, notification channels and topics, jobs, toasts, crashes).
+// recording stand-ins were asked since the last print (web pages, intents sent outside the app, activities recreated,
+// analytics events, images, notification channels and topics, jobs, toasts, crashes).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -33,6 +33,7 @@ namespace Android.Device
         private readonly ConditionalWeakTable<WebView, object> webViewsSeen = new ConditionalWeakTable<WebView, object>();
         private readonly HashSet<string> seen = new HashSet<string>();
         private int outsideSeen;
+        private int recreatedSeen;
         private int firebaseSeen;
         private int appCenterSeen;
         private int imagesSeen;
@@ -231,6 +232,8 @@ namespace Android.Device
             Add(lines, "web page loaded", web);
             Add(lines, "sent outside the app", activities.SentOutside.Skip(outsideSeen).Select(Describe));
             outsideSeen = activities.SentOutside.Count;
+            Add(lines, "recreated", activities.Recreated.Skip(recreatedSeen).Select(a => a.GetType().Name + " (theme " + resources.NameOf(a.Theme.StyleResourceId) + ")"));
+            recreatedSeen = activities.Recreated.Count;
 
             var firebase = Firebase.Analytics.FirebaseAnalytics.Events.ToList();
             var appCenter = Microsoft.AppCenter.Analytics.Analytics.Events.ToList();

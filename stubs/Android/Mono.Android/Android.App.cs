@@ -97,6 +97,9 @@ namespace Android.App
         /// <summary>The application's context; the device sets it to the application it creates.</summary>
         internal static Context _context;
 
+        /// <summary>The application the device runs: an activity's Application, whatever context the app later swaps in as Application.Context.</summary>
+        internal static Application Running;
+
         public Application() : base(null)
         {
             _context ??= this;
@@ -189,7 +192,7 @@ namespace Android.App
 
         public Window Window { get; } = new Window();
 
-        public Application Application => Application.Context as Application;
+        public Application Application => Application.Running ?? Application.Context as Application;
 
         public string Title { get; set; }
 

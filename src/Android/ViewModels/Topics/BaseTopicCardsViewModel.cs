@@ -13,6 +13,7 @@ namespace Shared.Core.ViewModels.Topics
     public abstract class BaseTopicCardsViewModel :
         BaseViewModel
         , ITopicCardsViewModel
+        , ITitleProvider
     {
         private bool isDestroyed;
         

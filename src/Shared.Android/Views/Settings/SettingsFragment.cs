@@ -1,6 +1,8 @@
 using System;
 using System.Linq;
 using Shared.Android.Infrastructure.Extensions;
+using Shared.Core.Infrastructure;
+using Shared.Core.Infrastructure.DataStore;
 using Shared.Core.ViewModels.Settings;
 using AndroidX.Core.View;
 using Android.OS;
@@ -10,6 +12,12 @@ namespace Shared.Android.Views.Settings
     [global::Android.Runtime.Register("android.views.settingsSettingsFragment")]
     public sealed class SettingsFragment : BaseSettingsFragment<SettingsViewModel>
     {
+        protected override void InitializeViewWithViewModel(Bundle savedInstanceState)
+        {
+            base.InitializeViewWithViewModel(savedInstanceState);
+            ViewModel.Init(Locator.Instance.Resolve<IDataStore>());
+        }
+
         protected override void BindFragment(Bundle savedInstanceState)
         {
             base.BindFragment(savedInstanceState);

@@ -50,6 +50,7 @@ namespace Shared.Android.Views.Welcome
             emailInputErrorText.Text = string.Empty;
             emailInputErrorText.Visibility = global::Android.Views.ViewStates.Gone;
             ViewModel.SubscribeToNewsletter(email);
+            Finish();
         }
     }
 }

@@ -1,5 +1,7 @@
 using Android.App;
 using Android.Content.PM;
+using Android.OS;
+using Shared.Android.Views.Topics;
 using Shared.Core.ViewModels;
 
 namespace Shared.Android.Views.Welcome
@@ -8,5 +10,19 @@ namespace Shared.Android.Views.Welcome
     public class TopicsWelcomeActivity : BaseWelcomeActivity<TopicsWelcomeViewModel>
     {
         protected override int LayoutId => Resource.Layout.activity_topics_welcome;
+
+        protected override void InitializeView(Bundle savedInstanceState)
+        {
+            base.InitializeView(savedInstanceState);
+            SupportFragmentManager.BeginTransaction().Replace(Resource.Id.topicsWelcomeCards, new TopicsFragment()).Commit();
+        }
+
+        /// <summary>
+        /// The topics to pick from: a tap on a card follows or unfollows its topic.
+        /// </summary>
+        public class TopicsFragment : TopicCardsFragment
+        {
+            protected override bool BlockNavigation { get => true; set { } }
+        }
     }
 }

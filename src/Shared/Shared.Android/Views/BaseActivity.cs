@@ -181,7 +181,7 @@ namespace Shared.Android.Views
 
             if (CurrentInitializationState == InitializationState.Initialized)
             {
-                savedInstanceState?.RetrieveViewModel<TViewModel>();
+                ViewModel = savedInstanceState?.RetrieveViewModel<TViewModel>() ?? ViewModel;
             }
                 
             InitializeView(savedInstanceState);

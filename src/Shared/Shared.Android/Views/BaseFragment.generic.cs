@@ -59,7 +59,7 @@ namespace Shared.Android.Views
             // otherwise do it on start as usual
             if (initialized)
             {
-                savedInstanceState?.RetrieveViewModel<TViewModel>();
+                ViewModel = savedInstanceState?.RetrieveViewModel<TViewModel>() ?? ViewModel;
             }
 
             InitializeViewModel(currentSavedBundle);

@@ -64,6 +64,15 @@ namespace Shared.Android.Views
             bottomTabs.SelectTabItem(ViewModel.TabItems[Math.Max(ViewModel.SelectedTabIndex, 0)]);
         }
 
+        protected override void BindActivity(Bundle savedInstanceState)
+        {
+            // The welcome flow may have been in front at the first bind, when no hub could be shown: show it once back
+            if (content == null)
+            {
+                ViewModel.TabSelectCommand.Execute(ViewModel.TabItems[Math.Max(ViewModel.SelectedTabIndex, 0)]);
+            }
+        }
+
         public BaseFragment ChangeContent(Type fragmentType)
         {
             content = (BaseFragment)Activator.CreateInstance(fragmentType);
@@ -79,7 +88,7 @@ namespace Shared.Android.Views
             }
 
             // A page of a tab's hub: show that hub first, then let it show the page
-            var tab = ViewModel.TabItems.FirstOrDefault(t => t.ChildViewModelTypes?.Contains(viewModelType) == true);
+            var tab = ViewModel?.TabItems.FirstOrDefault(t => t.ChildViewModelTypes?.Contains(viewModelType) == true);
             if (tab == null)
             {
                 return false;

@@ -23,7 +23,7 @@ namespace Shared.Core.Infrastructure.URLs
 
         public string FeedbackReportUrl => this.configurationManager.Custom.GetString("FeedbackReportUrl");
 
-        public string ContactInfoUrl => this.configurationManager.Custom.GetString("ContactInfoUrl");
+        public string ContactInfoUrl => this.configurationManager.Custom.GetString("PrivacyStatementLink");
 
         public string GetGitHubEditUrl(string path)
         {

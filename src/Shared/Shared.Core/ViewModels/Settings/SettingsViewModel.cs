@@ -73,7 +73,7 @@ namespace Shared.Core.ViewModels.Settings
         {
             base.Init(dataStore);
 
-            var protocolParts = dataStore.GetNavigationParameter<ProtocolParts>();
+            var protocolParts = dataStore.GetNavigationParameter<ProtocolNavigationParameters>()?.Protocol;
             this.Init(protocolParts);
         }
 
@@ -81,7 +81,7 @@ namespace Shared.Core.ViewModels.Settings
         {
             if (protocolParts != null)
             {
-                this.InitialScroll = protocolParts.Parameters["Section"];
+                this.InitialScroll = protocolParts.GetParameter("Section");
             }
         }
 

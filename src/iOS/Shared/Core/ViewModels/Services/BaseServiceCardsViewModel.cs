@@ -11,7 +11,7 @@ using Shared.Core.Models;
 
 namespace Shared.Core.ViewModels.Services
 {
-	public abstract class BaseServiceCardsViewModel : BaseViewModel, IServiceCardsViewModel
+	public abstract class BaseServiceCardsViewModel : BaseViewModel, IServiceCardsViewModel, ITitleProvider
 	{
 		private bool isDestroyed;
 
