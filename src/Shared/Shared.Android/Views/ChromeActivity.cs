@@ -13,7 +13,9 @@ using Shared.Core.Infrastructure.Constants;
 using Shared.Core.Infrastructure.DataStore;
 using Shared.Core.Infrastructure.Navigation;
 using Shared.Core.Infrastructure.Screen;
+using Shared.Core.Models;
 using Shared.Core.ViewModels;
+using Shared.Core.ViewModels.Content;
 
 namespace Shared.Android.Views
 {
@@ -87,6 +89,15 @@ namespace Shared.Android.Views
                 return true;
             }
 
+            // A topic's detail is its page in the first tab's hub that has one, as the service hubs select it
+            var topic = (parameters as TopicStreamNavigationParameters)?.Topic;
+            var topicTab = topic == null ? null : ViewModel?.TabItems.FirstOrDefault(t => SelectTopicPage(t, topic));
+            if (topicTab != null)
+            {
+                bottomTabs.SelectTabItem(topicTab);
+                return true;
+            }
+
             // A page of a tab's hub: show that hub first, then let it show the page
             var tab = ViewModel?.TabItems.FirstOrDefault(t => t.ChildViewModelTypes?.Contains(viewModelType) == true);
             if (tab == null)
@@ -108,6 +119,22 @@ namespace Shared.Android.Views
             }
 
             base.OnDestroy();
+        }
+
+        private static bool SelectTopicPage(TabItemDefinition tab, Topic topic)
+        {
+            if (!(Locator.Instance.TryResolve(tab.ViewModelType, null, out var hub) && hub is IHubViewModel hubViewModel))
+            {
+                return false;
+            }
+
+            var page = hubViewModel.Pages.OfType<BaseContentCardsViewModel>().FirstOrDefault(p => p.DoParametersMatch(topic));
+            if (page != null)
+            {
+                hubViewModel.CurrentPage = page;
+            }
+
+            return page != null;
         }
 
         private void OnTabSelected(object sender, TabItemDefinition tab)
