@@ -15,7 +15,9 @@ using Shared.Core.Infrastructure.Constants;
 using Shared.Core.Infrastructure.DataStore;
 using Shared.Core.Infrastructure.Navigation;
 using Shared.Core.Infrastructure.Screen;
+using Shared.Core.Models;
 using Shared.Core.ViewModels;
+using Shared.Core.ViewModels.Content;
 
 namespace Shared.Android.Views
 {
@@ -66,6 +68,15 @@ namespace Shared.Android.Views
             bottomTabs.SelectTabItem(ViewModel.TabItems[Math.Max(ViewModel.SelectedTabIndex, 0)]);
         }
 
+        protected override void BindActivity(Bundle savedInstanceState)
+        {
+            // The welcome flow may have been in front at the first bind, when no hub could be shown: show it once back
+            if (content == null)
+            {
+                ViewModel.TabSelectCommand.Execute(ViewModel.TabItems[Math.Max(ViewModel.SelectedTabIndex, 0)]);
+            }
+        }
+
         protected override void OnNewIntent(Intent intent)
         {
             base.OnNewIntent(intent);
@@ -91,8 +102,17 @@ namespace Shared.Android.Views
                 return true;
             }
 
+            // A topic's detail is its page in the first tab's hub that has one, as the service hubs select it
+            var topic = (parameters as TopicStreamNavigationParameters)?.Topic;
+            var topicTab = topic == null ? null : ViewModel?.TabItems.FirstOrDefault(t => SelectTopicPage(t, topic));
+            if (topicTab != null)
+            {
+                bottomTabs.SelectTabItem(topicTab);
+                return true;
+            }
+
             // A page of a tab's hub: show that hub first, then let it show the page
-            var tab = ViewModel.TabItems.FirstOrDefault(t => t.ChildViewModelTypes?.Contains(viewModelType) == true);
+            var tab = ViewModel?.TabItems.FirstOrDefault(t => t.ChildViewModelTypes?.Contains(viewModelType) == true);
             if (tab == null)
             {
                 return false;
@@ -112,6 +132,22 @@ namespace Shared.Android.Views
             }
 
             base.OnDestroy();
+        }
+
+        private static bool SelectTopicPage(TabItemDefinition tab, Topic topic)
+        {
+            if (!(Locator.Instance.TryResolve(tab.ViewModelType, null, out var hub) && hub is IHubViewModel hubViewModel))
+            {
+                return false;
+            }
+
+            var page = hubViewModel.Pages.OfType<BaseContentCardsViewModel>().FirstOrDefault(p => p.DoParametersMatch(topic));
+            if (page != null)
+            {
+                hubViewModel.CurrentPage = page;
+            }
+
+            return page != null;
         }
 
         private void OnTabSelected(object sender, TabItemDefinition tab)
