@@ -47,6 +47,7 @@ namespace Azure.Tests
 
             Assert.StartsWith("ChromeActivity", screen);
             Assert.Contains("fragments: PeopleHubFragment > PeopleCardsFragment", screen);
+            Assert.Contains("fragments: MyHubFragment > SettingsFragment", device.Execute("open chrome://settings"));
         }
 
         [Fact]

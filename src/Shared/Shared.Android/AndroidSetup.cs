@@ -261,14 +261,16 @@ namespace Shared.Android
         }
 
         /// <summary>
-        /// Loads the topics (a new query through the caches, so a background run refreshes them) and the shell's view
-        /// model, so the first screen has its data.
+        /// Loads the topics (a new query through the caches, so a background run refreshes them), the shell's view
+        /// model and the pages of its Topics and More hubs, so the first screen has its data and links find their page.
         /// </summary>
         public async Task PreloadViewModelsAsync()
         {
             await WelcomePrefetch.GetForWelcomeScreen(Locator.Instance.Resolve<IConfigurationManager>(), Locator.Instance.Resolve<IQueryExecutor<TopicsQuery, Core.Models.Topics>>())().ConfigureAwait(false);
             await Locator.Instance.Resolve<ITopicsManager>().GetOrderedTopicsAsync().ConfigureAwait(false);
             Locator.Instance.Resolve<Core.ViewModels.ChromeViewModel>();
+            await Locator.Instance.Resolve<Core.ViewModels.MyHubViewModel>().StartAsync().ConfigureAwait(false);
+            await Locator.Instance.Resolve<Core.ViewModels.ExploreHubViewModel>().StartAsync().ConfigureAwait(false);
         }
 
         /// <summary>

@@ -13,6 +13,8 @@ using Shared.Android.Infrastructure.Navigation;
 using Shared.Core.Infrastructure;
 using Shared.Core.Infrastructure.Constants;
 using Shared.Core.Infrastructure.DataStore;
+using Shared.Core.Infrastructure.Extensions;
+using Shared.Core.Infrastructure.Launch;
 using Shared.Core.Infrastructure.Navigation;
 using Shared.Core.Infrastructure.Screen;
 using Shared.Core.Models;
@@ -86,6 +88,17 @@ namespace Shared.Android.Views
             {
                 LaunchUriHelper.ProcessDeepLink(LaunchUri);
             }
+
+            // The settings link (SettingsDispatcher) comes back with its URI: the view model selects the settings tab
+            var internalUri = intent.GetStringExtra(InternalActivityUri);
+            if (!string.IsNullOrEmpty(internalUri))
+            {
+                var dataStore = Locator.Instance.Resolve<IDataStore>();
+                var parameters = new ProtocolNavigationParameters(ProtocolUriUtil.ParseCustomProtocolUri(internalUri));
+                dataStore.RegisterNavigationParameter(parameters);
+                ViewModel.Init(dataStore);
+                HandleNavigation(typeof(Core.ViewModels.Settings.SettingsViewModel), parameters);
+            }
         }
 
         public BaseFragment ChangeContent(Type fragmentType)
@@ -118,8 +131,24 @@ namespace Shared.Android.Views
                 return false;
             }
 
+            if (Locator.Instance.TryResolve(tab.ViewModelType, null, out var hub) && hub is IHubViewModel hubViewModel)
+            {
+                // The hub opens on that page, once it has it
+                void ShowPage(object sender, EventArgs e)
+                {
+                    var page = hubViewModel.Pages.FirstOrDefault(p => p.GetType() == viewModelType);
+                    if (page != null)
+                    {
+                        hubViewModel.PagesUpdated -= ShowPage;
+                        hubViewModel.CurrentPage = page;
+                    }
+                }
+
+                hubViewModel.PagesUpdated += ShowPage;
+                ShowPage(this, EventArgs.Empty);
+            }
+
             bottomTabs.SelectTabItem(tab);
-            this.PostOnUiThreadIfNotDestroyed(() => (content as INavigationHandler)?.HandleNavigation(viewModelType, parameters, animated));
             return true;
         }
 
