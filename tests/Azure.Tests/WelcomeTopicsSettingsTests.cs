@@ -80,6 +80,7 @@ namespace Azure.Tests
             Assert.Contains("ExploreHubFragment > ServiceCardsFragment", more);
             Assert.Contains("[3] Newsletters | Newsletter issues, and a subscription.", more);
             Assert.Contains("fragments: NewslettersHubFragment", device.Execute("tap Newsletters"));
+            Assert.Contains("ExploreHubFragment > ServiceCardsFragment", device.Execute("tap More"));
         }
 
         [Fact]

@@ -285,7 +285,9 @@ namespace Shared.Android
             {
                 await welcomeFlowBuilder.StartAsync();
             }
-            else if (!string.IsNullOrEmpty(launchUri))
+
+            // The welcome steps skip themselves once shown: then the app opens the link it was launched with
+            if (welcomeFlowBuilder.ShowCount == 0 && !string.IsNullOrEmpty(launchUri))
             {
                 LaunchUriHelper.ProcessDeepLink(launchUri);
             }

@@ -62,6 +62,7 @@ namespace Shared.Android.Views
             bottomTabs = new BottomTabsBehaviour(ViewModel, FindViewById<ConstraintLayout>(Resource.Id.chrome_bottom_tabs), tabColors, Locator.Instance.Resolve<IScreen>());
             bottomTabs.AdjustLayoutAndSize(FindViewById<Guideline>(Resource.Id.chrome_bottom_tabs_guideline));
             bottomTabs.OnNavigationSelected += OnTabSelected;
+            bottomTabs.OnNavigationReselected += OnTabSelected;
             bottomTabs.Enabled = true;
         }
 
@@ -157,6 +158,7 @@ namespace Shared.Android.Views
             if (bottomTabs != null)
             {
                 bottomTabs.OnNavigationSelected -= OnTabSelected;
+                bottomTabs.OnNavigationReselected -= OnTabSelected;
                 bottomTabs.Dispose();
             }
 
