@@ -21,7 +21,9 @@ namespace Azure.Tests
 
             Assert.Contains("list: 15 items", device.Execute("scroll"));
             Assert.Contains("[14] Know something we missed? | Contribute", device.Execute("scroll"));
+            var requests = server.Requests.Count;
             Assert.Contains("list: 10 items", device.Execute("refresh"));
+            Assert.Contains(server.Requests.Skip(requests), r => r.PathAndQuery == "/news/page/1/?");
 
             device.Execute("tap Topics");
             device.Execute("tap topicCardAddRemoveIcon");

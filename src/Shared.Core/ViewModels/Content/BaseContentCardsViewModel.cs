@@ -547,7 +547,7 @@ namespace Shared.Core.ViewModels.Content
 
                 if (loadCards)
                 {
-                    await currentStreams.LoadCardsAsync().ConfigureAwait(false);
+                    await currentStreams.LoadCardsAsync(forceRefresh).ConfigureAwait(false);
                 }
 
                 CardLayout.LayoutUpdated += OnCardLayoutUpdated;
