@@ -75,7 +75,7 @@ namespace Android.Device
         }
 
         /// <summary>How long all must be quiet (nothing queued, nothing downloading) before the screen is printed.</summary>
-        public TimeSpan QuietTime { get; set; } = TimeSpan.FromMilliseconds(300);
+        public TimeSpan QuietTime { get; set; } = TimeSpan.FromMilliseconds(500);
 
         /// <summary>How long to wait at most for the app to go quiet.</summary>
         public TimeSpan WaitLimit { get; set; } = TimeSpan.FromSeconds(30);
