@@ -48,6 +48,9 @@ namespace Azure.Tests
             Assert.StartsWith("ChromeActivity", screen);
             Assert.Contains("fragments: PeopleHubFragment > PeopleCardsFragment", screen);
             Assert.Contains("fragments: MyHubFragment > SettingsFragment", device.Execute("open chrome://settings"));
+            device.Execute("tap News");
+            Assert.StartsWith("WebContentActivity", device.Execute("tap Azure Functions Flex Consumption plan is generally available"));
+            Assert.Contains("fragments: LearningHubFragment", device.Execute("open launch://learning"));
         }
 
         [Fact]

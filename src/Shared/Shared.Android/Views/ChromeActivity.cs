@@ -34,6 +34,7 @@ namespace Shared.Android.Views
 
         private BottomTabsBehaviour bottomTabs;
         private BaseFragment content;
+        private bool opensLaunchUri;
 
         protected override ChromeViewModel CreateViewModel()
         {
@@ -47,6 +48,9 @@ namespace Shared.Android.Views
             {
                 LaunchUri = Intent.GetStringExtra(ForwardUriExtra);
             }
+
+            // Once the app has set up, the setup no longer opens launch links: this shell opens its own when bound
+            opensLaunchUri = AndroidSetup.GetInstance(this).State == AndroidSetup.SetupStates.Finished;
 
             SetContentView(Resource.Layout.activity_chrome);
         }
@@ -69,6 +73,11 @@ namespace Shared.Android.Views
         protected override void BindActivityOnce(Bundle savedInstanceState)
         {
             bottomTabs.SelectTabItem(ViewModel.TabItems[Math.Max(ViewModel.SelectedTabIndex, 0)]);
+
+            if (opensLaunchUri && !string.IsNullOrEmpty(LaunchUri))
+            {
+                LaunchUriHelper.ProcessDeepLink(LaunchUri);
+            }
         }
 
         protected override void BindActivity(Bundle savedInstanceState)
