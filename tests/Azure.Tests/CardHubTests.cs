@@ -182,17 +182,10 @@ namespace Azure.Tests
 
         private static string Open(AzureDevice device)
         {
-            var screen = device.Start();
-            for (var step = 0; step < 2 && Activity(screen).EndsWith("WelcomeActivity"); step++)
-            {
-                screen = device.Execute(Activity(screen).StartsWith("Newsletter") ? "tap Not now" : "tap Done");
-            }
-
-            Assert.DoesNotContain("crash:", screen);
-            return screen;
+            DeepLinkTests.Start(device);
+            Assert.DoesNotContain("crash:", device.Screen);
+            return device.Screen;
         }
-
-        private static string Activity(string screen) => screen.Split('\n').First(line => !line.StartsWith("!")).Trim();
 
         private static System.Collections.Generic.List<(int Left, int Top, int Width)> Places(string screen) =>
             Regex.Matches(screen, @"^    \[\d+\] .* @(\d+),(-?\d+) w(\d+)$", RegexOptions.Multiline)

@@ -33,7 +33,7 @@ namespace Azure.Tests
             return screens;
         }
 
-        private static string Activity(string screen) => screen.Split('\n').First(line => !line.StartsWith("!")).Trim();
+        internal static string Activity(string screen) => screen.Split('\n').First(line => !line.StartsWith("!")).Trim();
 
         [Fact]
         public void J12_ALinkOpenedWhileTheAppRunsDispatchesToTheHubOfTheServiceItNames()

@@ -1,4 +1,3 @@
-using System.Linq;
 using ContentApi;
 using Device;
 using Xunit;
@@ -14,19 +13,14 @@ namespace Azure.Tests
             server.Start();
             using var device = new AzureDevice(server.Prefix, AppDataFolder.UseFresh());
 
-            var screen = device.Start();
-            for (var step = 0; step < 2 && Activity(screen).EndsWith("WelcomeActivity"); step++)
-            {
-                screen = device.Execute(Activity(screen).StartsWith("Newsletter") ? "tap Not now" : "tap Done");
-            }
+            DeepLinkTests.Start(device);
+            var screen = device.Screen;
 
-            Assert.Equal("ChromeActivity", Activity(screen));
+            Assert.Equal("ChromeActivity", DeepLinkTests.Activity(screen));
             Assert.Contains("\"News\" (tap)", screen);
             Assert.Contains("\"Topics\" (tap)", screen);
             Assert.Contains("Azure Functions Flex Consumption plan is generally available", screen);
             Assert.DoesNotContain("crash:", screen);
         }
-
-        private static string Activity(string screen) => screen.Split('\n').First(line => !line.StartsWith("!")).Trim();
     }
 }
