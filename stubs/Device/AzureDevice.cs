@@ -81,10 +81,11 @@ namespace Device
 
         public void Dispose() => phone.Dispose();
 
-        /// <summary>The app's process: its own copies of the app and of the Android stand-in; other assemblies are shared.</summary>
+        /// <summary>The app's process: its own copies of the app, of the Android stand-in and of sqlite-net (whose table
+        /// mappings are kept by type name); other assemblies are shared.</summary>
         private sealed class AppProcess : AssemblyLoadContext
         {
-            private static readonly Assembly[] Own = { typeof(global::Resource).Assembly, typeof(Android.App.Activity).Assembly };
+            private static readonly Assembly[] Own = { typeof(global::Resource).Assembly, typeof(Android.App.Activity).Assembly, typeof(SQLite.SQLiteConnection).Assembly };
 
             public Assembly App => LoadFromAssemblyName(Own[0].GetName());
 

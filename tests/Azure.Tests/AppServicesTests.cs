@@ -52,6 +52,11 @@ namespace Azure.Tests
 
             Assert.Contains("crash: InvalidOperationException", device.Execute("crash"));
             Assert.Contains("Navigate to WebContentViewModel", File.ReadAllText(Path.Combine(folder, "log.db")));
+
+            // The next start sends the crash report with log.db attached, and log.db goes
+            using var next = new AzureDevice(server.Prefix, folder);
+            Assert.Contains("crash report sent: log.db (", next.Start());
+            Assert.False(File.Exists(Path.Combine(folder, "log.db")));
         }
 
         [Fact]

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
@@ -68,6 +69,29 @@ namespace Azure.Tests
             device.Execute("open launch://news?SetMarket=en-US");
             device.Execute("tap moreActionsButton");
             Assert.Contains("web page loaded: https://newsapp.example", device.Execute("tap Report an issue"));
+        }
+
+        [Fact]
+        public void J13_AnEnglishPhoneInAnIndianTimeZoneTakesIndiaAsItsRegion()
+        {
+            using var server = new ContentApiServer(DownloadTests.FreeLoopbackPrefix());
+            server.Start();
+            var timeZone = Environment.GetEnvironmentVariable("TZ");
+            Environment.SetEnvironmentVariable("TZ", "Asia/Kolkata");
+            TimeZoneInfo.ClearCachedData();
+            try
+            {
+                using var device = new AzureDevice(server.Prefix, AppDataFolder.UseFresh(), locale: "en-US");
+                Start(device);
+                device.Execute("open launch://news?SetMarket=ko-KR");
+
+                Assert.StartsWith("EN;IN;", Xamarin.Essentials.Preferences.Get(Marketization.LanguageLocationAndMarketKey, string.Empty));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("TZ", timeZone);
+                TimeZoneInfo.ClearCachedData();
+            }
         }
 
         [Fact]

@@ -89,6 +89,20 @@ namespace Azure.Tests
         }
 
         [Fact]
+        public void ClosingTheAppWritesWhatItDownloadedToTheCacheOnDisk()
+        {
+            using var server = new ContentApiServer(FreeLoopbackPrefix());
+            server.Start();
+            var folder = AppDataFolder.UseFresh();
+            using var device = new Device.AzureDevice(server.Prefix, folder);
+            DeepLinkTests.Start(device);
+
+            Assert.Contains("the app is closed", device.Execute("back"));
+            using var cache = new SQLite.SQLiteConnection(System.IO.Path.Combine(folder, "cache", "cache.db"));
+            Assert.Equal(server.Requests.Count, cache.ExecuteScalar<int>("select count(*) from CacheEntry"));
+        }
+
+        [Fact]
         public async Task ExpiryFollowsCacheControlAndAStaleEntryIsRefreshedBy304()
         {
             using var server = new ContentApiServer(FreeLoopbackPrefix()) { MaxAgeSeconds = 0 };

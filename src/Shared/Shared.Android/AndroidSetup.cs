@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Threading.Tasks;
 using Android.App;
 using Android.Content;
@@ -10,6 +11,7 @@ using Shared.Android.Controls;
 using Shared.Android.Infrastructure.AppCenter;
 using Shared.Android.Infrastructure.Analytics;
 using Shared.Android.Infrastructure.AppInfo;
+using Shared.Android.Infrastructure.Caching;
 using Shared.Android.Infrastructure.FileSystem;
 using Shared.Android.Infrastructure.Helpers;
 using Shared.Android.Infrastructure.Localization;
@@ -99,7 +101,19 @@ namespace Shared.Android
             locator.RegisterSingleton<ILogger>(Logger.Instance);
             locator.RegisterLazySingleton<IDataStore>(() => new GlobalDataStore());
             locator.RegisterLazySingleton<ISettingsContainer>(() => new CrossSettingsContainer());
-            locator.RegisterLazySingleton<IMarketization>(() => new AndroidMarketization(locator.Resolve<ISettingsContainer>()));
+            locator.RegisterLazySingleton<IMarketization>(() => new AndroidMarketization(locator.Resolve<ISettingsContainer>(), new ILocaleOverrideBehaviour[]
+            {
+                new TimeZoneLocaleOverrideBehaviour("en", new Dictionary<string, string>
+                {
+                    [TimeZoneConstants.AsiaCalcutta] = RegionConstants.India,
+                    [TimeZoneConstants.AsiaKolkata] = RegionConstants.India,
+                    [TimeZoneConstants.AsiaDubai] = RegionConstants.UAE,
+                    [TimeZoneConstants.AsiaKualaLumpur] = RegionConstants.Malaysia,
+                    [TimeZoneConstants.AsiaKuching] = RegionConstants.Malaysia,
+                    [TimeZoneConstants.AsiaSingapore] = RegionConstants.Singapore,
+                    [TimeZoneConstants.EuropeDublin] = RegionConstants.Ireland
+                })
+            }));
             locator.RegisterLazySingleton<IConfigurationManager>(() => new PrebuiltDictionaryConfigurationManager(locator.Resolve<IMarketization>()));
             locator.RegisterLazySingleton<IFeatureService>(() => new FeatureService(locator.Resolve<IConfigurationManager>(), locator.Resolve<ILogger>()));
             locator.RegisterLazySingleton<IMarketChangeService>(() => new MarketChangeService(locator.Resolve<IConfigurationManager>(), locator.Resolve<IMarketization>(), locator.Resolve<IFeatureService>()));
@@ -119,6 +133,7 @@ namespace Shared.Android
                 locator.CreateLazy<ISqlitePlatformStrategy>(),
                 locator.CreateLazy<ISettingsContainer>(),
                 locator.CreateLazy<IFolderWrapper>()));
+            LifecycleAwareCleanup.Instance ??= new LifecycleAwareCleanup();
             locator.RegisterLazySingleton<IDataSourceManager>(() => new DataSourceManager(locator.Resolve<IConfigurationManager>()));
             locator.RegisterLazySingleton<IDataDownloader>(() => new DataDownloader(locator.Resolve<IDataSourceManager>(), locator.Resolve<IConfigurationManager>(), locator.Resolve<IHttpDownloader>(), locator.Resolve<ICacheManager>()));
             locator.RegisterLazySingleton<IUrlDownloader>(() => new UrlDownloader(locator.Resolve<IConfigurationManager>(), locator.Resolve<IHttpDownloader>(), locator.Resolve<ICacheManager>(), locator.Resolve<ILogger>()));

@@ -23,6 +23,7 @@ using Thread = Java.Lang.Thread;
 namespace Shared.Android
 {
     [Application]
+    [MetaData("net.hockeyapp.android.appBuild", Value = "1")]
     public class BaseApplication : Application, Application.IActivityLifecycleCallbacks
     {
         public BaseApplication(IntPtr handle, JniHandleOwnership ownerShip) : base(handle, ownerShip)

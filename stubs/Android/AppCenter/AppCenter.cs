@@ -1,9 +1,13 @@
 // Stand-in for the Microsoft.AppCenter packages (AppCenter, Analytics, Crashes): nothing is sent; the start
-// (app secret and services), the events tracked and the errors tracked are recorded.
+// (app secret and services), the events tracked and the errors tracked are recorded. Once started, Crashes keeps a
+// report of an unhandled exception on the main thread in the app's data folder; the next start that starts Crashes
+// finds it, asks the app for its attachments, records them as sent and removes the report.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.IO;
 using System.Threading.Tasks;
+using Android.Runtime;
 
 namespace Microsoft.AppCenter
 {
@@ -34,6 +38,10 @@ namespace Microsoft.AppCenter
             AppSecret = appSecret;
             Services = services;
             Configured = true;
+            if (Array.IndexOf(services, typeof(Crashes.Crashes)) >= 0)
+            {
+                Crashes.Crashes.Start();
+            }
         }
     }
 }
@@ -73,17 +81,40 @@ namespace Microsoft.AppCenter.Crashes
 
     public static class Crashes
     {
+        private static bool hasCrashedInLastSession;
+
         /// <summary>The errors tracked, oldest first.</summary>
         public static ConcurrentQueue<Exception> Errors { get; } = new ConcurrentQueue<Exception>();
 
+        /// <summary>The attachments sent with the last session's crash report, oldest first.</summary>
+        public static ConcurrentQueue<ErrorAttachmentLog> SentAttachments { get; } = new ConcurrentQueue<ErrorAttachmentLog>();
+
         public static GetErrorAttachmentsCallback GetErrorAttachments { get; set; }
 
-        /// <summary>False: no crash report is kept between runs.</summary>
-        public static Task<bool> HasCrashedInLastSessionAsync() => Task.FromResult(false);
+        private static string ReportPath => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "appcenter-crash.txt");
+
+        /// <summary>True when the start found the report of a crash in the last session.</summary>
+        public static Task<bool> HasCrashedInLastSessionAsync() => Task.FromResult(hasCrashedInLastSession);
 
         public static void TrackError(Exception exception, IDictionary<string, string> properties = null, params ErrorAttachmentLog[] attachments)
         {
             Errors.Enqueue(exception);
+        }
+
+        internal static void Start()
+        {
+            hasCrashedInLastSession = File.Exists(ReportPath);
+            if (hasCrashedInLastSession)
+            {
+                foreach (var attachment in GetErrorAttachments?.Invoke(new ErrorReport()) ?? new ErrorAttachmentLog[0])
+                {
+                    SentAttachments.Enqueue(attachment);
+                }
+
+                File.Delete(ReportPath);
+            }
+
+            AndroidEnvironment.UnhandledExceptionRaiser += (sender, args) => File.WriteAllText(ReportPath, args.Exception.ToString());
         }
     }
 }

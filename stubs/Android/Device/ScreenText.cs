@@ -1,7 +1,8 @@
 // Stand-in for the phone's display: the screen as plain text. The current activity, its visible fragments (nested),
 // its visible views with ids and texts (lists item by item, tabs, web pages, dialogs, popup menus), and what the
 // recording stand-ins were asked since the last print (web pages, intents sent outside the app, activities recreated,
-// analytics events, images and Glide's memory clears, notification channels and topics, jobs, toasts, crashes).
+// analytics events, images and Glide's memory clears, notification channels and topics, jobs, toasts, crashes,
+// crash reports sent).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -38,6 +39,7 @@ namespace Android.Device
         private int appCenterSeen;
         private int imagesSeen;
         private int toastsSeen;
+        private int attachmentsSeen;
         private int crashesSeen;
         private int imageMemoryClearedSeen;
         private int errorsSeen;
@@ -282,6 +284,9 @@ namespace Android.Device
             var errors = Microsoft.AppCenter.Crashes.Crashes.Errors.ToList();
             Add(lines, "error reported", errors.Skip(errorsSeen).Select(Describe));
             errorsSeen = errors.Count;
+            var attachments = Microsoft.AppCenter.Crashes.Crashes.SentAttachments.ToList();
+            Add(lines, "crash report sent", attachments.Skip(attachmentsSeen).Select(a => a.FileName + " (" + a.Text.Length + " chars)"));
+            attachmentsSeen = attachments.Count;
 
             if (lines.Count > 0)
             {
