@@ -34,6 +34,7 @@ namespace Shared.Android.Controls
 			{
 				var step = 1;
 				minTextSizePx = Math.Max(1, minTextSizePx);
+				if (maxTextSizePx <= minTextSizePx) maxTextSizePx = Math.Max(textView.Height, minTextSizePx + step);
 				TextViewCompat.SetAutoSizeTextTypeUniformWithConfiguration(textView, minTextSizePx, maxTextSizePx, step, (int) ComplexUnitType.Px);
 			}
 			else TextViewCompat.SetAutoSizeTextTypeWithDefaults(textView, TextViewCompat.AutoSizeTextTypeUniform);
