@@ -32,6 +32,7 @@ namespace Shared.Core.Infrastructure.FileSystem
         {
             using (Stream stream = await this.file.OpenAsync(PCLStorage.FileAccess.ReadAndWrite, cancellationToken))
             {
+                stream.SetLength(0);
                 await stream.WriteAsync(bytes, 0, bytes.Length);
             }
         }
