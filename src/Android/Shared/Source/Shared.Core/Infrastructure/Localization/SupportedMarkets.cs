@@ -268,7 +268,7 @@ namespace Shared.Core.Infrastructure.Localization
         /// targeting using hub market and the hub market will be applied to all markets defined in that hub</remarks>
         public string LookupHubMarkets(string market)
         {
-            return LazyHubMarkets.Value.FirstOrDefault(x => x.Value.Contains(market.ToLowerInvariant())).Key;
+            return LazyHubMarkets.Value.FirstOrDefault(x => x.Value.ToLowerInvariant().Contains(market.ToLowerInvariant())).Key;
         }
 
         /// <summary>
