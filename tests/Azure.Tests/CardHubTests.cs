@@ -77,6 +77,11 @@ namespace Azure.Tests
             // Edit is offered on first-party pages only
             Assert.Contains("popup menu: Share\n", device.Execute("tap moreActionsButton"));
             Assert.Contains("android.intent.action.SEND text \"https://example.org/people/collections/azure-mvps\"", device.Execute("menu Share"));
+
+            // a theme change recreates the collection under the settings page; it keeps its views
+            device.Execute("open chrome://settings");
+            device.Execute("tap Dark theme");
+            Assert.Contains("#textActionBarTitle \"Azure MVPs\"", device.Execute("back"));
         }
 
         [Fact]

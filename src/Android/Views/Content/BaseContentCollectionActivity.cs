@@ -52,13 +52,8 @@ namespace Shared.Android.Views.Content
         {
             SetContentView(Resource.Layout.news_activity);
 
-            if (FindViewById(Resource.Id.featuredCollectionFragment) != null && ContentCardsFragmentType != null)
+            if (FindViewById(Resource.Id.featuredCollectionFragment) != null && ContentCardsFragmentType != null && savedInstanceState == null)
             {
-                if (savedInstanceState != null)
-                {
-                    return;
-                }
-
                 var fragment = Activator.CreateInstance(ContentCardsFragmentType) as BaseFragment;
 
                 if (fragment != null)
