@@ -108,10 +108,12 @@ namespace Shared.Core.Infrastructure.Layout
 							oldCard.RowIndex, oldCard.ColumnIndex,
 							oldCard.Width, oldCard.Height));
 
+					var removed = false;
 					try
 					{
 						// Remove the card - this is important for our placement algorithm
 						this.Layout.RemoveCard(oldCard);
+						removed = true;
 
 						// Query the stream, if we didn't find one the first time, attempt to load a new page of cards from the stream
 						// We have to do this here because of LayoutRefreshHelper, after which streams will be cleared and would
@@ -123,6 +125,7 @@ namespace Shared.Core.Infrastructure.Layout
 							await FallbackStream.LoadCardsOfNextPageAsync();
 							newCard = ReplaceCardInLayout(oldCard, FallbackStream);
 						}
+						removed = false;
 
 						// If we found a new card at this position, replace the old card with the new one
 						if (newCard != null)
@@ -146,6 +149,10 @@ namespace Shared.Core.Infrastructure.Layout
 						// Could not add the card at this position (probably no room left + the stream is drained?)
 						// Log this and swallow the exception
 						Logger.Instance.LogMessage(typeof(CardLayout).Name, LoggingLevel.Error, exc, "ReplaceCardsAsync: Failed to replace card in layout");
+						if (removed)
+						{
+							this.Layout.PlaceCard(oldCard.Card, oldCard.RowIndex, oldCard.ColumnIndex, oldCard.Width, oldCard.Height);
+						}
 					}
 				}
 				else
@@ -308,7 +315,8 @@ namespace Shared.Core.Infrastructure.Layout
 					}
 					else
 					{
-						throw new LayoutException(string.Format(CultureInfo.InvariantCulture, "Stream error, failed to consume card"));
+						Layout.RemoveCard(newCard);
+						newCard = null;
 					}
 				}
 			}
