@@ -35,8 +35,8 @@ namespace Shared.Core.Infrastructure.Layout
 			this.GetCardUnitWidthAndHeight(card, out int unitWidth, out int unitHeight);
 			viewModel.RowSpan = card.Height;
 			viewModel.ColumnSpan = card.Width;
-			viewModel.UnitWidth = unitWidth * viewModel.ColumnSpan;
-			viewModel.UnitHeight = unitHeight * viewModel.RowSpan;
+			viewModel.UnitWidth = this.IsHeroSize(card) ? unitWidth : unitWidth * viewModel.ColumnSpan;
+			viewModel.UnitHeight = this.IsHeroSize(card) ? unitHeight : unitHeight * viewModel.RowSpan;
 			// Text layouts should never show thumbnails
 			viewModel.ShouldShowThumbnail = false;
 		}
