@@ -119,10 +119,14 @@ namespace Shared.Android.Controls.Glide
             return result;
         }
 
-        public override void UpdateDiskCacheKey(MessageDigest messageDigest) => messageDigest.Update(IdBytes);
+        public override void UpdateDiskCacheKey(MessageDigest messageDigest)
+        {
+            messageDigest.Update(IdBytes);
+            messageDigest.Update(BitConverter.GetBytes(InnerImageWidth));
+        }
 
-        public override bool Equals(Java.Lang.Object obj) => obj is GlideBlurCombineTransformation;
+        public override bool Equals(Java.Lang.Object obj) => obj is GlideBlurCombineTransformation other && other.InnerImageWidth == InnerImageWidth;
 
-        public override int GetHashCode() => Id.GetHashCode();
+        public override int GetHashCode() => unchecked(Id.GetHashCode() * 31 + InnerImageWidth.GetHashCode());
     }
 }
