@@ -69,6 +69,10 @@ namespace Shared.Core.Infrastructure.Queries
                     if (cacheBusterQuery.BypassCache)
                     {
                         MemCacheObjectManager.TryRemove(cacheKey);
+
+                        var normalParameters = new Dictionary<string, string>(urlParameters, StringComparer.OrdinalIgnoreCase);
+                        normalParameters[nameof(ICacheBusterQuery.BypassCache)] = false.ToString();
+                        MemCacheObjectManager.TryRemove(DataSourceId + JsonNetSerializer.SerializeObject(normalParameters).ToLowerInvariant());
                     }
 
                     DownloadOptions.BypassCache = cacheBusterQuery.BypassCache;
