@@ -150,12 +150,12 @@ namespace Shared.Core.Infrastructure.Sqlite
                 sqliteConnection = sqlitePlatformStrategy.GetConnection(sqliteDbPath, SQLiteOpenFlags.ReadWrite);
                 sqliteConnection.RunInTransaction(() =>
                 {
-                    while (queue.Count > 0)
+                    foreach (var command in queue)
                     {
-                        var command = queue.Dequeue();
                         command.Execute(sqliteConnection);
                     }
                 });
+                queue.Clear();
             }
             catch (Exception ex)
             {
