@@ -267,8 +267,8 @@ namespace Shared.Core.Infrastructure.Layout
 
             int cardRowIndex1 = rowIndex + 1;
             int cardRowIndex2 = rowIndex + 2;
-            bool rowPlus1Bounds = cardRowIndex1 < this.EndRow;
-            bool rowPlus2Bounds = cardRowIndex2 < this.EndRow;
+            bool rowPlus1Bounds = this.MaxNumRows == InfiniteRows || cardRowIndex1 < this.EndRow;
+            bool rowPlus2Bounds = this.MaxNumRows == InfiniteRows || cardRowIndex2 < this.EndRow;
             bool colPlus1Available = rowPlus1Bounds && this.Layout.GetCardAt(cardRowIndex1, columnIndex) == null;
             bool colPlus2Available = rowPlus2Bounds && this.Layout.GetCardAt(cardRowIndex2, columnIndex) == null;
 
