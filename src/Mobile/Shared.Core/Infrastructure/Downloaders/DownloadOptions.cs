@@ -48,6 +48,7 @@ namespace Shared.Core.Infrastructure.Downloaders
             this.AutoDecompress = newOptions.AutoDecompress;
             this.Token = newOptions.Token ?? string.Empty;
             this.HttpMethod = newOptions.HttpMethod;
+            this.IsImage = newOptions.IsImage;
             this.ReturnLocalUri = newOptions.ReturnLocalUri;
         }
 
