@@ -463,7 +463,10 @@ namespace Shared.Android.Controls
                 SetImageBitmap(null);
                 Background = null;
             }
-            Click -= ImageClickedHandler;
+            if (disposing)
+            {
+                Click -= ImageClickedHandler;
+            }
             mainTarget = DisposeTarget(mainTarget);
             ClearTransitionDrawable();
             mainDrawable = DisposeDrawable(mainDrawable);
@@ -520,7 +523,7 @@ namespace Shared.Android.Controls
             }
             var context = Context;
             var maxLoop = 10;
-            while (context is ContextWrapper wrapperContext)
+            while (context is ContextWrapper wrapperContext && !(context is global::Android.App.Activity))
             {
                 maxLoop -= 1;
                 if (maxLoop <= 0)
