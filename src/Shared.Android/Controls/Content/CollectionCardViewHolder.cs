@@ -90,6 +90,16 @@ namespace Shared.Android.Views.Content
 				}
 				moreChildrenTextView.Visibility = cardViewModel.Content.Children.Count > 3 ? ViewStates.Visible : ViewStates.Invisible;
 			}
+			else
+			{
+				for (int i = 0; i < 3; i++)
+				{
+					childImageContainers[i].Visibility = ViewStates.Gone;
+					childImageViews[i].Visibility = ViewStates.Invisible;
+					childTextViews[i].Visibility = ViewStates.Invisible;
+				}
+				moreChildrenTextView.Visibility = ViewStates.Invisible;
+			}
 		}
 
 		public override void Clear()
