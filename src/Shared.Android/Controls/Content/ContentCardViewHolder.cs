@@ -177,9 +177,13 @@ namespace Shared.Android.Views.Content
 				{
 					customDataTextView.Text = ViewModel.CustomData.ToString();
 				}
-				else if (!(customDataSeparator is null))
+				else
 				{
-					customDataSeparator.Visibility = ViewStates.Gone;
+					customDataTextView.Text = string.Empty;
+					if (!(customDataSeparator is null))
+					{
+						customDataSeparator.Visibility = ViewStates.Gone;
+					}
 				}
 			}
 		}
