@@ -142,6 +142,7 @@ namespace Shared.Android.Views.Content
 			}
 			if (!(customDataTextView is null))
 			{
+				customDataTextView.Text = string.Empty;
 				if (ViewModel.CustomData != null)
 				{
 					customDataTextView.Text = ViewModel.CustomData.ToString();
