@@ -109,8 +109,14 @@ namespace Shared.Android.Controls.Glide
 
         private object lockObject = new object();
 
+        private readonly SortedDictionary<int, int> nullConfigSizes = new SortedDictionary<int, int>();
+
         private SortedDictionary<int, int> GetSizesForConfig(Bitmap.Config config)
         {
+            if (config == null)
+            {
+                return nullConfigSizes;
+            }
             SortedDictionary<int, int> sizes;
             if (!sortedSizes.TryGetValue(config, out sizes))
             {
