@@ -98,7 +98,7 @@ namespace Shared.Android.Infrastructure.Extensions
 
 		public static bool IsMarginallyWithinScreenBounds(this View view)
 		{
-			return IsCenterWithinBounds(view.GetScreenLocationRect(), view.GetScreenBounds());
+			return IsMarginallyWithinBounds(view.GetScreenLocationRect(), view.GetScreenBounds());
 		}
 
 		private static bool IsFullyWithinBounds(Rect viewRect, Rect containerRect)
