@@ -42,8 +42,7 @@ namespace Shared.Android.Infrastructure.Utilities
             // More information: https://developer.android.com/reference/android/app/Service
 
             // Use this method if you want to communicate with the service when needed and send data objects back to the caller
-            base.OnBind(intent);
-            binder = new BackgroundUpdaterBinder(this);
+            binder = base.OnBind(intent);
             return binder;
         }
 
