@@ -19,7 +19,7 @@ namespace Azure.Tests
 
             var screen = device.Execute("job");
 
-            Assert.Contains("! job 1 started: True", screen);
+            Assert.Contains("! job 1 started: False", screen);
             Assert.Contains("Background Updater is running Finished.", screen);
             Assert.Equal(topicsAsked + 1, server.Requests.Count(r => r.PathAndQuery.StartsWith("/topics/")));
         }

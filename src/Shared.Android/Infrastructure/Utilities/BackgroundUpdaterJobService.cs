@@ -24,7 +24,7 @@ namespace Shared.Android.Infrastructure.Utilities
 
                 AppCenterSetup.RegisterAsync(AppInfo).LogAndContinueOnFaulted();
 
-                return true;
+                return false;
             }
             catch (System.Exception e)
             {
