@@ -71,15 +71,15 @@ namespace Shared.Core.Infrastructure.Downloaders
             {
                 DownloadRequest = CreateHttpDownloadRequest(dataSourceInfo, urlParameters, payloadParameters, dataTransformer, dataDownloadOptions),
                 Downloader = dataProvider,
-                BypassCache = dataDownloadOptions.BypassCache,
+                BypassCache = dataDownloadOptions?.BypassCache ?? false,
                 DataFormat = dataSourceInfo.DataFormat,
                 DataCache = dataCache,
-                FailWithException = dataDownloadOptions.FailWithException,
-                UseExtendedEncoding = dataDownloadOptions.UseExtendedEncoding,
-                HonorServerExpiryTime = dataDownloadOptions.HonorServerExpiryTime || dataSourceInfo.HonorServerExpiry,
-                DataSourceDefaultExpiry = dataDownloadOptions.DefaultExpiry ?? dataSourceInfo.DataSourceDefaultExpiry,
+                FailWithException = dataDownloadOptions?.FailWithException ?? false,
+                UseExtendedEncoding = dataDownloadOptions?.UseExtendedEncoding ?? false,
+                HonorServerExpiryTime = (dataDownloadOptions?.HonorServerExpiryTime ?? false) || dataSourceInfo.HonorServerExpiry,
+                DataSourceDefaultExpiry = dataDownloadOptions?.DefaultExpiry ?? dataSourceInfo.DataSourceDefaultExpiry,
                 CacheControl = dataSourceInfo.CacheControl,
-                Token = dataDownloadOptions.Token
+                Token = dataDownloadOptions?.Token
             };
 
             try
