@@ -33,9 +33,9 @@ namespace Shared.Core.Infrastructure.Extensions
                 var firstPartyUrlPattern = Locator.Instance?.Resolve<IConfigurationManager>()?.Custom?.GetString("FirstPartyUrlPattern");
 
                 if (!string.IsNullOrEmpty(firstPartyUrlPattern))
-                    firstPartyUrlRegex = new Regex(firstPartyUrlPattern, RegexOptions.IgnoreCase);
+                    firstPartyUrlRegex = new Regex("^(?:" + firstPartyUrlPattern + ")", RegexOptions.IgnoreCase);
                 else
-                    firstPartyUrlRegex = new Regex(@"https:\/\/app\.example\/.*", RegexOptions.IgnoreCase);
+                    firstPartyUrlRegex = new Regex(@"^https:\/\/app\.example\/.*", RegexOptions.IgnoreCase);
 
             }
             return firstPartyUrlRegex.IsMatch(url);
@@ -72,7 +72,7 @@ namespace Shared.Core.Infrastructure.Extensions
 
             Func<string, string[]> selector = (string p) =>
             {
-                return p.Split('=');
+                return p.Split(new[] { '=' }, 2);
             };
 
             Func<string[], string> keySelector2 = (string[] p) =>
