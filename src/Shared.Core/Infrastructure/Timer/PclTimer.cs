@@ -9,6 +9,8 @@ namespace Shared.Core.Infrastructure.Timer
     /// </summary>
     public sealed class PclTimer : IDisposable
     {
+        private volatile int generation;
+
         public PclTimer(TimeSpan interval, Func<bool> tick = null, bool runOnce = false)
         {
             Interval = interval;
@@ -63,6 +65,7 @@ namespace Shared.Core.Infrastructure.Timer
             if (!IsRunning)
             {
                 IsRunning = true;
+                generation++;
                 Started?.Invoke();
                 RunTimer().LogAndContinueOnFaulted();
             }
@@ -81,10 +84,11 @@ namespace Shared.Core.Infrastructure.Timer
 
         private async Task RunTimer()
         {
-            while (IsRunning)
+            var startGeneration = generation;
+            while (IsRunning && startGeneration == generation)
             {
                 await Task.Delay(this.Interval).ConfigureAwait(false);
-                if (this.IsRunning)
+                if (this.IsRunning && startGeneration == generation)
                 {
                     if (!(this.Tick?.Invoke() ?? true) || RunOnce)
                     {
