@@ -89,7 +89,7 @@ namespace Shared.Core.Infrastructure.Topics
 
         public async Task ReorderTopicsAsync(string topicIdToMove, string topicIdToMoveAfter = null)
         {
-            var topicsOrder = GetTopicsOrder().ToList();
+            var topicsOrder = (GetTopicsOrder() ?? new string[0]).ToList();
             topicsOrder.Remove(topicIdToMove);
 
             var insertLocation = topicIdToMoveAfter == null ? -1 : topicsOrder.IndexOf(topicIdToMoveAfter);
@@ -173,7 +173,7 @@ namespace Shared.Core.Infrastructure.Topics
             var orderedTopics = topics.OrderBy(t => Array.IndexOf(order, t.Id));
 
             // if the order doesn't look right, let's reset it.
-            if (orderedTopics.First().Id != order.First() || order.Length != topics.Count)
+            if (orderedTopics.FirstOrDefault()?.Id != order.FirstOrDefault() || order.Length != topics.Count)
             {
                 Task.Run(() => SetTopicsOrderAsync(orderedTopics.Select(topic => topic.Id).ToArray()));
             }
