@@ -268,7 +268,19 @@ namespace Shared.Core.ViewModels.Content
                     RefreshPagesIfNeeded?.Invoke();
                     ClearCardsToReplace();
 
-                    if (await LoadAsync(usePlaceholders, true).ConfigureAwait(false))
+                    bool loaded;
+                    try
+                    {
+                        loaded = await LoadAsync(usePlaceholders, true).ConfigureAwait(false);
+                    }
+                    catch
+                    {
+                        ViewModelStateMachine.GoToState(ref cardLayoutStateInt, (int)State.RefreshingData, (int)State.RefreshingDataError);
+                        ViewModelStateMachine.GoToState(ref cardLayoutStateInt, (int)State.RefreshingDataError, (int)State.CardsPlaced);
+                        throw;
+                    }
+
+                    if (loaded)
                     {
                         await GoToStateThenTryReplaceAsync(State.RefreshingData, State.CardsPlaced).ConfigureAwait(false);
                     }
