@@ -58,7 +58,7 @@ namespace Shared.Android.Infrastructure.Utilities
                     jobBuilder.SetRequiredNetworkType(global::Android.App.Job.NetworkType.NotRoaming);
                     jobBuilder.SetPersisted(true);
 
-                    var jobScheduler = (global::Android.App.Job.JobScheduler)applicationContext.GetSystemService(Java.Lang.Class.FromType(typeof(global::Android.App.Job.JobScheduler)));
+                    var jobScheduler = (global::Android.App.Job.JobScheduler)applicationContext.GetSystemService(Context.JobSchedulerService);
                     jobScheduler.Schedule(jobBuilder.Build());
                 }
             }
