@@ -143,6 +143,8 @@ namespace AndroidX.RecyclerView.Widget
 
             public void NotifyItemInserted(int position) => NotifyItemRangeInserted(position, 1);
 
+            public void NotifyItemChanged(int position) => Notify(manager => manager.OnItemsUpdated(manager.RecyclerView, position, 1));
+
             public void NotifyItemRangeInserted(int positionStart, int itemCount) => Notify(manager => manager.OnItemsAdded(manager.RecyclerView, positionStart, itemCount));
 
             public void NotifyItemRemoved(int position) => Notify(manager => manager.OnItemsRemoved(manager.RecyclerView, position, 1));

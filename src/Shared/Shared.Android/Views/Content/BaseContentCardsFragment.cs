@@ -535,7 +535,7 @@ namespace Shared.Android.Views.Content
                         int idx = adapter.Cards.IndexOf((IContentCardViewModel)newCard.Card);
                         if (idx >= 0)
                         {
-                            layoutManager.OnItemsUpdated(recyclerView, idx, 1);
+                            adapter.NotifyItemChanged(idx);
                         }
                         else
                         {
