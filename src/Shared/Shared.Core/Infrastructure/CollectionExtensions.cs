@@ -32,7 +32,7 @@ namespace Shared.Core.Infrastructure
 
         public static IEnumerable<T> Shuffle<T>(this IEnumerable<T> source, int count)
         {
-            return source.Take(count).OrderBy(i => Rand.Next()).Union(source.Skip(count));
+            return source.Take(count).OrderBy(i => Rand.Next()).Concat(source.Skip(count));
         }
 
         public static IEnumerable<T> Shuffle<T>(this IEnumerable<T> source)
