@@ -82,7 +82,7 @@ namespace Shared.Core.Infrastructure.Collections
         {
             int i = ArrayIndexOf(mKeys, key, 0, mSize);
 
-            if (i < 0)
+            if (i < 0 || mValues[i] == deletedT)
                 return defaultValue;
             return mValues[i];
         }
