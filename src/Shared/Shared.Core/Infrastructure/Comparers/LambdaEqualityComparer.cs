@@ -13,7 +13,7 @@ namespace Shared.Core.Infrastructure.Comparers
         private readonly Func<T, int> lambdaHash;
 
         public LambdaEqualityComparer(Func<T, T, bool> lambdaComparer)
-            : this(lambdaComparer, o => o.GetHashCode())
+            : this(lambdaComparer, o => 0)
         {
         }
 
