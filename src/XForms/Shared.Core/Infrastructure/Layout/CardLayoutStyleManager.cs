@@ -174,6 +174,11 @@ namespace Shared.Core.Infrastructure.Layout
 
                 var styleInfo = cardLayoutStyle.GetCurrentStyleInfo();
 
+                if (styleInfo == null)
+                {
+                    return false;
+                }
+
                 return SetStyle(cardLayoutStyle, CurrentStyleName, styleInfo);
             }
 
