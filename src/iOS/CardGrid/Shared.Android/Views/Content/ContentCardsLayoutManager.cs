@@ -719,7 +719,7 @@ namespace Shared.Android.Views.Content
 		{
 			if(pendingChildIndexesToRemove.Count > 0)
 			{
-				foreach(var idxToRemove in pendingChildIndexesToRemove)
+				foreach(var idxToRemove in pendingChildIndexesToRemove.OrderByDescending(idx => idx))
 				{
 					RemoveAndRecycleViewAt(idxToRemove, recycler);
 				}
