@@ -25,8 +25,11 @@ namespace Shared.Core.Infrastructure.Newsletter
         {
             newsletterConfiguration = configurationManager.Custom?.GetDictionary("NewsletterConfiguration");
 
-            HttpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Basic", 
-                newsletterConfiguration.GetString("APIKey"));
+            if (newsletterConfiguration != null)
+            {
+                HttpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Basic", 
+                    newsletterConfiguration.GetString("APIKey"));
+            }
             
             newsletterSettingsContainer = new CrossSettingsContainer(NewsletterSettingsContainerName);
             
