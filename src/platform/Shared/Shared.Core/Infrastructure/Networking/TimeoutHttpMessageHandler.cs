@@ -33,7 +33,7 @@ namespace Shared.Core.Infrastructure.Networking
                 return timeout;
             }
 
-            return 0;
+            return Timeout.Infinite;
         }
         private Task<HttpResponseMessage> SendAsyncImpl(HttpRequestMessage request, CancellationToken cancellationToken)
         {
