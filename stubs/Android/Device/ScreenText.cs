@@ -245,7 +245,7 @@ namespace Android.Device
             Add(lines, "analytics", Counted(firebase.Skip(firebaseSeen).Select(e => e.Name).Concat(appCenter.Skip(appCenterSeen).Select(e => e.Name))));
             (firebaseSeen, appCenterSeen) = (firebase.Count, appCenter.Count);
 
-            var images = Bumptech.Glide.Requests.ToList().Skip(imagesSeen).Select(request => request.Model?.ToString()).ToList();
+            var images = Bumptech.Glide.Glide.Requests.ToList().Skip(imagesSeen).Select(request => request.Model?.ToString()).ToList();
             imagesSeen += images.Count;
             if (images.Count > 0)
             {
@@ -262,7 +262,7 @@ namespace Android.Device
                     .Select(job => "job " + job.Id + " " + job.Service?.Type?.Name + " every " + job.IntervalMillis / 1000 + " s")
                     .Concat(GcmNetworkManager.GetInstance(context).ScheduledTasks.Select(task => "task " + task.Tag + " " + task.Service?.Type?.Name + " every " + task.PeriodSeconds + " s"));
                 Add(lines, "jobs scheduled", New("job", jobs));
-                var imageMemoryCleared = Bumptech.Glide.Get(context).MemoryClearedCount;
+                var imageMemoryCleared = Bumptech.Glide.Glide.Get(context).MemoryClearedCount;
                 Add(lines, "image memory cleared", Enumerable.Repeat("Glide", imageMemoryCleared - imageMemoryClearedSeen));
                 imageMemoryClearedSeen = imageMemoryCleared;
             }

@@ -7,12 +7,12 @@ using System.Collections.Concurrent;
 using System.Linq;
 using Android.Content;
 using Android.Graphics;
-using Bumptech.Load;
-using Bumptech.Load.GlideEngine.BitmapRecycle;
-using Bumptech.Request;
-using Bumptech.Request.Target;
+using Bumptech.Glide.Load;
+using Bumptech.Glide.Load.Engine.BitmapRecycle;
+using Bumptech.Glide.Request;
+using Bumptech.Glide.Request.Target;
 
-namespace Bumptech
+namespace Bumptech.Glide
 {
     public enum Priority
     {
@@ -131,7 +131,7 @@ namespace Bumptech
     }
 }
 
-namespace Bumptech.Module
+namespace Bumptech.Glide.Module
 {
     /// <summary>The app's Glide configuration; Glide calls ApplyOptions once, before it first starts.</summary>
     public abstract class AppGlideModule : Java.Lang.Object
@@ -142,7 +142,7 @@ namespace Bumptech.Module
     }
 }
 
-namespace Bumptech.Load
+namespace Bumptech.Glide.Load
 {
     public enum DataSource
     {
@@ -162,13 +162,13 @@ namespace Bumptech.Load
 
     public interface ITransformation : Android.Runtime.IJavaObject
     {
-        GlideEngine.IResource Transform(Context context, GlideEngine.IResource resource, int outWidth, int outHeight);
+        Engine.IResource Transform(Context context, Engine.IResource resource, int outWidth, int outHeight);
 
         void UpdateDiskCacheKey(Java.Security.MessageDigest messageDigest);
     }
 }
 
-namespace Bumptech.Load.GlideEngine
+namespace Bumptech.Glide.Load.Engine
 {
     public enum DiskCacheStrategy
     {
@@ -192,7 +192,7 @@ namespace Bumptech.Load.GlideEngine
     }
 }
 
-namespace Bumptech.Load.GlideEngine.BitmapRecycle
+namespace Bumptech.Glide.Load.Engine.BitmapRecycle
 {
     public interface IBitmapPool : Android.Runtime.IJavaObject
     {
@@ -236,9 +236,9 @@ namespace Bumptech.Load.GlideEngine.BitmapRecycle
     }
 }
 
-namespace Bumptech.Load.Resource.Bitmap
+namespace Bumptech.Glide.Load.Resource.Bitmap
 {
-    public class BitmapResource : Java.Lang.Object, GlideEngine.IResource
+    public class BitmapResource : Java.Lang.Object, Engine.IResource
     {
         private readonly Android.Graphics.Bitmap bitmap;
 
@@ -256,11 +256,11 @@ namespace Bumptech.Load.Resource.Bitmap
     }
 }
 
-namespace Bumptech.Request
+namespace Bumptech.Glide.Request
 {
     public interface IRequestListener : Android.Runtime.IJavaObject
     {
-        bool OnLoadFailed(Load.GlideEngine.GlideException e, Java.Lang.Object model, ITarget target, bool isFirstResource);
+        bool OnLoadFailed(Load.Engine.GlideException e, Java.Lang.Object model, ITarget target, bool isFirstResource);
 
         bool OnResourceReady(Java.Lang.Object resource, Java.Lang.Object model, ITarget target, DataSource dataSource, bool isFirstResource);
     }
@@ -271,7 +271,7 @@ namespace Bumptech.Request
 
         public (int Width, int Height)? OverrideSize { get; private set; }
 
-        public Load.GlideEngine.DiskCacheStrategy DiskCacheStrategy { get; private set; } = Load.GlideEngine.DiskCacheStrategy.Automatic;
+        public Load.Engine.DiskCacheStrategy DiskCacheStrategy { get; private set; } = Load.Engine.DiskCacheStrategy.Automatic;
 
         public bool IsSkipMemoryCache { get; private set; }
 
@@ -287,7 +287,7 @@ namespace Bumptech.Request
             return this;
         }
 
-        public RequestOptions InvokeDiskCacheStrategy(Load.GlideEngine.DiskCacheStrategy strategy)
+        public RequestOptions InvokeDiskCacheStrategy(Load.Engine.DiskCacheStrategy strategy)
         {
             DiskCacheStrategy = strategy;
             return this;
@@ -313,7 +313,7 @@ namespace Bumptech.Request
     }
 }
 
-namespace Bumptech.Request.Target
+namespace Bumptech.Glide.Request.Target
 {
     public interface ITarget : Android.Runtime.IJavaObject
     {
@@ -334,7 +334,7 @@ namespace Bumptech.Request.Target
     }
 }
 
-namespace Bumptech.Utils
+namespace Bumptech.Glide.Util
 {
     public static class Util
     {

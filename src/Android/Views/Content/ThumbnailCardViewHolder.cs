@@ -1,7 +1,7 @@
 using Android.Text;
 using Android.Views;
 using Android.Widget;
-using Bumptech;
+using Bumptech.Glide;
 using Shared.Android.Controls;
 using Shared.Android.Infrastructure.Extensions;
 using Shared.Android.Infrastructure.Utilities;

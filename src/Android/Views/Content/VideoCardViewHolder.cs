@@ -1,6 +1,6 @@
 using Android.Views;
 using Android.Widget;
-using Bumptech;
+using Bumptech.Glide;
 using Shared.Android.Controls;
 using Shared.Android.Infrastructure.Extensions;
 using Shared.Android.Infrastructure.Utilities;

@@ -6,11 +6,11 @@ using Android.Graphics.Drawables;
 using Android.Runtime;
 using Android.Util;
 using AndroidX.AppCompat.Widget;
-using Bumptech;
-using Bumptech.Load;
-using Bumptech.Load.GlideEngine;
-using Bumptech.Request;
-using Bumptech.Request.Target;
+using Bumptech.Glide;
+using Bumptech.Glide.Load;
+using Bumptech.Glide.Load.Engine;
+using Bumptech.Glide.Request;
+using Bumptech.Glide.Request.Target;
 using Java.Lang;
 using Shared.Android.Controls.Glide;
 using Shared.Android.Infrastructure.Utilities;
@@ -148,7 +148,7 @@ namespace Shared.Android.Controls
                     }
                 }
 
-                using (var requestManager = Bumptech.Glide.With(context))
+                using (var requestManager = Bumptech.Glide.Glide.With(context))
                 {
                     var requestBuilderThumb = useThumbnails ? GetThumbnailRequest(requestManager, mainParts) : null;
                     if (requestBuilderThumb != null)
@@ -692,7 +692,7 @@ namespace Shared.Android.Controls
             {
                 return;
             }
-            var glide = Bumptech.Glide.Get(context);
+            var glide = Bumptech.Glide.Glide.Get(context);
             GlideModule.BitmapPool = GlideModule.BitmapPool ?? glide.BitmapPool;
             mainImageLoadCompleteHandler = new GlideImageRequestComplete(SetMainDrawable, ClearMainDrawable);
             BaseInitialized = true;
@@ -743,7 +743,7 @@ namespace Shared.Android.Controls
             {
                 return false;
             }
-            var requestManager = Bumptech.Glide.With(context);
+            var requestManager = Bumptech.Glide.Glide.With(context);
             var requestOptions = RequestOptions.PriorityOf(ImagePriority);
             
             SetDiskCachingAndImageFormat(requestOptions);

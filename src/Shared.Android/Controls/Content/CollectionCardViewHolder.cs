@@ -68,7 +68,7 @@ namespace Shared.Android.Views.Content
 							}
 							if (imageView.ImageUrl != imageUrl)
 							{
-								imageView.ImagePriority = Bumptech.Priority.Low;
+								imageView.ImagePriority = Bumptech.Glide.Priority.Low;
 								imageView.ImageUrl = imageUrl;
 							}
 						}

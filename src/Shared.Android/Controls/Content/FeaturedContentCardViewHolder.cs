@@ -164,7 +164,7 @@ namespace Shared.Android.Views.Content
 		private void SetThumbnailImage()
 		{
 			ViewModel.SetThumbnailSize(thumbnailImageView.Width, thumbnailImageView.Height);
-			thumbnailImageView.ImagePriority = ViewModel.RowSpan == ViewModel.ColumnSpan ? Bumptech.Priority.High : Bumptech.Priority.Normal;
+			thumbnailImageView.ImagePriority = ViewModel.RowSpan == ViewModel.ColumnSpan ? Bumptech.Glide.Priority.High : Bumptech.Glide.Priority.Normal;
 			thumbnailImageView.ImageUrl = ViewModel.ThumbnailUrl;
 		}
 

@@ -25,7 +25,7 @@ namespace Shared.Android.Views.Content
 			visibilityAwareCardView = FindVisibilityAwareChildView(itemView);
 
 			sponsorLogoImageView = viewContainer.FindViewById<GlideImageView>(Resource.Id.SponsoredContent_logo);
-			sponsorLogoImageView.ImagePriority = Bumptech.Priority.Immediate;
+			sponsorLogoImageView.ImagePriority = Bumptech.Glide.Priority.Immediate;
 			if (hasDescription)
             {
 				descriptionTextView = viewContainer.FindViewById<TextView>(Resource.Id.ContentCard_description);
@@ -143,7 +143,7 @@ namespace Shared.Android.Views.Content
 				subscriber = new NotifyPropertyChangedSubscriber(viewModel);
 				subscriber.Subscribe(nameof(ICardWithThumbnail.ThumbnailUrl), () =>
 				{
-                    thumbnailImageView.ImagePriority = Bumptech.Priority.Normal;
+                    thumbnailImageView.ImagePriority = Bumptech.Glide.Priority.Normal;
                     thumbnailImageView.ImageUrl = sponsoredContentViewModel.ThumbnailUrl;
 				});
 			}

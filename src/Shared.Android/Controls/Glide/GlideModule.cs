@@ -1,8 +1,8 @@
 using System;
 using Android.Content;
-using Bumptech;
-using Bumptech.Load.GlideEngine.BitmapRecycle;
-using Bumptech.Module;
+using Bumptech.Glide;
+using Bumptech.Glide.Load.Engine.BitmapRecycle;
+using Bumptech.Glide.Module;
 
 namespace Shared.Android.Controls.Glide
 {

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Runtime;
 using Android.Graphics;
 using Android.OS;
-using Bumptech.Load.GlideEngine.BitmapRecycle;
+using Bumptech.Glide.Load.Engine.BitmapRecycle;
 
 namespace Shared.Android.Controls.Glide
 {

@@ -1,6 +1,6 @@
 using System;
 using Android.Graphics;
-using Bumptech.Load.GlideEngine.BitmapRecycle;
+using Bumptech.Glide.Load.Engine.BitmapRecycle;
 
 namespace Shared.Android.Controls.Glide
 {

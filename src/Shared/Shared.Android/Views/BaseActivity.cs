@@ -9,7 +9,7 @@ using Android.Runtime;
 using Android.Util;
 using Android.Views;
 using AndroidX.AppCompat.App;
-using Bumptech;
+using Bumptech.Glide;
 using Shared.Android.Infrastructure.Extensions;
 using Shared.Android.Infrastructure.Localization;
 using Shared.Android.Infrastructure.Utilities;

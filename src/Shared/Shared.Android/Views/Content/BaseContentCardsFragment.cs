@@ -12,7 +12,7 @@ using AndroidX.ConstraintLayout.Widget;
 using AndroidX.RecyclerView;
 using AndroidX.RecyclerView.Widget;
 using AndroidX.SwipeRefreshLayout.Widget;
-using Bumptech;
+using Bumptech.Glide;
 using Shared.Android.Controls;
 using Shared.Android.Controls.RecylerView;
 using Shared.Android.Infrastructure.Extensions;

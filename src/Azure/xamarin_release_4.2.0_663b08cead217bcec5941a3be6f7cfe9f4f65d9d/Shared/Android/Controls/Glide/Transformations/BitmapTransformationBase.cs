@@ -1,10 +1,10 @@
 using System;
 using Android.Content;
 using Android.Graphics;
-using Bumptech.Load.GlideEngine;
-using Bumptech.Load.GlideEngine.BitmapRecycle;
-using Bumptech.Load.Resource.Bitmap;
-using Bumptech.Utils;
+using Bumptech.Glide.Load.Engine;
+using Bumptech.Glide.Load.Engine.BitmapRecycle;
+using Bumptech.Glide.Load.Resource.Bitmap;
+using Bumptech.Glide.Util;
 
 namespace Shared.Android.Controls.Glide
 {
@@ -21,7 +21,7 @@ namespace Shared.Android.Controls.Glide
                 throw new ArgumentException(string.Format("Cannot apply transformation on width: {0}  or height: {1} less than or equal to zero and not Target.SIZE_ORIGINAL", outWidth, outHeight));
             }
 
-            var pool = Bumptech.Glide.Get(context).BitmapPool;
+            var pool = Bumptech.Glide.Glide.Get(context).BitmapPool;
             var toTransform = (Bitmap) resource.Get();
             var targetWidth = outWidth == int.MinValue ? toTransform.Width : outWidth;
             var targetHeight = outHeight == int.MinValue ? toTransform.Height : outHeight;

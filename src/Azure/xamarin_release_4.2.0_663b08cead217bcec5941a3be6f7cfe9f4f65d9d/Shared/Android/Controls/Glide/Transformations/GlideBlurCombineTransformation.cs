@@ -3,7 +3,7 @@ using System.Linq;
 using System.Text;
 using Android.Graphics;
 using Android.Renderscripts;
-using Bumptech.Load.GlideEngine.BitmapRecycle;
+using Bumptech.Glide.Load.Engine.BitmapRecycle;
 using Shared.Core.Infrastructure;
 using Java.Security;
 

@@ -1,7 +1,7 @@
 using System.Text;
 using Android.Graphics;
 using Android.Renderscripts;
-using Bumptech.Load.GlideEngine.BitmapRecycle;
+using Bumptech.Glide.Load.Engine.BitmapRecycle;
 using Java.Security;
 using Shared.Core.Infrastructure;
 

@@ -1,6 +1,6 @@
 using System.Text;
 using Android.Graphics;
-using Bumptech.Load.GlideEngine.BitmapRecycle;
+using Bumptech.Glide.Load.Engine.BitmapRecycle;
 using Java.Security;
 
 namespace Shared.Android.Controls.Glide

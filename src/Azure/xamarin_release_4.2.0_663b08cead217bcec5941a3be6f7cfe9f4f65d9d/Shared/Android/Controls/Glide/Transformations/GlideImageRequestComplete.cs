@@ -1,7 +1,7 @@
 using Android.Graphics.Drawables;
-using Bumptech.Load;
-using Bumptech.Load.GlideEngine;
-using Bumptech.Request.Target;
+using Bumptech.Glide.Load;
+using Bumptech.Glide.Load.Engine;
+using Bumptech.Glide.Request.Target;
 
 namespace Shared.Android.Controls.Glide
 {

@@ -1,10 +1,10 @@
-using Bumptech.Request.Target;
+using Bumptech.Glide.Request.Target;
 using System;
 using System.Text;
-using Bumptech.Request;
-using Bumptech.Load.GlideEngine;
+using Bumptech.Glide.Request;
+using Bumptech.Glide.Load.Engine;
 using Android.Graphics.Drawables;
-using Bumptech.Load;
+using Bumptech.Glide.Load;
 
 namespace Shared.Android.Controls.Glide
 {

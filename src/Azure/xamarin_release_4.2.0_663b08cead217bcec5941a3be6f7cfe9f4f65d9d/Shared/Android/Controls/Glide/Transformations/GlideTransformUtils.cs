@@ -1,5 +1,5 @@
 using Android.Graphics;
-using Bumptech.Load.GlideEngine.BitmapRecycle;
+using Bumptech.Glide.Load.Engine.BitmapRecycle;
 
 namespace Shared.Android.Controls.Glide
 {

@@ -1,8 +1,8 @@
 using System;
 using System.Collections.Generic;
 using Android.Widget;
-using Bumptech.Load;
-using Bumptech.Request;
+using Bumptech.Glide.Load;
+using Bumptech.Glide.Request;
 
 namespace Shared.Android.Controls.Glide
 {
