@@ -435,7 +435,6 @@ namespace Android.Content.PM
 
     public enum LaunchMode
     {
-        Standard = 0,
         Multiple = 0,
         SingleTop = 1
     }

@@ -4,7 +4,7 @@ using AndroidX.RecyclerView.Widget;
 namespace Shared.Android.Views.Content
 {
     /// <summary>
-    /// Interface for morphing an Android.Widget.RecyclerView.RecycledViewPool into a holder of content card holders
+    /// Interface for morphing an AndroidX.RecyclerView.Widget.RecyclerView.RecycledViewPool into a holder of content card holders
     /// </summary>
     public interface IContentCardLayoutRecycledViewPool
     {

@@ -9,7 +9,7 @@ namespace Plugins.People.Views.Android
 {
     [Activity(
         Label = "PeopleCollectionActivity",
-        LaunchMode = LaunchMode.Standard,
+        LaunchMode = LaunchMode.Multiple,
         ParentActivity = typeof(ChromeActivity),
         ConfigurationChanges = ConfigChanges.Orientation | ConfigChanges.ScreenSize)]
     public class PeopleCollectionActivity : BaseContentCollectionActivity<PeopleCollectionViewModel>
