@@ -28,7 +28,7 @@ namespace Shared.Android.Controls.Glide
             // Given bitmap to be transformed
             // Create bitmap with max size
             var result = pool.GetDirty(outWidth, outHeight, Bitmap.Config.Argb8888);
-            var resolver = Locator.Instance.Resolve<RenderScript>();
+            var renderScript = Locator.Instance.Resolve<RenderScript>();
             // Down size image for blurring to improve blurring performance
             using (var resultRect = new Rect())
             using (var innerRect = new Rect())
@@ -42,7 +42,7 @@ namespace Shared.Android.Controls.Glide
                     toTransform, // Bitmap to be transformed or original image
                     down_w, // Downsized Image Width
                     down_h, // Downsized Image Height
-                    resolver);
+                    renderScript);
 
                 resultRect.Top = 0;
                 resultRect.Left = 0;
@@ -77,9 +77,9 @@ namespace Shared.Android.Controls.Glide
                     innerRect.Bottom = result.Height;
 
                     // clear paint
-                    using (var paint2 = new Paint(PaintFlags.FilterBitmap))
+                    using (var clearPaint = new Paint(PaintFlags.FilterBitmap))
                     {
-                        resultCanvas.DrawBitmap(toTransform, resultRect, innerRect, paint2);
+                        resultCanvas.DrawBitmap(toTransform, resultRect, innerRect, clearPaint);
                     }
                 }
             }

@@ -16,12 +16,12 @@ namespace Shared.Android.Controls.Glide
 
         public override Bitmap Transform(IBitmapPool pool, Bitmap toTransform, int outWidth, int outHeight)
         {
-            var resolver = Locator.Instance.Resolve<RenderScript>();
+            var renderScript = Locator.Instance.Resolve<RenderScript>();
             var result = GlideTransformUtils.CopyBitmap(pool, toTransform, Bitmap.Config.Argb8888); // Create new bitmap that's a copy of the image we are about to blur.
             
-            using (var blurScript = ScriptIntrinsicBlur.Create(resolver, Element.U8_4(resolver)))
-            using (var resultAllocation = Allocation.CreateFromBitmap(resolver, result, Allocation.MipmapControl.MipmapNone, AllocationUsage.Shared))
-            using (var tmpOut = Allocation.CreateTyped(resolver, resultAllocation.Type))
+            using (var blurScript = ScriptIntrinsicBlur.Create(renderScript, Element.U8_4(renderScript)))
+            using (var resultAllocation = Allocation.CreateFromBitmap(renderScript, result, Allocation.MipmapControl.MipmapNone, AllocationUsage.Shared))
+            using (var tmpOut = Allocation.CreateTyped(renderScript, resultAllocation.Type))
             {
                 blurScript.SetInput(resultAllocation);
                 blurScript.SetRadius(BlurRadius);

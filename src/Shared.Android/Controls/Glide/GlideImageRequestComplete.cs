@@ -7,13 +7,13 @@ namespace Shared.Android.Controls.Glide
 {
     public class GlideImageRequestComplete : GlideRequestListener
     {
-        private SetDrawableDelegate setDrawableProject;
-        private ClearDrawableDelegate onErrorProject;
+        private SetDrawableDelegate setDrawable;
+        private ClearDrawableDelegate onError;
 
-        public GlideImageRequestComplete(SetDrawableDelegate setDrawableProject, ClearDrawableDelegate onErrorProject)
+        public GlideImageRequestComplete(SetDrawableDelegate setDrawable, ClearDrawableDelegate onError)
         {
-            this.setDrawableProject = setDrawableProject;
-            this.onErrorProject = onErrorProject;
+            this.setDrawable = setDrawable;
+            this.onError = onError;
         }
 
         public delegate void ClearDrawableDelegate(ITarget target);
@@ -22,7 +22,7 @@ namespace Shared.Android.Controls.Glide
 
         public override bool OnLoadFailed(GlideException e, Java.Lang.Object model, ITarget target, bool isFirstResource)
         {
-            onErrorProject?.Invoke(target);
+            onError?.Invoke(target);
             return base.OnLoadFailed(e, model, target, isFirstResource);
         }
 
@@ -30,7 +30,7 @@ namespace Shared.Android.Controls.Glide
         {
             var drawable = (Drawable)resource;
             var transitionAllowed = dataSource != DataSource.MemoryCache;
-            setDrawableProject?.Invoke(target, drawable, transitionAllowed);
+            setDrawable?.Invoke(target, drawable, transitionAllowed);
             return base.OnResourceReady(resource, model, target, dataSource, isFirstResource);
         }
     }

@@ -36,14 +36,14 @@ namespace Shared.Android.Controls.Glide
 
         public static Bitmap CopyBitmap(IBitmapPool pool, Bitmap srcBitmap, Bitmap.Config config)
         {
-            var squared = pool.GetDirty(srcBitmap.Width, srcBitmap.Height, config);
+            var copy = pool.GetDirty(srcBitmap.Width, srcBitmap.Height, config);
             if (srcBitmap.HasAlpha)
-                squared.EraseColor(0);
+                copy.EraseColor(0);
 
-            using (var canvas = new Canvas(squared))
+            using (var canvas = new Canvas(copy))
                 canvas.DrawBitmap(srcBitmap, 0, 0, null);
 
-            return squared;
+            return copy;
         }
 
         public static Bitmap ScaleBitmap(IBitmapPool pool, Bitmap srcBitmap, int destWidth, int destHeight, Bitmap.Config config, bool filter)

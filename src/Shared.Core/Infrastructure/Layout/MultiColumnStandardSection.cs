@@ -42,8 +42,8 @@ namespace Shared.Core.Infrastructure.Layout
                 }
                 else
                 {
-                    CardSizes validSizes2 = this.GetValidCardSizes();
-                    newCard = this.PlaceNextCardWithFallback(validSizes2, CardSizes.Size1x1, validSizes, this.cardStream);
+                    CardSizes targetSizes = this.GetValidCardSizes();
+                    newCard = this.PlaceNextCardWithFallback(targetSizes, CardSizes.Size1x1, validSizes, this.cardStream);
                 }
 
                 if (newCard == null)

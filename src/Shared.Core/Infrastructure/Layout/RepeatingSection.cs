@@ -81,12 +81,12 @@ namespace Shared.Core.Infrastructure.Layout
                 return false;
             }
 
-            ISection todaysHero = this.sectionGenerator.Invoke();
+            ISection newSection = this.sectionGenerator.Invoke();
 
             this.layout.FindNextFreeCardPosition(this.currentRowIndex, this.currentColumnIndex, out this.currentRowIndex, out this.currentColumnIndex);
 
-            todaysHero.Initialize(this.layout, this.currentRowIndex, this.currentColumnIndex);
-            this.sections.Add(todaysHero);
+            newSection.Initialize(this.layout, this.currentRowIndex, this.currentColumnIndex);
+            this.sections.Add(newSection);
             ++this.numGeneratedSections;
             return true;
         }

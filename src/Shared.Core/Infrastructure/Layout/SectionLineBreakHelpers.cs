@@ -26,9 +26,9 @@ namespace Shared.Core.Infrastructure.Layout
             {
                 List<AbstractCard> removedCards = RemoveCardsFromRows(layout, cardStream, lastFullRowIndex + 1, layout.NumRows).ToList();
                 int minRowIndex = layout.NumRows;
-                foreach (AbstractCard badCard in removedCards)
+                foreach (AbstractCard removedCard in removedCards)
                 {
-                    minRowIndex = Math.Min(minRowIndex, badCard.RowIndex);
+                    minRowIndex = Math.Min(minRowIndex, removedCard.RowIndex);
                 }
 
                 FillRows(layout, cardStream, minRowIndex, lastFullRowIndex + 1);

@@ -29,10 +29,10 @@ namespace Shared.Core.Infrastructure.Queries
             RetryCount = 0
         };
 
-        public CachedQueryExecutor(IDataDownloader queryService)
+        public CachedQueryExecutor(IDataDownloader dataDownloader)
         {
-            ArgumentValidator.ValidateNull(nameof(queryService), queryService);
-            dataDownloader = queryService;
+            ArgumentValidator.ValidateNull(nameof(dataDownloader), dataDownloader);
+            this.dataDownloader = dataDownloader;
         }
 
         private string DataSourceId { get; set; }
@@ -119,18 +119,18 @@ namespace Shared.Core.Infrastructure.Queries
                 IsCachedResponse = responseData.IsCachedResponse;
                 CachedResponseMode = CacheMode.Disk;
 
-                TModel testModel = TransformResponse(responseData.DataString);
+                TModel responseModel = TransformResponse(responseData.DataString);
 
-                if (testModel != null)
+                if (responseModel != null)
                 {
-                    if (testModel is IDataModelWithMetaData model)
+                    if (responseModel is IDataModelWithMetaData model)
                     {
                         model.ExpiryTime = responseData.ExpiryTimeSpan;
                     }
-                    MemCacheObjectManager.CacheObject(cacheKey, testModel, responseData.ExpiryTimeSpan);
+                    MemCacheObjectManager.CacheObject(cacheKey, responseModel, responseData.ExpiryTimeSpan);
                 }
 
-                return testModel;
+                return responseModel;
             }
             catch (OperationCanceledException)
             {

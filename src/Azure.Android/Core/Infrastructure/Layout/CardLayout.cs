@@ -75,11 +75,11 @@ namespace Shared.Core.Infrastructure.Layout
 			}
 			else
 			{
-				var oldJustQueried = oldCards.Except(Layout.Cards).ToList();
-				var newJustQueried = Layout.Cards.Except(oldCards).ToList();
+				var removedCards = oldCards.Except(Layout.Cards).ToList();
+				var addedCards = Layout.Cards.Except(oldCards).ToList();
 
 				// This case will only occur when cards are overriding (inserted) into the layout
-				OnLayoutCardsChanged(newJustQueried, oldJustQueried);
+				OnLayoutCardsChanged(addedCards, removedCards);
 			}
 		}
 
