@@ -300,9 +300,8 @@ namespace Shared.Android.Views
             }
             else if (e.Item.ItemId == Resource.Id.AddContent)
             {
-                string locationName = this.ViewModel.Title;
                 var urls = Locator.Instance.Resolve<IUrls>();
-                var uri = new System.Uri(urls.GetContributingUrl(title: locationName));
+                var uri = new System.Uri(urls.GetContributingUrl(title: this.ViewModel.Title));
 
                 var navigator = Locator.Instance.Resolve<INavigator>();
                 navigator.NavigateToExternalBrowser(uri, this.WebView.Context);

@@ -8,13 +8,13 @@ namespace Shared.Android.Controls.Glide
     {
         public int MaxSize => 0;
 
-        public void SetSizeMultiplier(float paramFloat) { }
+        public void SetSizeMultiplier(float sizeMultiplier) { }
 
-        public void Put(Bitmap paramBitmap)
+        public void Put(Bitmap bitmap)
         {
-            if (paramBitmap != null)
+            if (bitmap != null)
             {
-                paramBitmap.Recycle();
+                bitmap.Recycle();
             }
         }
 
@@ -32,7 +32,7 @@ namespace Shared.Android.Controls.Glide
         {
         }
 
-        public void TrimMemory(int paramInt)
+        public void TrimMemory(int level)
         {
         }
     }

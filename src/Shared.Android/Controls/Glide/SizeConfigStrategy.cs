@@ -47,8 +47,8 @@ namespace Shared.Android.Controls.Glide
             {
                 DecrementBitmapOfSize(key.Size, result);
 
-                var pngConfig = result.GetConfig() ?? Bitmap.Config.Argb8888;
-                result.Reconfigure(width, height, pngConfig);
+                var resultConfig = result.GetConfig() ?? Bitmap.Config.Argb8888;
+                result.Reconfigure(width, height, resultConfig);
             }
 
             return result;

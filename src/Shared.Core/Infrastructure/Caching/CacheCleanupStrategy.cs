@@ -23,11 +23,11 @@ namespace Shared.Core.Infrastructure.Caching
         public async Task ExecuteBackgroundCleaningAsync(CancellationToken cancellationToken = default(CancellationToken))
         {
             cancellationToken.ThrowIfCancellationRequested();
-            var cacheKeyList = cache.GetListOfToBeDeletedFiles();
+            var toBeDeletedFiles = cache.GetListOfToBeDeletedFiles();
             cancellationToken.ThrowIfCancellationRequested();
-            if (cacheKeyList != null && cacheKeyList.Count > 0)
+            if (toBeDeletedFiles != null && toBeDeletedFiles.Count > 0)
             {
-                await cache.DeleteFilesAsync(cacheKeyList, cancellationToken);
+                await cache.DeleteFilesAsync(toBeDeletedFiles, cancellationToken);
             }
         }
     }

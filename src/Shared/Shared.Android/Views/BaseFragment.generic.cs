@@ -80,7 +80,7 @@ namespace Shared.Android.Views
             try
             {
                 await StartViewModelOverrideAsync();
-                CompleteStartAsync();
+                CompleteStart();
             }
             catch (Exception e)
             {
@@ -92,7 +92,7 @@ namespace Shared.Android.Views
                 catch (Exception e2)
                 {
                     Logger.Instance.LogMessage("BaseFragment", LoggingLevel.Error, e2);
-                    CompleteStartAsync();
+                    CompleteStart();
                 }
             }
         }
@@ -102,7 +102,7 @@ namespace Shared.Android.Views
             return ViewModel.StartAsync();
         }
 
-        private void CompleteStartAsync()
+        private void CompleteStart()
         {
             if (viewCreationState == ViewCreationState.Created)
             {

@@ -74,8 +74,7 @@ namespace Shared.Core.Infrastructure.URLs
                 sBuilder.Append(data[i].ToString("x2"));
             }
 
-            var revealedPart = sBuilder.ToString();
-            return revealedPart;
+            return sBuilder.ToString();
         }
     }
 }

@@ -306,11 +306,11 @@ namespace Shared.Core.Infrastructure.Localization
         /// <value>
         /// Right-to-left language version of the market.
         /// </value>
-        public IEnumerable<string> RtlMarkets => LazyRTLMarkets;
+        public IEnumerable<string> RtlMarkets => RTLMarkets;
 
         /// <summary>
         /// Right-to-left language markets.
         /// </summary>
-        private static readonly HashSet<string> LazyRTLMarkets = new HashSet<string>(StringComparer.OrdinalIgnoreCase) { "AR-AE", "AR-EG", "AR-SA", "HE-IL" };
+        private static readonly HashSet<string> RTLMarkets = new HashSet<string>(StringComparer.OrdinalIgnoreCase) { "AR-AE", "AR-EG", "AR-SA", "HE-IL" };
     }
 }
