@@ -13,14 +13,14 @@ namespace Shared.Core.Infrastructure.Layout
 			ArgumentValidator.ValidateNull(nameof(Streams), Streams);
 
 			// Create all the cards from the stream
-			var cards = new List<ICardStream>();
+			var cardStreams = new List<ICardStream>();
 			foreach (var stream in Streams)
 			{
-				cards.Add(stream.CreateCardStream(random, layoutStreams));
+				cardStreams.Add(stream.CreateCardStream(random, layoutStreams));
 			}
 
 			// Create the concrete stream and track it
-			var cardStream = new LinearCompositeCardStream(cards);
+			var cardStream = new LinearCompositeCardStream(cardStreams);
 			layoutStreams.AddStream(UniqueName, cardStream);
 
 			return cardStream;

@@ -120,9 +120,9 @@ namespace Plugins.People.Infrastructure.Layout
                 var topItems = new List<Content>();
                 if (!peopleCollectionSnapshotResponse.TopItems.IsNullOrEmpty())
                 {
-                    foreach (var attribute in peopleCollectionSnapshotResponse.TopItems)
+                    foreach (var topItem in peopleCollectionSnapshotResponse.TopItems)
                     {
-                        var item = ConvertPeopleResponseToContent(attribute);
+                        var item = ConvertPeopleResponseToContent(topItem);
                         if (item != null)
                         {
                             topItems.Add(item);

@@ -121,7 +121,7 @@ namespace Plugins.People.ViewModels
 
                 ViewModelStateMachine.GoToState(ref state, (int)PeopleHubViewModelState.InitializingMyPeople,
                                                 (int)PeopleHubViewModelState.InitializedMyPeople);
-                ToMyCompaniesLoaded();
+                ToMyPeopleLoaded();
             }
 
             if (ViewModelStateMachine.GoToState(ref state, (int)PeopleHubViewModelState.InitializedMyPeople,
@@ -163,38 +163,38 @@ namespace Plugins.People.ViewModels
                         return topic.Services?.Any(service => service.Name == "people") == true;
                     });
 
-                var extraTopics = new List<IViewModel>();
+                var pages = new List<IViewModel>();
 
                 if (forceCreateNewPages)
                 {
                     // Create new pages.
-                    extraTopics = topics.Select(favoriteCompanyTopic => 
+                    pages = topics.Select(favoriteTopic => 
                     {
-                        return CreateTopicPeopleCardsViewModel(favoriteCompanyTopic);
+                        return CreateTopicPeopleCardsViewModel(favoriteTopic);
                     }).ToList();
                 }
                 else
                 {
                     // Create only different pages.
                     var previousTopics = Pages.OfType<PeopleCardsViewModel>();
-                    extraTopics = new List<IViewModel>();
+                    pages = new List<IViewModel>();
 
                     foreach (var favoriteTopic in topics)
                     {
                         var viewModelForFavoriteTopic = GetViewModelForFavoriteTopic(previousTopics, favoriteTopic);
-                        extraTopics.Add(viewModelForFavoriteTopic);
+                        pages.Add(viewModelForFavoriteTopic);
                     }
                 }
 
                 var vm = Locator.Instance.Resolve<PeopleCardsViewModel>();
                 vm.Init("collections");
                 vm.Title = strings.GetString("people_service_collections_tab");
-                extraTopics.Insert(0, vm);
+                pages.Insert(0, vm);
                 
                 var searchPeopleViewModel = Locator.Instance.Resolve<SearchPeopleCardsViewModel>();
-                extraTopics.Add(searchPeopleViewModel);
+                pages.Add(searchPeopleViewModel);
                 
-                SetPages(extraTopics);
+                SetPages(pages);
                 success = true;
             }
             catch (Exception ex)
@@ -334,7 +334,7 @@ namespace Plugins.People.ViewModels
         
         private void RefreshMyPeople()
         {
-            Logger.Instance.LogMessage(nameof(PeopleHubViewModel), LoggingLevel.Verbose, "RefreshMyCompanies()");
+            Logger.Instance.LogMessage(nameof(PeopleHubViewModel), LoggingLevel.Verbose, "RefreshMyPeople()");
 
             myPeopleRefreshNeeded = false;
 
@@ -342,7 +342,7 @@ namespace Plugins.People.ViewModels
                 .LogAndContinueOnFaulted();
         }
 
-        private void ToMyCompaniesLoaded()
+        private void ToMyPeopleLoaded()
         {
             if (ShowMyPeopleFirst && Pages.Count == 0)
             {
@@ -380,10 +380,10 @@ namespace Plugins.People.ViewModels
         IViewModel GetViewModelForFavoriteTopic(IEnumerable<PeopleCardsViewModel> previousTopics,
                                                        FavoriteTopic favoriteTopic)
         {
-            var extraViewModel = previousTopics.FirstOrDefault(i => i.QueryPath != null &&
+            var viewModel = previousTopics.FirstOrDefault(i => i.QueryPath != null &&
                                                                i.QueryPath.Equals(favoriteTopic.Id, StringComparison.Ordinal));
 
-            return extraViewModel ?? CreateTopicPeopleCardsViewModel(favoriteTopic);
+            return viewModel ?? CreateTopicPeopleCardsViewModel(favoriteTopic);
         }
     }
 }

@@ -15,13 +15,13 @@ namespace Plugins.Newsletters.Infrastructure.Layout
 
         public ICardStream CreateCardStream(Random random, CardStreams layoutStreams)
         {
-            var newsStream = Locator.Instance.Resolve<INewsletterCardStream>();
+            var newsletterStream = Locator.Instance.Resolve<INewsletterCardStream>();
 
-            newsStream.Behaviour = this.CreateBehaviour(random);
+            newsletterStream.Behaviour = this.CreateBehaviour(random);
 
-            layoutStreams.AddStream(UniqueName, newsStream);
+            layoutStreams.AddStream(UniqueName, newsletterStream);
 
-            return newsStream;
+            return newsletterStream;
         }
 
         #endregion // ICardStreamWithBehavioursFactory implementation

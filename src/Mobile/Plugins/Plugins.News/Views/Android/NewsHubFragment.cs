@@ -119,8 +119,8 @@ namespace Plugins.News.Views.Android
                 var strings = Locator.Instance.Resolve<IStrings>();
                 var urls = Locator.Instance.Resolve<IUrls>();
 
-                string path = strings.GetString("news_service_report_an_issue");
-                var url = urls.GetContributingUrl("_posts", path);
+                string title = strings.GetString("news_service_report_an_issue");
+                var url = urls.GetContributingUrl("_posts", title);
                 var dictionary = new Dictionary<string, string> { { "Title", e.Item.TitleFormatted.ToString() } };
                 var navigator = Locator.Instance.Resolve<INavigator>();
                 navigator.NavigateTo(new Uri(url), dictionary);

@@ -129,24 +129,24 @@ namespace Plugins.People.Views.Android
             else if (e.Item.ItemId == Resource.Id.peopleActionCompanies)
             {
                 var title = Locator.Instance.Resolve<IStrings>().GetString("people_service_content_title");
-                var viewTitle = Locator.Instance.Resolve<IUrls>().GetContributingUrl("_people", title);
+                var url = Locator.Instance.Resolve<IUrls>().GetContributingUrl("_people", title);
 
                 var parameters = new Dictionary<string, string> {
                                      { "Title", e.Item.TitleFormatted.ToString() }
                                  };
 
-                Locator.Instance.Resolve<INavigator>().NavigateTo(new Uri(viewTitle), parameters);
+                Locator.Instance.Resolve<INavigator>().NavigateTo(new Uri(url), parameters);
             }
             else if (e.Item.ItemId == Resource.Id.peopleActionCollections)
             {
                 var title = Locator.Instance.Resolve<IStrings>().GetString("people_service_collection_title");
-                var viewTitle = Locator.Instance.Resolve<IUrls>().GetContributingUrl("_people/collections", title);
+                var url = Locator.Instance.Resolve<IUrls>().GetContributingUrl("_people/collections", title);
 
                 var parameters = new Dictionary<string, string> {
                                      { "Title", e.Item.TitleFormatted.ToString() }
                                  };
 
-                Locator.Instance.Resolve<INavigator>().NavigateTo(new Uri(viewTitle), parameters);
+                Locator.Instance.Resolve<INavigator>().NavigateTo(new Uri(url), parameters);
             }
         }
     }
