@@ -70,24 +70,19 @@ namespace Shared.Core.Infrastructure.Extensions
                 return p?.Length > 1 ? Uri.UnescapeDataString(p[1]) : string.Empty;
             };
 
-            Func<string, string[]> selector = (string p) =>
+            Func<string, string[]> splitPair = (string p) =>
             {
                 return p.Split(new[] { '=' }, 2);
             };
 
-            Func<string[], string> keySelector2 = (string[] p) =>
-            {
-                return p[0];
-            };
-
-            Func<IGrouping<string, string[]>, string[]> selector2 = (IGrouping<string, string[]> p) =>
+            Func<IGrouping<string, string[]>, string[]> firstOfGroup = (IGrouping<string, string[]> p) =>
             {
                 return p.First();
             };
 
-            var strings = queryParameters.Split('&').Select(selector);
-            var enumerable = strings.GroupBy(keySelector2, stringComparer).Select(selector2);
-            return new Dictionary<string, string>(enumerable.ToDictionary(keySelector, elementSelector, stringComparer), stringComparer);
+            var pairs = queryParameters.Split('&').Select(splitPair);
+            var distinctPairs = pairs.GroupBy(keySelector, stringComparer).Select(firstOfGroup);
+            return distinctPairs.ToDictionary(keySelector, elementSelector, stringComparer);
         }
     }
 }

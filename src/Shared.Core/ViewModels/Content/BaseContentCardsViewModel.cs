@@ -154,18 +154,18 @@ namespace Shared.Core.ViewModels.Content
 
         public override void Init(IDataStore dataStore)
         {
-            var backstackArgument = dataStore.GetNavigationParameter<TopicStreamNavigationParameters>();
-            if (backstackArgument != null)
+            var topicStreamParameters = dataStore.GetNavigationParameter<TopicStreamNavigationParameters>();
+            if (topicStreamParameters != null)
             {
-                Init(backstackArgument);
+                Init(topicStreamParameters);
                 return;
             }
 
-            var bookArgument = dataStore.GetNavigationParameter<CollectionNavigationParameters>();
+            var collectionParameters = dataStore.GetNavigationParameter<CollectionNavigationParameters>();
 
-            if (bookArgument != null)
+            if (collectionParameters != null)
             {
-                Init(bookArgument);
+                Init(collectionParameters);
                 return;
             }
         }
@@ -500,12 +500,9 @@ namespace Shared.Core.ViewModels.Content
             bool success = false;
             try
             {
-                var usePlaceholders = false;
+                await CardStreams.LoadCardsOfNextPageAsync(bypassCache: false).ConfigureAwait(false);
 
-                await CardStreams.LoadCardsOfNextPageAsync(usePlaceholders).ConfigureAwait(false);
-
-                var priority = false;
-                CardLayout.ExtendLayout(priority);
+                CardLayout.ExtendLayout(useCleanLineBreak: false);
 
                 success = true;
             }
@@ -568,8 +565,7 @@ namespace Shared.Core.ViewModels.Content
                 // this must happen on the UI thread, and should wait for the response
                 // we don't need this to generate UpdatedLayoutEvents because we are waiting for the layout
                 // instead, we are handing the layout in this function
-                var priorityUpdate = false;
-                CardLayout.RefreshLayout(priorityUpdate); // fix the place holders and missing stories
+                CardLayout.RefreshLayout(useCleanLineBreak: false); // fix the place holders and missing stories
                 return true;
             }
 

@@ -53,7 +53,7 @@ namespace Shared.Core.Infrastructure.Navigation
         /// </summary>
         /// <returns>The view model type for view or null if not found.</returns>
         /// <param name="viewType">View type.</param>
-        public Type FindViewTypeForViewModelType(Type viewType)
+        public Type FindViewModelTypeForViewType(Type viewType)
         {
             Type type = null;
             foreach (var pair in viewModelToViewTypes)
