@@ -37,7 +37,7 @@ namespace Shared.Android.Views.Content
 			cancellationToken = new CancellationTokenSource();
 
 			base.Set(sponsoredContentViewModel);
-			sponsorLogoImageView.ImageUrl = (int)Locator.Instance.Resolve<IThemeSettings>().CurrentTheme == 0 ? sponsoredContentViewModel.Sponsor.LogoForLightTheme : sponsoredContentViewModel.Sponsor.LogoForDarkTheme;
+			sponsorLogoImageView.ImageUrl = Locator.Instance.Resolve<IThemeSettings>().CurrentTheme == Themes.Light ? sponsoredContentViewModel.Sponsor.LogoForLightTheme : sponsoredContentViewModel.Sponsor.LogoForDarkTheme;
 			SetText(sponsoredContentViewModel);
 			
 			UpdateThumbnail();

@@ -29,7 +29,7 @@ namespace Shared.Android.Controls.Glide
             else
             {
                 scale = (float)width / (float)inBitmap.Width;
-                top = (float)(height - inBitmap.Height * scale) * 0.5f;
+                top = (height - inBitmap.Height * scale) * 0.5f;
             }
             m.SetScale(scale, scale);
             m.PostTranslate((int)(left + 0.5f), (int)(top + 0.5f));

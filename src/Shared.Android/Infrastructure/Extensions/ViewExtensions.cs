@@ -108,14 +108,12 @@ namespace Shared.Android.Infrastructure.Extensions
 
 		private static bool IsCenterWithinBounds(Rect viewRect, Rect containerRect)
 		{
-			var result = containerRect.IsPointInRect(viewRect.ExactCenterX(), viewRect.ExactCenterY());
-			return result;
+			return containerRect.IsPointInRect(viewRect.ExactCenterX(), viewRect.ExactCenterY());
 		}
 
 		private static bool IsMarginallyWithinBounds(Rect viewRect, Rect containerRect)
 		{
-			var result = containerRect.Intersects(viewRect.Left, viewRect.Top, viewRect.Right, viewRect.Bottom);
-			return result;
+			return containerRect.Intersects(viewRect.Left, viewRect.Top, viewRect.Right, viewRect.Bottom);
 		}
 
 		#endregion Draggable Methods

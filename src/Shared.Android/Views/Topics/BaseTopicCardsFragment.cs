@@ -96,24 +96,24 @@ namespace Shared.Android.Views.Topics
         {
             if (hidden)
             {
-                (ViewModel as BaseTopicCardsViewModel)?.OnPause();
+                ViewModel?.OnPause();
             }
             else
             {
-                (ViewModel as BaseTopicCardsViewModel)?.OnResume();
+                ViewModel?.OnResume();
             }
             base.OnHiddenChanged(hidden);
         }
 
         public override void OnResume()
         {
-            (ViewModel as BaseTopicCardsViewModel)?.OnResume();
+            ViewModel?.OnResume();
             base.OnResume();
         }
 
         public override void OnPause()
         {
-            (ViewModel as BaseTopicCardsViewModel)?.OnPause();
+            ViewModel?.OnPause();
             base.OnPause();
         }
 

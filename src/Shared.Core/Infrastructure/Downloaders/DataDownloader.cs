@@ -87,8 +87,7 @@ namespace Shared.Core.Infrastructure.Downloaders
                 taskDescriptor.IsRunning = true;
 
                 var downloadTask = new DownloadOperation(configuration, null);
-                var responseData = await downloadTask.DownloadDataAsync(taskDescriptor, progress, cancellationToken).ConfigureAwait(false);
-                return responseData;
+                return await downloadTask.DownloadDataAsync(taskDescriptor, progress, cancellationToken).ConfigureAwait(false);
             }
             finally
             {

@@ -14,13 +14,13 @@ namespace Shared.Core.Infrastructure.Exceptions
         public PlatformException(PlatformExceptionCode exceptionCode) : base(string.Format(CultureInfo.InvariantCulture, "{0}", exceptionCode))
         {
             ExceptionCode = exceptionCode;
-            HResult = (int)ApplicationHResultBit | (int)exceptionCode;
+            HResult = ApplicationHResultBit | (int)exceptionCode;
         }
 
         public PlatformException(PlatformExceptionCode exceptionCode, Exception innerException) : base(string.Format(CultureInfo.InvariantCulture, "{0}", exceptionCode), innerException)
         {
             ExceptionCode = exceptionCode;
-            HResult = (int)ApplicationHResultBit | (int)exceptionCode;
+            HResult = ApplicationHResultBit | (int)exceptionCode;
         }
 
         public PlatformException(PlatformExceptionCode exceptionCode, PlatformExceptionCode innerExceptionCode, Exception innerException) :
@@ -28,7 +28,7 @@ namespace Shared.Core.Infrastructure.Exceptions
         {
             ExceptionCode = exceptionCode;
             InnerExceptionCode = innerExceptionCode;
-            HResult = (int)ApplicationHResultBit | (int)exceptionCode;
+            HResult = ApplicationHResultBit | (int)exceptionCode;
         }
 
         public PlatformExceptionCode ExceptionCode { get; private set; }

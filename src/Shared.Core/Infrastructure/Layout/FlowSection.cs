@@ -369,7 +369,7 @@ namespace Shared.Core.Infrastructure.Layout
                 {
                     for (int colIndex = 0; colIndex < this.Layout.NumColumns && cardsIndex < cardsToRepack.Count;)
                     {
-                        AbstractCard replacementCard = this.PlaceNextCard(CardSizes.Size1x1, CardSizes.Size1x1, cardStream);
+                        this.PlaceNextCard(CardSizes.Size1x1, CardSizes.Size1x1, cardStream);
 
                         ++cardsIndex;
                         ++colIndex;

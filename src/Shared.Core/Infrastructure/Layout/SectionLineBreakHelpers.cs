@@ -42,7 +42,7 @@ namespace Shared.Core.Infrastructure.Layout
             // No rows have full rows, remove everything starting on the first clean line break
             if (maxLineBreakRow == 0)
             {
-                List<AbstractCard> removedCards = RemoveCardsFromRows(layout, cardStream, 0, layout.NumRows).ToList();
+                RemoveCardsFromRows(layout, cardStream, 0, layout.NumRows).ToList();
                 FillRows(layout, cardStream, 0, 1);
             }
 

@@ -167,13 +167,11 @@ namespace Shared.Core.Infrastructure.Queries
 
         private static IDictionary<string, string> GetQueryParameters(TQuery query)
         {
-            IDictionary<string, string> queryValues = typeof(TQuery).GetRuntimeProperties()
+            return typeof(TQuery).GetRuntimeProperties()
             .ToDictionary(
                 propertyInfo => propertyInfo.Name,
                 propertyInfo => (propertyInfo.GetValue(query) ?? string.Empty).ToString(),
                 StringComparer.OrdinalIgnoreCase);
-
-            return queryValues;
         }
     }
 }

@@ -48,10 +48,8 @@ namespace Shared.Core.Models
 
 		public IList<TFavorite> GetSupportedFavorites()
 		{
-			var favorites = this.Where(f => IsSupported(f))
+			return this.Where(f => IsSupported(f))
 								.ToList();
-
-			return favorites;
 		}
 
 		protected ICollection<string> GetConfigExcludedTopics()

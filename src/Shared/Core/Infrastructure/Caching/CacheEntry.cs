@@ -244,9 +244,7 @@ namespace Shared.Core.Infrastructure.Caching
 
         public int CompareTo(CacheEntry other)
         {
-          var comp = this.LastAccessed.CompareTo(other.LastAccessed);
-
-          return comp;
+          return this.LastAccessed.CompareTo(other.LastAccessed);
 
         }
 

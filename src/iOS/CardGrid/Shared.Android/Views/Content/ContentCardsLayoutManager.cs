@@ -443,8 +443,7 @@ namespace Shared.Android.Views.Content
 				else if(contentHeight - movedDistance < Height && lastVisibleRow + 1 < this.state.MaxNumRows)
 				{
 					// need to inflate the 2nd last row while scrolling up, for smoothness sake
-					int tmpTop = top;
-					LayoutCards(recycler, state, tmpTop);
+					LayoutCards(recycler, state, top);
 				}
 			}
 			// update vertical position of all children

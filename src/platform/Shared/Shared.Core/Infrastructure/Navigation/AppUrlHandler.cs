@@ -19,7 +19,6 @@ namespace Shared.Core.Infrastructure.Navigation
         public static bool CanHandleUrlAsProtocol(string url, out ProtocolParts deeplink)
         {
             deeplink = new ProtocolParts();
-            var appAttemptUrl = url;
 
             if (string.IsNullOrWhiteSpace(url) || !Uri.TryCreate(System.Net.WebUtility.HtmlDecode(url), UriKind.Absolute, out var appAttemptUri))
             {
@@ -36,7 +35,7 @@ namespace Shared.Core.Infrastructure.Navigation
                 return false;
             }
 
-            deeplink = ProtocolUriUtil.ParseCustomProtocolUri(appAttemptUrl);
+            deeplink = ProtocolUriUtil.ParseCustomProtocolUri(url);
             if (deeplink.IsValid(supportedSchemes))
             {
                 return true;

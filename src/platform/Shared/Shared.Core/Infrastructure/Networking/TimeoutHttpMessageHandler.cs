@@ -19,7 +19,7 @@ namespace Shared.Core.Infrastructure.Networking
         {
             return Task.Run(() =>
             {
-                var timeoutSource = new CancellationTokenSource((int)this.GetTimeout(request));
+                var timeoutSource = new CancellationTokenSource(this.GetTimeout(request));
                 var linkedTokenSource = CancellationTokenSource.CreateLinkedTokenSource(cancellationToken, timeoutSource.Token);
                 return SendAsyncImpl(request, linkedTokenSource.Token);
             }, cancellationToken);

@@ -204,7 +204,7 @@ namespace Shared.Core.Infrastructure.Localization
 
         private static readonly Lazy<IEnumerable<string>> LazySupportedMarkets = new Lazy<IEnumerable<string>>(() =>
         {
-            HashSet<string> s = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
+            return new HashSet<string>(StringComparer.OrdinalIgnoreCase)
             {
                     "DE-DE",
                     "EN-US",
@@ -218,8 +218,6 @@ namespace Shared.Core.Infrastructure.Localization
                     "ZH-CN",
                     "ZH-TW"
             };
-
-            return s;
         });
 
         /// <summary>

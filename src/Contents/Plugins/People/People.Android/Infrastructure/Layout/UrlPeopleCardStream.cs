@@ -47,10 +47,7 @@ namespace Plugins.People.Infrastructure.Layout
         {
             query = new UrlQuery(configurationManager, Url);
             query.BypassCache = bypassCache;
-            var result = await QueryCardsAsync(query);
-            string title = result.title;
-            string path = result.path;
-            List<ContentCardViewModel> cards = result.cards;
+            var (title, path, cards) = await QueryCardsAsync(query);
             if (cards.Any() && !CanPageMoreCards())
             {
                 cards.Add(CreateContributingMessageCard(path, title));
