@@ -161,7 +161,7 @@ namespace Shared.Android.Views
             this.SwipeRefreshLayout.Enabled = !this.ViewModel.Url.Contains("arcgis.com");
 
             CookieManager.Instance.SetAcceptCookie(true);
-            if ((Int32)Build.VERSION.SdkInt >= 21)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop)
             {
                 CookieManager.Instance.SetAcceptThirdPartyCookies(this.WebView, true);
             }

@@ -57,7 +57,7 @@ namespace Shared.Android.Controls
 			// We use a different font size depending on the devices dpi, cutoff points where
 			// chosen based on max number of cards per row, so exact sizes are fudged for mid & high cutoff.
 			// Low will have to be configured on its own if needed.
-			var dpiScaling = (int) context.Resources.DisplayMetrics.DensityDpi / 160f;
+			var dpiScaling = (int) context.Resources.DisplayMetrics.DensityDpi / (float) DisplayMetricsDensity.Default;
 			var dpWidth = (int)Math.Round(width / dpiScaling);
 			if (dpWidth >= 275) return 21;
 			if (dpWidth >= 250) return 20;

@@ -23,7 +23,7 @@ namespace Shared.Android.Infrastructure.Notification
         public static String GetOrCreateChannelId(Context context, NotificationManager notificationManager, String service)
         {
             // NotificationChannel was introduced in Android Oreo (8.0) Api level 26
-            if ((int)Build.VERSION.SdkInt >= 26)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.O)
             {
                 try
                 {
@@ -78,7 +78,7 @@ namespace Shared.Android.Infrastructure.Notification
         public static String GetChannelId(Context context, NotificationManager notificationManager, String service)
         {
             // NotificationChannel was introduced in Android Oreo (8.0) Api level 26
-            if ((int)Build.VERSION.SdkInt >= 26)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.O)
             {
                 try
                 {

@@ -63,7 +63,7 @@ namespace Shared.Android.Controls.Glide
                 var sizeForPossibleConfig = sortedSizePool.GetBestSizeForKey(size, possibleConfig);
                 if (sizeForPossibleConfig != null)
                 {
-                    var maxSize = size * 8;
+                    var maxSize = size * MaxSizeMultiple;
                     if (sizeForPossibleConfig <= maxSize)
                     {
                         if (sizeForPossibleConfig.Value != size || (possibleConfig == null ? config != null : !possibleConfig.Equals(config)))

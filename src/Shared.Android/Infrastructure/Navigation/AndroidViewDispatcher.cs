@@ -103,12 +103,12 @@ namespace Shared.Android.Infrastructure.Navigation
 		{
 			Intent intent = new Intent();
 			intent.SetFlags(ActivityFlags.NewTask);
-			if ((int)Build.VERSION.SdkInt >= 26)
+			if (Build.VERSION.SdkInt >= BuildVersionCodes.O)
 			{
 				intent.SetAction(global::Android.Provider.Settings.ActionAppNotificationSettings);
 				intent.PutExtra(global::Android.Provider.Settings.ExtraAppPackage, applicationContext.PackageName);
 			}
-			else if ((int)Build.VERSION.SdkInt >= 21)
+			else if (Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop)
 			{
 				intent.SetAction(global::Android.Provider.Settings.ActionAppNotificationSettings);
 				intent.PutExtra("app_package", applicationContext.PackageName);

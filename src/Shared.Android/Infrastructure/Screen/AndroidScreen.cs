@@ -77,7 +77,7 @@ namespace Shared.Android.Infrastructure.Screen
         public void OnScreenUpdated()
         {
             DisplayMetrics displayMetrics = applicationContext.Resources.DisplayMetrics;
-            if ((int)Build.VERSION.SdkInt >= 17)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.JellyBeanMr1)
             {
                 IWindowManager windowManager = applicationContext.GetSystemService(Context.WindowService).JavaCast<IWindowManager>();
                 global::Android.Graphics.Point size = new global::Android.Graphics.Point();

@@ -28,7 +28,7 @@ namespace Shared.Core.Infrastructure.Configuration
 		{
 			get
 			{
-				if (this.ItemType == 4)
+				if (this.ItemType == (int)Configuration.ItemType.Int32)
 				{
 					int value;
 					if (int.TryParse(string.IsNullOrEmpty(this.Value) ? string.Empty : this.Value, out value))
@@ -47,7 +47,7 @@ namespace Shared.Core.Infrastructure.Configuration
 		{
 			get
 			{
-				if (this.ItemType == 5)
+				if (this.ItemType == (int)Configuration.ItemType.Bool)
 				{
 					int value;
 					if (int.TryParse(string.IsNullOrEmpty(this.Value) ? string.Empty : this.Value, out value))
@@ -66,7 +66,7 @@ namespace Shared.Core.Infrastructure.Configuration
 		{
 			get
 			{
-				if (this.ItemType == 3)
+				if (this.ItemType == (int)Configuration.ItemType.String)
 				{
 					return this.Value;
 				}

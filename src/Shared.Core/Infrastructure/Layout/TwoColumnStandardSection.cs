@@ -120,12 +120,12 @@ namespace Shared.Core.Infrastructure.Layout
                 return false;
             }
 
-            if (this.RowIndex < 3)
+            if (this.RowIndex < MaxNumConsecutiveWideCards)
             {
                 return true;
             }
 
-            int maxPrevRowIndex = Math.Max(0, this.RowIndex - 3);
+            int maxPrevRowIndex = Math.Max(0, this.RowIndex - MaxNumConsecutiveWideCards);
             for (int testRowIndex = this.RowIndex - 1; testRowIndex >= maxPrevRowIndex; --testRowIndex)
             {
                 AbstractCard testCard = this.Layout.GetCardAt(testRowIndex, 0);

@@ -81,9 +81,9 @@ namespace Shared.Android.Views
 
         protected IStrings Strings { get; private set; }
 
-        protected virtual int LightThemeResourceId => 2131755373;
+        protected virtual int LightThemeResourceId => Resource.Style.AppTheme_Light;
 
-        protected virtual int DarkThemeResourceId => 2131755366;
+        protected virtual int DarkThemeResourceId => Resource.Style.AppTheme_Dark;
 
         protected virtual bool WindowNoTitle => false;
 
@@ -427,7 +427,7 @@ namespace Shared.Android.Views
 
         private void SetLightStatusBar()
         {
-            if ((int)Build.VERSION.SdkInt >= 23)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.M)
             {
                 var window = Window;
                 // clear FLAG_TRANSLUCENT_STATUS flag:
@@ -447,7 +447,7 @@ namespace Shared.Android.Views
                 }
 
                 decorView.SystemUiVisibility = (StatusBarVisibility)flags;
-                var lightColor = ResourceUtilities.GetColorFromAttributeId(this, 2130903507, Color.White);
+                var lightColor = ResourceUtilities.GetColorFromAttributeId(this, Resource.Attribute.statusBarLightColor, Color.White);
                 window.SetStatusBarColor(lightColor);
             }
         }

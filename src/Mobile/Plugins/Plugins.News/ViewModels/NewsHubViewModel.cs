@@ -386,7 +386,7 @@ namespace Plugins.News.ViewModels
 
         void Reset()
         {
-            Interlocked.Exchange(ref state, 0);
+            Interlocked.Exchange(ref state, (int)NewsHubViewModelState.Uninitialized);
         }
 
         IViewModel GetViewModelForFavoriteTopic(

@@ -72,7 +72,7 @@ namespace Shared.Core.Infrastructure.Converters
             }
 
             var base62Digits = new char[MaxBase62NumberLength];
-            var index = 9;
+            var index = MaxBase62NumberLength - 1;
 
             while (base10Number > 0)
             {

@@ -31,7 +31,7 @@ namespace Shared.Android.Views.Content
 			CardLookup = cardLookup;
 			viewCache = new SparseArray<View>();
 			addedViews = new SparseArray<View>();
-			densityRatio = (int)density / 160f;
+			densityRatio = (int)density / (float)DisplayMetricsDensity.Default;
 		}
 
 		#endregion
