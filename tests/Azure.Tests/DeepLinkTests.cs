@@ -49,6 +49,8 @@ namespace Azure.Tests
             Assert.StartsWith("ChromeActivity", screen);
             Assert.Contains("fragments: PeopleHubFragment > PeopleCardsFragment", screen);
             Assert.Contains("fragments: MyHubFragment > SettingsFragment", device.Execute("open chrome://settings"));
+            // a theme change there recreates the shell, which does not open its link again
+            Assert.DoesNotContain("crash:", device.Execute("tap Dark theme"));
             device.Execute("tap News");
             Assert.StartsWith("WebContentActivity", device.Execute("tap Azure Functions Flex Consumption plan is generally available"));
             Assert.Contains("fragments: LearningHubFragment", device.Execute("open launch://learning"));

@@ -74,7 +74,7 @@ namespace Shared.Android.Views
         {
             bottomTabs.SelectTabItem(ViewModel.TabItems[Math.Max(ViewModel.SelectedTabIndex, 0)]);
 
-            if (opensLaunchUri && !string.IsNullOrEmpty(LaunchUri))
+            if (opensLaunchUri && savedInstanceState == null && !string.IsNullOrEmpty(LaunchUri))
             {
                 LaunchUriHelper.ProcessDeepLink(LaunchUri);
             }
