@@ -51,7 +51,7 @@ namespace Shared.Core.Infrastructure.Queries
             DataSourceId = DataSourceId ?? GetDataSourceId();
 
             IDictionary<string, string> urlParameters = GetQueryParameters(query);
-            string cacheKey = DataSourceId + JsonNetSerializer.SerializeObject(urlParameters).ToLowerInvariant();
+            string cacheKey = GetCacheKey(urlParameters);
 
             return SingletonTasks.GetOrCreate(cacheKey, () => ExecuteAsync(query, urlParameters, cacheKey, cancellationToken));
         }
@@ -72,7 +72,7 @@ namespace Shared.Core.Infrastructure.Queries
 
                         var normalParameters = new Dictionary<string, string>(urlParameters, StringComparer.OrdinalIgnoreCase);
                         normalParameters[nameof(ICacheBusterQuery.BypassCache)] = false.ToString();
-                        MemCacheObjectManager.TryRemove(DataSourceId + JsonNetSerializer.SerializeObject(normalParameters).ToLowerInvariant());
+                        MemCacheObjectManager.TryRemove(GetCacheKey(normalParameters));
                     }
 
                     DownloadOptions.BypassCache = cacheBusterQuery.BypassCache;
@@ -141,6 +141,11 @@ namespace Shared.Core.Infrastructure.Queries
                 Logger.Instance.LogMessage("Query", LoggingLevel.Error, ex);
                 throw;
             }
+        }
+
+        private string GetCacheKey(IDictionary<string, string> urlParameters)
+        {
+            return DataSourceId + JsonNetSerializer.SerializeObject(urlParameters).ToLowerInvariant();
         }
 
         protected virtual TModel TransformResponse(string data)
