@@ -109,6 +109,12 @@ namespace Azure.Tests
             var screen = device.Execute("tap sponsor_banner_image");
             Assert.StartsWith("WebContentActivity", screen);
             Assert.Contains("web page loaded: https://contoso.example.com/", screen);
+
+            // the sponsored card among the news cards (a tablet shows it) opens in the external browser, its default
+            using var tablet = new AzureDevice(server.Prefix, AppDataFolder.UseFresh(), "tablet");
+            Start(tablet);
+            tablet.Execute("open launch://news?EnableFeature=Sponsorships");
+            Assert.Contains("sent outside the app: android.intent.action.VIEW https://contoso.example.com/azure-trial", tablet.Execute("tap Ship to Azure in minutes"));
         }
 
         [Fact]

@@ -107,6 +107,11 @@ namespace Shared.Core.ViewModels.Content
             if (ClickUrl != null)
             {
                 LogSponsoredContentClickTelemetry();
+                if (ShouldOpenInExternalBrowser)
+                {
+                    return navigator.NavigateToExternalBrowser(ClickUrl, referrer: nameof(SponsoredContentCardViewModel));
+                }
+
                 return navigator.NavigateTo(ClickUrl, referrer: nameof(SponsoredContentCardViewModel));
             }
 
