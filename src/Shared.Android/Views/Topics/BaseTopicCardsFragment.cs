@@ -86,6 +86,10 @@ namespace Shared.Android.Views.Topics
             if (TopicsCardAdapter == null)
             {
                 TopicsCardAdapter = CreateAdapter();
+            }
+
+            if (CardRecyclerView.GetAdapter() == null)
+            {
                 CardRecyclerView.SetAdapter(TopicsCardAdapter);
             }
 
