@@ -7,8 +7,20 @@ namespace Shared.Android.Infrastructure
     {
         public Task Execute(Action action)
         {
-            return Task.Run(()=>
-                            global::Android.App.Application.SynchronizationContext.Post(_=>action(),null));
+            var completion = new TaskCompletionSource<bool>();
+            global::Android.App.Application.SynchronizationContext.Post(_ =>
+            {
+                try
+                {
+                    action();
+                    completion.SetResult(true);
+                }
+                catch (Exception exception)
+                {
+                    completion.SetException(exception);
+                }
+            }, null);
+            return completion.Task;
         }
     }
 }
